@@ -248,7 +248,7 @@ internal partial class Module1
 				form = new Form1("");
 			}
 			RaldezaFormPtr.form1 = form;
-			bool flag7 = RaldezaUtil.GetApplicationID() == ApplicationID.Team;
+			bool flag7 = RaldezaUtil.GetApplicationID() == ApplicationID.TeamBuilder;
 			if (flag7)
 			{
 				form.Text = Form1.rmApp.GetString("ProductNameTeamText");

@@ -9,7 +9,7 @@ namespace StatusFileTypes
     //
     // Additional information extracted from merged decription
     
-    public class StatusFileExtracted : StatusFileObject
+    public partial class StatusFileExtracted : StatusFileObject
     {
 
         private static readonly string[] _dateTimeKeywords =

@@ -145,6 +145,15 @@ namespace commonnet
         }
 		
         /// <summary>
+        /// Sets an information text in StatusBar (see SetStatusText(string, StatusMsgType))
+        /// </summary>
+        /// <param name="msg">Message to display</param>
+        public static void SetStatusText(string msg)
+        {
+            SetStatusText(msg, StatusMsgType.Info);
+        }
+
+        /// <summary>
         /// Sets the text in StatusBar and doesn't
         /// raise an event as in existing SetStatusText function to avoid
         /// recursion.

@@ -59,6 +59,12 @@ namespace commonnet {
             return _designjet3D;
         }
 
+        //*IsPelnodex3D()* 
+        //- Former name of IsDesignjet3D()
+        public static bool IsPelnodex3D(){
+            return IsDesignjet3D();
+        }
+
         //*GetApplicationID()* 
         public static ApplicationID GetApplicationID()
         {

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace commonnet
 {
-    public enum CmbFileNameValid { Truncated = 1, NameOK = 0, UnmatchedOpenBrace = 2, UnmatchedCloseBrace = 3, InvalidCharacter = 4 }
+    public enum CmbFileNameValid { Truncated = 1, NameOK = 0, UnmatchedOpenBrace = 2, UnmatchedCloseBrace = 3, InvalidCharacter = 4, TruncatedName = Truncated }
 
     public class ValidateFileName : IDisposable
     {
@@ -133,13 +133,17 @@ namespace commonnet
         ControlCenter,
         TeamBuilder,
         CatalystEX,
-        Designjet3D
+        Designjet3D,
+        applicationOfflineDebug,
+        Designjet = Designjet3D, applicationDesignjet = Designjet3D, SyvaLia = ControlCenter, Prodesk = TeamBuilder
     }
 
     public enum CellSelectMode
     {
         None=0,
-        SelectRow
+        SelectRow,
+        Default,
+        CELL_SELECT_NONE = None
     }
 
     public enum CmbSendStatus
@@ -147,14 +151,16 @@ namespace commonnet
         Success=0,
         UnableToConnect,
         UserCancel,
-        UnspecifiedError
+        UnspecifiedError,
+        Unable = UnableToConnect, Cancel = UserCancel, PrintFailed = UnspecifiedError
     }
 
     public enum DragColumnDisplayMode
     {
         None=0,
         HeaderOnly,
-        FullColumn
+        FullColumn,
+        ConfigureOnly = None, Outline = HeaderOnly, HeaderOnlyForFocus = HeaderOnly
     }
 
     public enum ModelerState
@@ -178,14 +184,19 @@ namespace commonnet
         ModelerNeedsSetup,
         Maintenance,
         Error,
-        UNKNOWN
+        UNKNOWN,
+        NO_MODELER,
+        Upgrading = Upgrade, NotConfigured = ModelerNeedsSetup,
+        DISCONNECTED = Disconnected, UNKNOWN_STATE = UNKNOWN, IDLE = Idle, IDLE_WITH_ERRORS = Error, PRINTING = Building, PAUSED = Pause, WAITING_FOR_UPGRADE = Upgrade
     }
 
     public enum StatusMsgType
     {
         Info=0,
         Warning,
-        Error
+        Error,
+        Normal = Info, CONSOLE = Info, ALERT = Error, AppError = Error, AppStatus = Info, ERROR = Error, Help = Info,
+        PERMANENT_ERROR = Error, STATUS_WARNING = Warning, STATUS_NORMAL = Info, Ready = Info
     }
 
 }

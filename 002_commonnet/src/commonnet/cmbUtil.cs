@@ -105,7 +105,7 @@ namespace commonnet
                 }
                 while (Encoding.UTF8.GetByteCount(tmpComment2) > 499);
 
-                resultComment = resultComment.Remove(lengthTmp);
+                resultComment = tmpComment2;
 
                 // Set GUI warning that size has been exceeded
                 RaldezaStatusBar.SetStatusText(_rmStr.GetString("cmbUtil.CMBNoteLimit"), StatusMsgType.Warning);

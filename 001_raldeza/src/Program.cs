@@ -1,0 +1,17 @@
+using System;
+
+namespace raldeza
+{
+	// Managed entry point: hands the command line to Module1.wWinMain, as the native startup did.
+	static class Program
+	{
+		[STAThread]
+		unsafe static int Main(string[] args)
+		{
+			fixed (char* cmdLine = string.Join(" ", Array.ConvertAll(args, a => a.IndexOf(' ') >= 0 ? "\"" + a + "\"" : a)))
+			{
+				return Module1.wWinMain(null, null, cmdLine, 1);
+			}
+		}
+	}
+}

@@ -1,0 +1,464 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Resources;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
+using System.Windows.Forms;
+using ButtonPanel;
+using commonnet;
+
+namespace raldeza
+{
+	// Main window: hosts the panels, starts and stops the engines and keeps the settings.
+	public class Form1 : Form
+	{
+		// Resources, loaded by Module1.wWinMain
+		internal static ResourceManager rmApp;
+		internal static ResourceManager rmStr;
+		internal static ResourceManager rmPucApp;
+
+		internal static bool _raldezaRunning;	// another instance holds the lock
+		internal static bool _exitingAppl;
+		internal static RaldezaSplash _splash;
+
+		// Lock on a file in the user's data folder held while this instance runs
+		private static FileStream _instanceLock;
+
+		// Engine callbacks; kept here so that they live as long as the engines call them
+		private static RaldezaProgressHandler _progressHandler;
+		private static RaldezaInterruptedHandler _interruptedHandler;
+		private static RaldezaStlSizeChangeHandler _stlSizeHandler;
+
+		private const string SettingsFileName = "CatalystEX.settings";
+
+		private string _commandLine;
+		private string _stlPath;
+		private Form1Settings _settings;
+		private ArrayList _subjects;
+		private DisplayUnits _displayUnits;
+		private RandDOptions _rndOptions;
+		private StlSize _stlSize;
+		private ButtonPanelControl _buttonPanel;
+
+		private RaldezaStatusBar _statusBar;
+		private MenuStrip menuStrip1;
+		private ToolStripMenuItem miFile;
+		private ToolStripMenuItem miOpenStl;
+		private ToolStripMenuItem miStlReport;
+		private ToolStripMenuItem miOptions;
+		private ToolStripSeparator toolStripSeparator1;
+		private ToolStripMenuItem miExit;
+		private OpenFileDialog openFileDialog1;
+		private Timer tmrCommandLine;
+		private IContainer components;
+
+		public Form1(string commandLine)
+		{
+			_commandLine = commandLine.Trim('"');
+			InitializeComponent();
+
+			StartEngines();
+
+			// Subjects shared by the panels
+			_subjects = new ArrayList();
+			_displayUnits = new DisplayUnits();
+			_displayUnits.UnitChangeEvent += new DisplayUnits.DisplayUnitEventHandler(DisplayUnitChangeHandler);
+			_subjects.Add(_displayUnits);
+			_rndOptions = new RandDOptions();
+			_subjects.Add(_rndOptions);
+			_stlSize = new StlSize();
+			_subjects.Add(_stlSize);
+			// each panel's ExportSubjects adds here; then every panel imports the whole list
+			_buttonPanel.ImportSubjects(_subjects);
+
+			RestoreSettings();
+
+			// A command line left by an instance that did not reach us is stale.
+			File.Delete(CommandLinePath);
+			tmrCommandLine.Start();
+		}
+
+		#region Windows Form Designer generated code
+		private void InitializeComponent()
+		{
+			this.components = new System.ComponentModel.Container();
+			this._statusBar = new commonnet.RaldezaStatusBar();
+			this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+			this.miFile = new System.Windows.Forms.ToolStripMenuItem();
+			this.miOpenStl = new System.Windows.Forms.ToolStripMenuItem();
+			this.miStlReport = new System.Windows.Forms.ToolStripMenuItem();
+			this.miOptions = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+			this.miExit = new System.Windows.Forms.ToolStripMenuItem();
+			this._buttonPanel = new ButtonPanelControl();
+			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
+			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
+			this.menuStrip1.SuspendLayout();
+			this.SuspendLayout();
+			//
+			// _statusBar
+			//
+			this._statusBar.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this._statusBar.Name = "_statusBar";
+			//
+			// menuStrip1
+			//
+			this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.miFile});
+			this.menuStrip1.Name = "menuStrip1";
+			//
+			// miFile
+			//
+			this.miFile.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.miOpenStl,
+			this.miStlReport,
+			this.miOptions,
+			this.toolStripSeparator1,
+			this.miExit});
+			this.miFile.Name = "miFile";
+			this.miFile.Text = "&File";
+			//
+			// miOpenStl
+			//
+			this.miOpenStl.Name = "miOpenStl";
+			this.miOpenStl.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.O)));
+			this.miOpenStl.Text = "&Open STL...";
+			this.miOpenStl.Click += new System.EventHandler(this.miOpenStl_Click);
+			//
+			// miStlReport
+			//
+			this.miStlReport.Enabled = false;
+			this.miStlReport.Name = "miStlReport";
+			this.miStlReport.Text = "STL &Report...";
+			this.miStlReport.Click += new System.EventHandler(this.miStlReport_Click);
+			//
+			// miOptions
+			//
+			this.miOptions.Name = "miOptions";
+			this.miOptions.Text = "O&ptions...";
+			this.miOptions.Click += new System.EventHandler(this.miOptions_Click);
+			//
+			// miExit
+			//
+			this.miExit.Name = "miExit";
+			this.miExit.Text = "E&xit";
+			this.miExit.Click += new System.EventHandler(this.miExit_Click);
+			//
+			// _buttonPanel
+			//
+			this._buttonPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this._buttonPanel.Name = "_buttonPanel";
+			//
+			// openFileDialog1
+			//
+			this.openFileDialog1.DefaultExt = "stl";
+			this.openFileDialog1.Filter = "STL (*.stl)|*.stl";
+			//
+			// tmrCommandLine
+			//
+			this.tmrCommandLine.Interval = 500;
+			this.tmrCommandLine.Tick += new System.EventHandler(this.tmrCommandLine_Tick);
+			//
+			// Form1
+			//
+			this.ClientSize = new Form1Sizes().WindowSize;
+			this.Controls.Add(this._buttonPanel);
+			this.Controls.Add(this._statusBar);
+			this.Controls.Add(this.menuStrip1);
+			this.MainMenuStrip = this.menuStrip1;
+			this.Name = "Form1";
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+			this.menuStrip1.ResumeLayout(false);
+			this.menuStrip1.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+		#endregion
+
+		#region Instances
+		// Tells whether another instance runs for this user. The Win32 named file mapping has no
+		// twin under Mono: the first instance holds a lock on a file in the user's data folder.
+		internal static void ManageRaldezaProcess()
+		{
+			_instanceLock = new FileStream(Path.Combine(RaldezaUtil.GetUserAppDataPath(false), "CatalystEX.lock"),
+				FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+			try
+			{
+				_instanceLock.Lock(0, 1);
+				_raldezaRunning = false;
+			}
+			catch (IOException)
+			{
+				_raldezaRunning = true;
+			}
+		}
+
+		private static string CommandLinePath
+		{
+			get { return Path.Combine(RaldezaUtil.GetUserAppDataPath(false), Module1.CommandLineFileName); }
+		}
+
+		// Receives a command line that a second start handed over (Module1.SendCommandLine).
+		private void tmrCommandLine_Tick(object sender, EventArgs e)
+		{
+			if (!File.Exists(CommandLinePath) || _buttonPanel.guiBlocked())
+				return;
+			string commandLine = File.ReadAllText(CommandLinePath);
+			File.Delete(CommandLinePath);
+			Activate();
+			OpenStl(commandLine);
+		}
+		#endregion
+
+		#region Errors
+		internal static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+		{
+			HandleUnhandledException(e.ExceptionObject);
+		}
+
+		internal static void OnGuiUnhandledException(object sender, System.Threading.ThreadExceptionEventArgs e)
+		{
+			HandleUnhandledException(e.Exception);
+		}
+
+		internal static void HandleUnhandledException(object exception)
+		{
+			MessageBox.Show(exception.ToString(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+		}
+		#endregion
+
+		#region Engines
+		private void StartEngines()
+		{
+			string[] argv = new string[] { Application.ExecutablePath };
+			Module1.insightMain(argv.Length, argv);
+			Module1.spdqMain(argv.Length, argv);
+			Module1.adminMain(argv.Length, argv);
+
+			_progressHandler = new RaldezaProgressHandler(EngineProgress);
+			_interruptedHandler = new RaldezaInterruptedHandler(EngineInterrupted);
+			_stlSizeHandler = new RaldezaStlSizeChangeHandler(EngineStlSizeChange);
+			Module1.SetInsightProgressCallback(_progressHandler);
+			Module1.SetSpdqProgressCallback(_progressHandler);
+			Module1.SetAdminProgressCallback(_progressHandler);
+			Module1.SetSpdqInterruptedCallback(_interruptedHandler);
+			Module1.SetAdminInterruptedCallback(_interruptedHandler);
+			Module1.SetStlSizeCallback(_stlSizeHandler);
+		}
+
+		private static void StopEngines()
+		{
+			Module1.insightExit();
+			Module1.spdqExit();
+			Module1.adminExit();
+		}
+
+		private void EngineProgress(int percentage, string msg)
+		{
+			if (InvokeRequired)
+			{
+				// an engine call on a worker thread (ButtonPanel nonBlockingCommand); the window thread keeps its messages going
+				BeginInvoke(new RaldezaStatusBar.ProgressMsgDelegate(RaldezaStatusBar.SetProgress), new object[] { percentage, msg });
+				return;
+			}
+			RaldezaStatusBar.SetProgress(percentage, msg);
+			// Keep the window alive so that Cancel can be clicked while the engine works
+			Application.DoEvents();
+		}
+
+		private int EngineInterrupted()
+		{
+			if (!InvokeRequired)
+				Application.DoEvents();
+			return _buttonPanel.printCanceled() ? 1 : 0;
+		}
+
+		private void EngineStlSizeChange(float x, float y, float z)
+		{
+			_stlSize.SetSize(this, new float[] { x, y, z });
+		}
+		#endregion
+
+		#region Settings
+		private static string SettingsPath
+		{
+			get { return Path.Combine(RaldezaUtil.GetUserAppDataPath(false), SettingsFileName); }
+		}
+
+		private void RestoreSettings()
+		{
+			_settings = new Form1Settings();
+			if (File.Exists(SettingsPath))
+			{
+				try
+				{
+					BinaryFormatter bf = new BinaryFormatter();
+					using (FileStream fs = new FileStream(SettingsPath, FileMode.Open, FileAccess.Read))
+					{
+						_settings = (Form1Settings)bf.Deserialize(fs);
+						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
+					}
+				}
+				catch (Exception ex)
+				{
+					Debug.WriteLine(string.Format("Form1.RestoreSettings: {0}", ex.Message));
+					_settings = new Form1Settings();
+				}
+			}
+
+			Location = _settings.Location;
+			Size = _settings.WindowSize;
+			WindowState = _settings.WindowState;
+			_displayUnits.SetUnits(this, _settings.DisplayUnits);
+			_rndOptions.AllowTClassDownload = _settings.AllowTClassDownload;
+			_rndOptions.AllowTClassPMDAcroSharing = _settings.AllowPMDAcroSharing;
+			ApplyCmbSaveLocation();
+		}
+
+		private void SaveSettings()
+		{
+			if (WindowState == FormWindowState.Normal)
+			{
+				_settings.Location = Location;
+				_settings.WindowSize = Size;
+			}
+			_settings.WindowState = (WindowState == FormWindowState.Minimized) ? FormWindowState.Normal : WindowState;
+			_settings.DisplayUnits = _displayUnits.Units;
+			_settings.AllowTClassDownload = _rndOptions.AllowTClassDownload;
+			_settings.AllowPMDAcroSharing = _rndOptions.AllowTClassPMDAcroSharing;
+
+			BinaryFormatter bf = new BinaryFormatter();
+			using (FileStream fs = new FileStream(SettingsPath, FileMode.Create))
+			{
+				bf.Serialize(fs, _settings);
+				// the panels' SaveSettings(bf, fs) follow
+			}
+		}
+
+		// Where Process STL writes the CMB: beside the STL, or in the chosen folder.
+		private void ApplyCmbSaveLocation()
+		{
+			_buttonPanel.CmbDir = _settings.CmbSaveLocation.Equals("CMB") ? _settings.CmbSaveDirectory : null;
+		}
+		#endregion
+
+		#region STL
+		// Opens an STL in insight; the engine reports its size through the STL size callback.
+		internal void OpenStl(string path)
+		{
+			StringBuilder result = new StringBuilder(1024);
+			path = Path.GetFullPath(path);
+			Module1.doInsightCmd(string.Format("openSTL {{{0}}}", path), result, result.Capacity);
+			if (result.Length != 0)
+			{
+				RaldezaStatusBar.SetStatusText(result.ToString(), StatusMsgType.Error);
+				MessageBox.Show(this, result.ToString(), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			_stlPath = path;
+			_buttonPanel.StlPath = path;
+			_stlSize.SetScale(this, 1f, false);	// a new STL opens at full scale
+			miStlReport.Enabled = true;
+			ShowStlSize();
+		}
+
+		// Shows the STL name and size in the display units on the status bar.
+		private void ShowStlSize()
+		{
+			string format = _displayUnits.Units.Equals("mm") ? "F1" : "F2";
+			float[] size = _stlSize.Size;
+			RaldezaStatusBar.SetStatusText(string.Format("{0}:  {1} x {2} x {3} {4}", Path.GetFileName(_stlPath),
+				_displayUnits.LengthToDisplayUnits(size[0]).ToString(format),
+				_displayUnits.LengthToDisplayUnits(size[1]).ToString(format),
+				_displayUnits.LengthToDisplayUnits(size[2]).ToString(format),
+				_displayUnits.LocalizedUnits), StatusMsgType.Info);
+		}
+
+		private void DisplayUnitChangeHandler(object subj, object owner)
+		{
+			if (_stlPath != null)
+				ShowStlSize();
+		}
+		#endregion
+
+		#region Menu
+		private void miOpenStl_Click(object sender, EventArgs e)
+		{
+			if (_buttonPanel.guiBlocked())
+				return;
+			if (openFileDialog1.ShowDialog(this) == DialogResult.OK)
+				OpenStl(openFileDialog1.FileName);
+		}
+
+		private void miStlReport_Click(object sender, EventArgs e)
+		{
+			StlReportForm dlg = new StlReportForm();
+			dlg.DisplayUnits = _displayUnits;
+			dlg.StlSize = _stlSize;
+			dlg.populateStlReport();
+			dlg.ShowDialog(this);
+			dlg.Dispose();
+		}
+
+		private void miOptions_Click(object sender, EventArgs e)
+		{
+			if (_buttonPanel.guiBlocked())
+				return;
+			userOptions dlg = new userOptions();
+			dlg.setDialogUnits(_displayUnits.Units);
+			dlg.setCmbSaveLocation(_settings.CmbSaveLocation);
+			dlg.setCmbSaveDir(_settings.CmbSaveDirectory);
+			if (dlg.ShowDialog(this) == DialogResult.OK)
+			{
+				_displayUnits.SetUnits(this, dlg.getDialogUnits());
+				_settings.CmbSaveLocation = dlg.getCmbSaveLocation();
+				_settings.CmbSaveDirectory = dlg.getCmbSaveDir();
+				ApplyCmbSaveLocation();
+			}
+			dlg.Dispose();
+		}
+
+		private void miExit_Click(object sender, EventArgs e)
+		{
+			Close();
+		}
+		#endregion
+
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			if (_splash != null)
+			{
+				_splash.Close();
+				_splash = null;
+			}
+			if (_commandLine.Length != 0)
+				OpenStl(_commandLine);
+		}
+
+		protected override void OnFormClosing(FormClosingEventArgs e)
+		{
+			base.OnFormClosing(e);
+			if (!e.Cancel)
+				SaveSettings();
+		}
+
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			tmrCommandLine.Stop();
+			base.OnFormClosed(e);
+			StopEngines();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && components != null)
+				components.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+}

@@ -1,0 +1,161 @@
+# Stand-in for the product's native engine insight.dll (model preparation and view): the variables the
+# code reads and the commands it sends. Nothing is drawn: the view commands only keep their state.
+# The STL commands live in insight_stl.tcl (sourced at the end when present).
+
+source [file join $::raldezaEngineDir engine common.tcl]
+
+set ::stlScale 1.0
+set ::stlIsOpen false
+set ::stlSize {0 0 0}
+set ::sliceHeight [lindex $::sliceHeights($::modelerType) 0]
+set ::currentLayerZ 0
+set ::layerZs {}
+set ::showToolpath false
+set ::shadeToolpath true
+set ::viewTheseLayers all
+set ::autoCenterToolpath true
+set ::useDisplayList true
+set ::lastMessage ""
+set ::jobNameRight ""
+set ::dynamicBoxMode none
+set ::dynamicBoxFunction zoom2
+set ::selectMode off
+set ::orientation original
+set ::doVRegistration false
+set ::sectionV false
+foreach v {measureWidth measureHeight measureDiagonal} {
+    set ::$v 0
+}
+array set ::insightString {}
+array set ::stlReport {}
+
+# raldezaModelerClass <type> <class>: the class table of common.tcl (isModeler*ClassChar).
+proc raldezaModelerClass {type class} {
+    return [expr {[info exists ::modelerClasses($type)] && $class in $::modelerClasses($type)}]
+}
+
+# A job made for type b builds on type a when both are VT2 class and b's envelope fits in a's.
+proc raldezaCompatibleVT2 {a b} {
+    if {![raldezaModelerClass $a VT2] || ![raldezaModelerClass $b VT2]} {
+        return 0
+    }
+    lassign [set ::$a:envelope] - ax ay az
+    lassign [set ::$b:envelope] - bx by bz
+    return [expr {$bx <= $ax && $by <= $ay && $bz <= $az}]
+}
+
+# confirmModelerSetup ?dontCheck?: keeps the slice height among the printer type's values.
+proc confirmModelerSetup {{check ""}} {
+    set heights $::sliceHeights($::modelerType)
+    foreach h $heights {
+        if {abs($h - $::sliceHeight) < 0.0001} {
+            return ""
+        }
+    }
+    set ::sliceHeight [lindex $heights 0]
+    return ""
+}
+
+# updateSupportTypes: the printer type's support styles (SMART needs no soluble material; all types offer all).
+proc updateSupportTypes {} {
+    if {![dict exists $::modes(supportType) $::supportType]} {
+        set ::supportType $::default(supportType)
+    }
+    return ""
+}
+
+proc slicesExist {} {
+    return [expr {[llength $::layerZs] > 0 ? "true" : "false"}]
+}
+
+# viewLayer top|next|previous|bottom: moves ::currentLayerZ among the layers.
+proc viewLayer {which} {
+    if {[llength $::layerZs] == 0} {
+        return ""
+    }
+    set i [lsearch -real $::layerZs $::currentLayerZ]
+    switch -- $which {
+        top { set i end }
+        bottom { set i 0 }
+        next { if {$i < [llength $::layerZs] - 1} { incr i } }
+        previous { if {$i > 0} { incr i -1 } }
+    }
+    set ::currentLayerZ [lindex $::layerZs $i]
+    return ""
+}
+
+proc pauseAtZ {z} {
+    set ::pauseZ $z
+    return ""
+}
+
+proc clearPause {} {
+    unset -nocomplain ::pauseZ
+    return ""
+}
+
+proc select {mode} {
+    set ::selectMode $mode
+    return ""
+}
+
+proc setDynamicBoxMode {mode} {
+    set ::dynamicBoxMode $mode
+    return ""
+}
+
+proc orientByFacet {which} {
+    set ::orientation $which
+    return ""
+}
+
+proc orientSTL {which} {
+    set ::orientation $which
+    return ""
+}
+
+# isPartTwiceEnvelope: true when the part is larger than the envelope but fits in two.
+proc isPartTwiceEnvelope {} {
+    lassign [set ::$::modelerType:envelope] - ex ey ez
+    lassign $::stlSize x y z
+    set over [expr {$x > $ex || $y > $ey || $z > $ez}]
+    set twice [expr {$x <= 2 * $ex && $y <= $ey && $z <= $ez}]
+    return [expr {$::stlIsOpen && $over && $twice ? "true" : "false"}]
+}
+
+proc isSectionLineValid {} {
+    return [expr {$::stlIsOpen && $::sectionV ? "true" : "false"}]
+}
+
+proc sectionVInit {} {
+    set ::sectionV true
+    return ""
+}
+
+proc sectionVExit {} {
+    set ::sectionV false
+    return ""
+}
+
+proc doVRegistrationNotify {name element} {
+    return ""
+}
+
+proc sectionDrawMidpointLine {} {
+    return ""
+}
+
+proc doRightSectionWrap {} {
+    return ""
+}
+
+# The renderer: nothing is drawn.
+foreach cmd {view viewCustomFit viewEnvelopeFit viewsphere redisplay loadColorData makeGLWindow resizeGLWindow} {
+    proc $cmd {args} { return "" }
+}
+
+set stl [file join $::raldezaEngineDir engine insight_stl.tcl]
+if {[file exists $stl]} {
+    source $stl
+}
+unset stl
