@@ -37,7 +37,7 @@ internal partial class Module1
 
 	// Hands the command line (an STL path) to the instance already running. The Win32 file mapping and
 	// window message have no twin under Mono: the line goes into a file in the user's data folder,
-	// which the running Form1 picks up (Form1.CheckCommandLineFile).
+	// which the running Form1 picks up (Form1.tmrCommandLine_Tick).
 	internal unsafe static void SendCommandLine(HWND__* hwnd, char* cmdLine)
 	{
 		string path = Path.GetFullPath(new string(cmdLine).Trim('"'));

@@ -30,9 +30,16 @@ namespace commonnet
         {
         }
 
-        private void bcOK_Click(object sender, EventArgs e)
+        // The OK check runs while the dialog closes: Mono closes a modal form as soon as the
+        // button sets DialogResult, before the button's Click handlers run.
+        protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            OnOkClick(e);
+            if (DialogResult == DialogResult.OK)
+            {
+                OnOkClick(e);
+                e.Cancel = (DialogResult == DialogResult.None);
+            }
+            base.OnFormClosing(e);
         }
 
         protected override void Dispose(bool disposing)
@@ -59,7 +66,6 @@ namespace commonnet
             this.bcOK.Size = new System.Drawing.Size(75, 23);
             this.bcOK.TabIndex = 100;
             this.bcOK.Text = "OK";
-            this.bcOK.Click += new System.EventHandler(this.bcOK_Click);
             // 
             // bcCancel
             // 
