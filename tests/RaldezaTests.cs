@@ -106,25 +106,27 @@ namespace Tests
 			}
 		}
 
-		// Clicks OK in the Options dialog with "CMB" and the folder; gives the message box title, or null.
+		// Clicks OK in the Options dialog with "CMB" and the folder; gives the message box title, or null,
+		// and None as result when the dialog stayed open.
 		static string ClickOptionsOk(string folder, out DialogResult result)
 		{
 			userOptions dlg = new userOptions();
 			dlg.setCmbSaveLocation("CMB");
 			dlg.setCmbSaveDir(folder);
 			string title = null;
-			DialogResult clicked = DialogResult.None;
+			bool closed = false, stayedOpen = false;
+			dlg.FormClosed += delegate { closed = true; };
 			WhenShown(() => dlg, f =>
 			{
 				WhenShown(() => OpenForm("MessageBoxForm"), box => { title = box.Text; box.Close(); });
 				((Button)Field(dlg, "bcOK")).PerformClick();
-				clicked = dlg.DialogResult;
-				if (clicked == DialogResult.None)
+				stayedOpen = !closed && dlg.DialogResult == DialogResult.None;
+				if (stayedOpen)
 					dlg.Close();
 			});
-			dlg.ShowDialog();
+			DialogResult clicked = dlg.ShowDialog();
 			dlg.Dispose();
-			result = clicked;
+			result = stayedOpen ? DialogResult.None : clicked;
 			return title;
 		}
 
