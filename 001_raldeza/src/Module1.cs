@@ -140,8 +140,8 @@ internal partial class Module1
 		Process[] array = null;
 		try
 		{
-			AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Form1.OnUnhandledException);
-			Application.ThreadException += new ThreadExceptionEventHandler(Form1.OnGuiUnhandledException);
+			AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Module1.OnUnhandledException);
+			Application.ThreadException += new ThreadExceptionEventHandler(Module1.OnGuiUnhandledException);
 			string assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
 			string commandLine = new string(lpCmdLine);
 			if (assemblyName.Equals("CatalystEX"))

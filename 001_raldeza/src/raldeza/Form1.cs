@@ -215,16 +215,7 @@ namespace raldeza
 		#endregion
 
 		#region Errors
-		internal static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
-		{
-			HandleUnhandledException(e.ExceptionObject);
-		}
-
-		internal static void OnGuiUnhandledException(object sender, System.Threading.ThreadExceptionEventArgs e)
-		{
-			HandleUnhandledException(e.Exception);
-		}
-
+		// Module1.OnUnhandledException and OnGuiUnhandledException report here
 		internal static void HandleUnhandledException(object exception)
 		{
 			MessageBox.Show(exception.ToString(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
