@@ -152,3 +152,6 @@ proc sendCommand {what password} {
     close $f
     return ""
 }
+
+# The other command sets of this engine: admin_*.tcl beside this file.
+raldezaSourceParts admin

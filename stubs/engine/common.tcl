@@ -244,3 +244,10 @@ proc raldezaModCount {blocks} {
     }
     return $count
 }
+
+# raldezaSourceParts <engine>: sources <engine>_*.tcl beside the engine's script, in name order.
+proc raldezaSourceParts {engine} {
+    foreach f [lsort [glob -nocomplain -directory [file join $::raldezaEngineDir engine] ${engine}_*.tcl]] {
+        uplevel #0 [list source $f]
+    }
+}

@@ -1,6 +1,6 @@
 # Stand-in for the product's native engine insight.dll (model preparation and view): the variables the
 # code reads and the commands it sends. Nothing is drawn: the view commands only keep their state.
-# The STL commands live in insight_stl.tcl (sourced at the end when present).
+# The STL commands live in insight_stl.tcl, the other command sets in insight_*.tcl (sourced at the end).
 
 source [file join $::raldezaEngineDir engine common.tcl]
 
@@ -154,8 +154,5 @@ foreach cmd {view viewCustomFit viewEnvelopeFit viewsphere redisplay loadColorDa
     proc $cmd {args} { return "" }
 }
 
-set stl [file join $::raldezaEngineDir engine insight_stl.tcl]
-if {[file exists $stl]} {
-    source $stl
-}
-unset stl
+# The other command sets of this engine: insight_*.tcl beside this file.
+raldezaSourceParts insight

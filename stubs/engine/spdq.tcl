@@ -430,3 +430,6 @@ proc raldeza_saveXmlStatus {file} {
     close $f
     return ""
 }
+
+# The other command sets of this engine: spdq_*.tcl beside this file.
+raldezaSourceParts spdq

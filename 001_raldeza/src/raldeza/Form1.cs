@@ -43,6 +43,8 @@ namespace raldeza
 		private RandDOptions _rndOptions;
 		private StlSize _stlSize;
 		private ButtonPanelControl _buttonPanel;
+		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
+		private TabControl tabControl1;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -95,9 +97,13 @@ namespace raldeza
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
 			this.miExit = new System.Windows.Forms.ToolStripMenuItem();
 			this._buttonPanel = new ButtonPanelControl();
+			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
+			this.tabControl1 = new System.Windows.Forms.TabControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
+			this.splitContainer1.Panel2.SuspendLayout();
+			this.splitContainer1.SuspendLayout();
 			this.SuspendLayout();
 			//
 			// _statusBar
@@ -153,6 +159,18 @@ namespace raldeza
 			this._buttonPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this._buttonPanel.Name = "_buttonPanel";
 			//
+			// splitContainer1
+			//
+			this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.splitContainer1.Name = "splitContainer1";
+			this.splitContainer1.Panel2.Controls.Add(this.tabControl1);
+			this.splitContainer1.SplitterDistance = 400;
+			//
+			// tabControl1
+			//
+			this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.tabControl1.Name = "tabControl1";
+			//
 			// openFileDialog1
 			//
 			this.openFileDialog1.DefaultExt = "stl";
@@ -166,6 +184,7 @@ namespace raldeza
 			// Form1
 			//
 			this.ClientSize = new Form1Sizes().WindowSize;
+			this.Controls.Add(this.splitContainer1);
 			this.Controls.Add(this._buttonPanel);
 			this.Controls.Add(this._statusBar);
 			this.Controls.Add(this.menuStrip1);
@@ -174,6 +193,8 @@ namespace raldeza
 			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.menuStrip1.ResumeLayout(false);
 			this.menuStrip1.PerformLayout();
+			this.splitContainer1.Panel2.ResumeLayout(false);
+			this.splitContainer1.ResumeLayout(false);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}
