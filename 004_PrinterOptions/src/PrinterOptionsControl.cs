@@ -157,6 +157,7 @@ namespace PrinterOptions
 			StringBuilder result = new StringBuilder(200);
 			Module1.doInsightCmd("getPossibleValuesList sliceHeight length", result, result.Capacity);
 			StringBuilder token = new StringBuilder(100);
+			_unitsChange = true;	// the list follows insight: no prompt, nothing sent back
 			cbcResolution.Items.Clear();
 			int position = InsightUtil.GetNextTclToken(result.ToString(), 0, ref token);
 			while (position >= 0)
@@ -169,6 +170,7 @@ namespace PrinterOptions
 			result.Remove(0, result.Length);
 			Module1.doInsightCmd("varDisplayValue sliceHeight", result, result.Capacity);
 			double current = Convert.ToDouble(result.ToString(), CultureInfo.InvariantCulture);
+			_unitsChange = true;
 			cbcResolution.Text = current.ToString("F4");
 		}
 
@@ -219,6 +221,12 @@ namespace PrinterOptions
 		{
 			PrinterOptionSettings settings = new PrinterOptionSettings();
 			settings.StlUnitsIndex = cbcUnits.SelectedIndex;
+			StringBuilder result = new StringBuilder(100);
+			Module1.doInsightCmd("set sliceHeight", result, result.Capacity);
+			settings.SliceHeight = result.ToString();
+			settings.PartInterior = PartInteriorInternal;
+			settings.SupportFill = SupportFillInternal;
+			settings.Copies = (int)ncCopies.Value;
 			bf.Serialize(fs, settings);
 		}
 
@@ -226,6 +234,15 @@ namespace PrinterOptions
 		{
 			PrinterOptionSettings settings = bf.Deserialize(fs) as PrinterOptionSettings;
 			cbcUnits.SelectedIndex = settings.StlUnitsIndex;
+			if (settings.SliceHeight != null)
+			{
+				Module1.doInsightCmd(string.Format("setVar sliceHeight {0}", settings.SliceHeight), null, 0);
+				Module1.doInsightCmd("confirmModelerSetup dontCheck", null, 0);
+				initializeSliceHeightDisplayValues();
+				PartInterior = settings.PartInterior;
+				SupportFill = settings.SupportFill;
+				Copies = settings.Copies;
+			}
 		}
 
 		public void ResetSettings()
@@ -650,6 +667,11 @@ namespace PrinterOptions
 					FillComboList(_supportFillModes, cbcSupportFill);
 					InsightUtil.MapInsightModeValue("supportType", cbcSupportFill, _supportFillModes);
 					_layerResolution.SetLayerResolution(this, cbcResolution.Text);
+					// a pack sliced at another height cannot take the next part
+					if (raise_PartsInPackEvent() > 0 && !raise_PackCompatibleEvent())
+					{
+						raise_ClearPackEvent();
+					}
 					_prevResolution = cbcResolution.SelectedIndex;
 					if (RaldezaUtil.IsCatalystEX() || RaldezaUtil.IsDesignjet3D())
 					{
@@ -683,6 +705,11 @@ namespace PrinterOptions
 			Module1.doInsightCmd("confirmModelerSetup dontCheck", null, 0);
 			Module1.doInsightCmd("updateSupportTypes", null, 0);
 			initializeDisplayValues();
+			// the printer selection asked before the type changed: the pack was made for the old type
+			if (raise_PartsInPackEvent() > 0)
+			{
+				raise_ClearPackEvent();
+			}
 		}
 
 		private void LayerResolutionChangeHandler(object subj, object owner)
@@ -773,6 +800,7 @@ namespace PrinterOptions
 
 		private void StlScaleChangeHandler(object subj, object owner)
 		{
+			_prevScaleValue = _stlSize.Scale;
 			SetScaleText(_stlSize.Scale);
 		}
 
@@ -806,6 +834,7 @@ namespace PrinterOptions
 		{
 			if (disposing)
 			{
+				ButtonPanelControl.SendOptionsEvent -= new ButtonPanelControl.SendOptionsEventHandler(SendOptions);
 				try
 				{
 					if (components != null)

@@ -56,8 +56,13 @@ proc confirmModelerSetup {{check ""}} {
     return ""
 }
 
-# updateSupportTypes: the printer type's support styles (SMART needs no soluble material; all types offer all).
+# updateSupportTypes: the printer type's support styles (insight_options.tcl: raldezaSupportTypes).
 proc updateSupportTypes {} {
+    set ::modes(supportType) {}
+    foreach key [raldezaSupportTypes] {
+        lappend ::modes(supportType) $key [dict get $::raldezaSupportTypeNames $key]
+    }
+    set ::default(supportType) [expr {"smart" in [raldezaSupportTypes] ? "smart" : [lindex [raldezaSupportTypes] 0]}]
     if {![dict exists $::modes(supportType) $::supportType]} {
         set ::supportType $::default(supportType)
     }

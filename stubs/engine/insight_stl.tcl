@@ -76,6 +76,7 @@ proc openSTL {path} {
     set ::stlRawVolume 0.0
     set ::stlFacets 0
     set ::stlIsOpen false
+    set ::stlScale 1.0
     deleteSlices
 
     set size [string length $data]
@@ -169,8 +170,8 @@ proc processSTL {cmbPath} {
     lassign [stlSizeInches $f] w d h
     set sliceHeight [expr {double($::sliceHeight)}]
     set numLayers [expr {max(1, int(ceil($h / $sliceHeight - 1e-9)))}]
-    set partVolume [expr {abs($::stlRawVolume) * $f * $f * $f}]
-    set supportVolume 0.0
+    set partVolume [raldezaPartVolume [expr {abs($::stlRawVolume) * $f * $f * $f}]]
+    set supportVolume [raldezaSupportVolume $w $d $sliceHeight]
     # stand-in estimate: one cubic inch an hour plus 10 s a layer
     set timeEstimate [expr {int($partVolume * 3600 + $numLayers * 10)}]
 

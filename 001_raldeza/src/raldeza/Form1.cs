@@ -10,6 +10,7 @@ using System.Text;
 using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
+using PrinterOptions;
 
 namespace raldeza
 {
@@ -45,6 +46,8 @@ namespace raldeza
 		private ButtonPanelControl _buttonPanel;
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
+		private TabPage tpOptions;
+		private PrinterOptionsControl _printerOptions;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -74,8 +77,12 @@ namespace raldeza
 			_subjects.Add(_rndOptions);
 			_stlSize = new StlSize();
 			_subjects.Add(_stlSize);
+			_stlSize.StlSizeChangeEvent += new StlSize.StlSizeEventHandler(DisplayUnitChangeHandler);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
+			_printerOptions.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
+			_printerOptions.ImportSubjects(_subjects);
+			_printerOptions.initializeDisplayValues();
 
 			RestoreSettings();
 
@@ -99,6 +106,8 @@ namespace raldeza
 			this._buttonPanel = new ButtonPanelControl();
 			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
+			this.tpOptions = new System.Windows.Forms.TabPage();
+			this._printerOptions = new PrinterOptionsControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -170,6 +179,18 @@ namespace raldeza
 			//
 			this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tabControl1.Name = "tabControl1";
+			this.tabControl1.Controls.Add(this.tpOptions);
+			//
+			// tpOptions
+			//
+			this.tpOptions.Controls.Add(this._printerOptions);
+			this.tpOptions.Name = "tpOptions";
+			this.tpOptions.Text = "Options";
+			//
+			// _printerOptions
+			//
+			this._printerOptions.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerOptions.Name = "_printerOptions";
 			//
 			// openFileDialog1
 			//
@@ -313,6 +334,7 @@ namespace raldeza
 					{
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
+						_printerOptions.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -348,6 +370,7 @@ namespace raldeza
 			{
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
+				_printerOptions.SaveSettings(bf, fs);
 			}
 		}
 
