@@ -23,6 +23,7 @@ set ::selectMode off
 set ::orientation original
 set ::doVRegistration false
 set ::sectionV false
+set ::pauseZs {}
 foreach v {measureWidth measureHeight measureDiagonal} {
     set ::$v 0
 }
@@ -85,12 +86,12 @@ proc viewLayer {which} {
 }
 
 proc pauseAtZ {z} {
-    set ::pauseZ $z
+    set ::pauseZs [lsort -real -unique [concat $::pauseZs [list $z]]]
     return ""
 }
 
 proc clearPause {} {
-    unset -nocomplain ::pauseZ
+    set ::pauseZs {}
     return ""
 }
 
@@ -106,25 +107,31 @@ proc setDynamicBoxMode {mode} {
 
 proc orientByFacet {which} {
     set ::orientation $which
+    if {$which ne "none"} {
+        return [orientTurnFacet $which]
+    }
     return ""
 }
 
 proc orientSTL {which} {
     set ::orientation $which
-    return ""
+    return [orientRestore $which]
 }
 
-# isPartTwiceEnvelope: true when the part is larger than the envelope but fits in two.
+# isPartTwiceEnvelope: true when the part is wider than two envelopes (it cannot be sectioned).
 proc isPartTwiceEnvelope {} {
-    lassign [set ::$::modelerType:envelope] - ex ey ez
+    lassign [orientEnvelope] ex ey ez
     lassign $::stlSize x y z
-    set over [expr {$x > $ex || $y > $ey || $z > $ez}]
-    set twice [expr {$x <= 2 * $ex && $y <= $ey && $z <= $ez}]
-    return [expr {$::stlIsOpen && $over && $twice ? "true" : "false"}]
+    return [expr {$::stlIsOpen && $x > 2 * $ex ? "true" : "false"}]
 }
 
+# isSectionLineValid: the line (X from the model's left, inches) leaves a part on each side that fits the envelope.
 proc isSectionLineValid {} {
-    return [expr {$::stlIsOpen && $::sectionV ? "true" : "false"}]
+    lassign [orientEnvelope] ex ey ez
+    set x [lindex $::stlSize 0]
+    set valid [expr {$::stlIsOpen && $::sectionV && $::sectionLineX > 0 && $::sectionLineX < $x
+        && $::sectionLineX <= $ex && $x - $::sectionLineX <= $ex}]
+    return [expr {$valid ? "true" : "false"}]
 }
 
 proc sectionVInit {} {
@@ -142,10 +149,15 @@ proc doVRegistrationNotify {name element} {
 }
 
 proc sectionDrawMidpointLine {} {
+    set ::sectionLineX [expr {[lindex $::stlSize 0] / 2.0}]
     return ""
 }
 
+# doRightSectionWrap: the right-hand section becomes the next job, named after the STL.
 proc doRightSectionWrap {} {
+    if {$::stlIsOpen} {
+        set ::jobNameRight [file rootname [file tail $::stlPath]]_right
+    }
     return ""
 }
 

@@ -58,6 +58,7 @@ proc stlAddFacet {v1 v2 v3} {
     set ::stlRawVolume [expr {$::stlRawVolume + ($x1*($y2*$z3 - $z2*$y3)
         - $y1*($x2*$z3 - $z2*$x3) + $z1*($x2*$y3 - $y2*$x3)) / 6.0}]
     incr ::stlFacets
+    lappend ::stlFacetList [list $v1 $v2 $v3]
 }
 
 proc openSTL {path} {
@@ -75,6 +76,7 @@ proc openSTL {path} {
     set ::stlMax {-1e30 -1e30 -1e30}
     set ::stlRawVolume 0.0
     set ::stlFacets 0
+    set ::stlFacetList {}
     set ::stlIsOpen false
     deleteSlices
 
@@ -128,6 +130,8 @@ proc openSTL {path} {
     set ::stlReport(memorySize) [expr {$size / 1024.0}]
 
     set ::stlPath $path
+    set ::stlOriginalFacets $::stlFacetList
+    set ::orientUndo {}
     set ::stlIsOpen true
     set ::stlSize [stlSizeInches [stlInchFactor]]
     set ::stlReport(baseStlSize) [stlSizeInches [expr {[stlInchFactor] / $::stlScale}]]

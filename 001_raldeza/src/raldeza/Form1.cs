@@ -45,6 +45,8 @@ namespace raldeza
 		private ButtonPanelControl _buttonPanel;
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
+		private TabPage tpOrient;
+		private OrientPanel.OrientPanelControl _orientPanel;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -75,7 +77,9 @@ namespace raldeza
 			_stlSize = new StlSize();
 			_subjects.Add(_stlSize);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
+			_orientPanel.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
+			_orientPanel.ImportSubjects(_subjects);
 
 			RestoreSettings();
 
@@ -99,6 +103,8 @@ namespace raldeza
 			this._buttonPanel = new ButtonPanelControl();
 			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
+			this.tpOrient = new System.Windows.Forms.TabPage();
+			this._orientPanel = new OrientPanel.OrientPanelControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -170,6 +176,18 @@ namespace raldeza
 			//
 			this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tabControl1.Name = "tabControl1";
+			this.tabControl1.Controls.Add(this.tpOrient);
+			//
+			// tpOrient
+			//
+			this.tpOrient.Controls.Add(this._orientPanel);
+			this.tpOrient.Name = "tpOrient";
+			this.tpOrient.Text = "Orient";
+			//
+			// _orientPanel
+			//
+			this._orientPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._orientPanel.Name = "_orientPanel";
 			//
 			// openFileDialog1
 			//
@@ -375,6 +393,7 @@ namespace raldeza
 			_buttonPanel.StlPath = path;
 			_stlSize.SetScale(this, 1f, false);	// a new STL opens at full scale
 			miStlReport.Enabled = true;
+			_orientPanel.StlOpenEventHandler();
 			ShowStlSize();
 		}
 
