@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
+using System.IO.Compression;
 using ModelServerTypes;
 using System.Drawing;
 namespace PackMethods
@@ -137,6 +139,91 @@ namespace PackMethods
 		{
 			// Default Constructor
             initMembers();
+		}
+
+		// Reads the CMB (or gzipped CMB) at path: the header, and the footprint contours
+		// when loadContours is true (layout: stubs/engine/insight_stl.tcl processSTL).
+		public CmbInfo(string path, bool loadContours, int id)
+		{
+			initMembers();
+			fullPath = path;
+			originalPath = path;
+			partID = id;
+			byte[] data = File.ReadAllBytes(path);
+			if (data.Length > 1 && data[0] == 0x1f && data[1] == 0x8b)
+			{
+				using (GZipStream gz = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
+				using (MemoryStream plain = new MemoryStream())
+				{
+					gz.CopyTo(plain);
+					data = plain.ToArray();
+				}
+			}
+			BinaryReader r = new BinaryReader(new MemoryStream(data));
+			string[] version = Encoding.ASCII.GetString(r.ReadBytes(4)).Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			majorVersion = int.Parse(version[0]);
+			minorVersion = int.Parse(version[1]);
+			r.ReadBytes(4);
+			sliceHeight = r.ReadSingle();
+			partVolume = r.ReadSingle();
+			supportVolume = r.ReadSingle();
+			partMaterial.Append(readString(r));
+			supportMaterial.Append(readString(r));
+			for (int i = 0; i < 6; i++)
+			{
+				boundingBox[i / 3, i % 3] = r.ReadSingle();
+			}
+			r.ReadBytes(12 * 4);
+			numLayers = r.ReadInt32();
+			r.ReadInt32();	// layer index offset
+			comment.Append(readString(r));
+			int names = r.ReadInt32();
+			for (int i = 0; i < names; i++)
+			{
+				packString.AppendFormat(i == 0 ? "{{{0}}}" : " {{{0}}}", readString(r));
+			}
+			buildVersion.Append(readString(r));
+			machineType.Append(readString(r));
+			partTip.Append(readString(r));
+			supportTip.Append(readString(r));
+			timeEstimate = r.ReadInt32();
+			footprintBbox = (double[,])boundingBox.Clone();
+			if (loadContours && r.ReadByte() == 0x10)
+			{
+				// opcode payload sizes, then 0x11 nContours, each 0x11 nPts and nPts x (0x12, x, y) from the bbox min
+				r.ReadBytes(r.ReadInt32() * 8);
+				r.ReadByte();
+				int contours = r.ReadInt32();
+				if (contours > 0)
+				{
+					footprintBbox[0, 0] = footprintBbox[0, 1] = double.MaxValue;
+					footprintBbox[1, 0] = footprintBbox[1, 1] = double.MinValue;
+				}
+				for (int i = 0; i < contours; i++)
+				{
+					r.ReadByte();
+					PointF[] pts = new PointF[r.ReadInt32()];
+					for (int j = 0; j < pts.Length; j++)
+					{
+						r.ReadByte();
+						pts[j].X = r.ReadSingle();
+						pts[j].Y = r.ReadSingle();
+					}
+					contourList.Add(pts);
+					for (int j = 0; j < pts.Length; j++)
+					{
+						footprintBbox[0, 0] = Math.Min(footprintBbox[0, 0], boundingBox[0, 0] + pts[j].X);
+						footprintBbox[0, 1] = Math.Min(footprintBbox[0, 1], boundingBox[0, 1] + pts[j].Y);
+						footprintBbox[1, 0] = Math.Max(footprintBbox[1, 0], boundingBox[0, 0] + pts[j].X);
+						footprintBbox[1, 1] = Math.Max(footprintBbox[1, 1], boundingBox[0, 1] + pts[j].Y);
+					}
+				}
+			}
+		}
+
+		private static string readString(BinaryReader r)
+		{
+			return Encoding.UTF8.GetString(r.ReadBytes(r.ReadInt32()));
 		}
 
 		public override string ToString()
