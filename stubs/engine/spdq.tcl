@@ -75,6 +75,25 @@ proc raldezaCmbHeader {path} {
         set h($field) [eval $str]
     }
     binary scan $data @${pos}i h(timeEstimate)
+    incr pos 4
+    # the footprint contours: opcode sizes (0x10), 0x11 nContours, each 0x11 nPts and nPts x (0x12, x, y)
+    set h(contours) {}
+    if {[binary scan $data @${pos}ci op n] == 2 && $op == 0x10} {
+        incr pos [expr {5 + 8 * $n}]
+        binary scan $data @[expr {$pos + 1}]i n
+        incr pos 5
+        for {set i 0} {$i < $n} {incr i} {
+            binary scan $data @[expr {$pos + 1}]i m
+            incr pos 5
+            set pts {}
+            for {set j 0} {$j < $m} {incr j} {
+                binary scan $data @[expr {$pos + 1}]rr x y
+                lappend pts $x $y
+                incr pos 9
+            }
+            lappend h(contours) $pts
+        }
+    }
     return [array get h]
 }
 
@@ -246,8 +265,9 @@ proc raldezaCmbString {s} {
     return [binary format i [string length $s]]$s
 }
 
-# packCmbs <list.pck> <job> <comment>: the parts of list.pck merged into one gzipped job header
-# (volumes, times and part names summed, bounding box joined); "" when written.
+# packCmbs <list.pck> <job> <comment>: the parts of list.pck merged into one gzipped job: each part's
+# footprint contours turned by its angle, shifted by its shift and put at its footprint corner, the bounding
+# box joined, volumes, times and part names summed, the comment kept; "" when written.
 proc packCmbs {list job comment} {
     set f [open $list r]
     set lines [split [string trim [read $f]] "\n"]
@@ -260,6 +280,7 @@ proc packCmbs {list job comment} {
     set time 0
     set layers 0
     set names {}
+    set contours {}
     foreach line $lines {
         lassign $line path fxmin fymin rotate shiftX shiftY
         set h [raldezaCmbHeader $path]
@@ -268,10 +289,20 @@ proc packCmbs {list job comment} {
         }
         lappend parts $h
         lassign [dict get $h boundingBox] x0 y0 z0 x1 y1 z1
-        set shift [list $shiftX $shiftY 0]
-        foreach i {0 1 2} a [list $x0 $y0 $z0] b [list $x1 $y1 $z1] {
-            lset lo $i [expr {min([lindex $lo $i], $a + [lindex $shift $i])}]
-            lset hi $i [expr {max([lindex $hi $i], $b + [lindex $shift $i])}]
+        set w [expr {$x1 - $x0}]
+        set d [expr {$y1 - $y0}]
+        set a [expr {$rotate * acos(-1) / 180.0}]
+        set place [list [expr {cos($a)}] [expr {sin($a)}] [expr {$fxmin + $shiftX}] [expr {$fymin + $shiftY}]]
+        foreach {x y} [raldezaPlace $place [list 0 0 $w 0 $w $d 0 $d]] {
+            lset lo 0 [expr {min([lindex $lo 0], $x)}]
+            lset lo 1 [expr {min([lindex $lo 1], $y)}]
+            lset hi 0 [expr {max([lindex $hi 0], $x)}]
+            lset hi 1 [expr {max([lindex $hi 1], $y)}]
+        }
+        lset lo 2 [expr {min([lindex $lo 2], $z0)}]
+        lset hi 2 [expr {max([lindex $hi 2], $z1)}]
+        foreach c [dict get $h contours] {
+            lappend contours [raldezaPlace $place $c]
         }
         set partVolume [expr {$partVolume + [dict get $h partVolume]}]
         set supportVolume [expr {$supportVolume + [dict get $h supportVolume]}]
@@ -294,10 +325,28 @@ proc packCmbs {list job comment} {
         append data [raldezaCmbString [dict get $first $field]]
     }
     append data [binary format i [expr {int($time * $::buildTimeEstFactor)}]]
+    # the contours, relative to the joined box's corner as in a part's CMB
+    append data [binary format ciiiiici 0x10 2 0x11 4 0x12 8 0x11 [llength $contours]]
+    foreach c $contours {
+        append data [binary format ci 0x11 [expr {[llength $c] / 2}]]
+        foreach {x y} $c {
+            append data [binary format crr 0x12 [expr {$x - [lindex $lo 0]}] [expr {$y - [lindex $lo 1]}]]
+        }
+    }
     set out [open $job wb]
     puts -nonewline $out [zlib gzip $data]
     close $out
     return ""
+}
+
+# The points {x y ...} turned by {cos sin} and moved by {dx dy}, as place {cos sin dx dy} says.
+proc raldezaPlace {place pts} {
+    lassign $place c s dx dy
+    set out {}
+    foreach {x y} $pts {
+        lappend out [expr {$x * $c - $y * $s + $dx}] [expr {$x * $s + $y * $c + $dy}]
+    }
+    return $out
 }
 
 # ---- raldeza_saveXmlStatus <file>: the connected printer's status as XML (elements as in 015 StatusFileReader.SaveXML,
