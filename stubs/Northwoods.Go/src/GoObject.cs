@@ -314,6 +314,9 @@ namespace Northwoods.Go
 				}
 				_icon = value;
 				Add(_icon);
+				// the label stays on top
+				Remove(_label);
+				Add(_label);
 				layoutLabel();
 			}
 		}
