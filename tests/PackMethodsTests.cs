@@ -64,6 +64,16 @@ namespace Tests
 			return cmb;
 		}
 
+		// two blocks packed, the second turned a quarter (overlaps allowed, as 010 rotates)
+		private void PackTwoBlocksTurnSecond()
+		{
+			string cmb = ProcessBlock("block", "sst1230", "0.010");
+			_pm.AddModelToPack(cmb, cmb, 1);
+			_pm.AddModelToPack(cmb, cmb, 2);
+			_pm.UnrestrictedPack = true;
+			Assert.True(_pm.doRotateModel("2", 90.0));
+		}
+
 		private static void AssertApart(double[,] a, double[,] b)
 		{
 			Assert.True(a[1, 0] + 0.25 <= b[0, 0] || b[1, 0] + 0.25 <= a[0, 0] || a[1, 1] + 0.25 <= b[0, 1] || b[1, 1] + 0.25 <= a[0, 1]);
@@ -133,11 +143,7 @@ namespace Tests
 		[Fact]
 		public void RotateTurnsAPartAndRepackSeparatesParts()
 		{
-			string cmb = ProcessBlock("block", "sst1230", "0.010");
-			_pm.AddModelToPack(cmb, cmb, 1);
-			_pm.AddModelToPack(cmb, cmb, 2);
-			_pm.UnrestrictedPack = true;
-			Assert.True(_pm.doRotateModel("2", 90.0));
+			PackTwoBlocksTurnSecond();
 			double[,] turned = _pm.BBoxAt(1);
 			Assert.Equal(1.0, turned[1, 0] - turned[0, 0], 4);
 			Assert.Equal(2.0, turned[1, 1] - turned[0, 1], 4);
@@ -159,11 +165,7 @@ namespace Tests
 		[Fact]
 		public void SavePackFileMergesPartsIntoOneCmb()
 		{
-			string cmb = ProcessBlock("block", "sst1230", "0.010");
-			_pm.AddModelToPack(cmb, cmb, 1);
-			_pm.AddModelToPack(cmb, cmb, 2);
-			_pm.UnrestrictedPack = true;
-			_pm.doRotateModel("2", 90.0);
+			PackTwoBlocksTurnSecond();
 			string job = Path.Combine(_dir, "pack.cmb.gz");
 			Assert.True(_pm.savePackFile(job, "CatalystEX!!!!!tester"));
 
