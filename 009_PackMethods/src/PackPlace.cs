@@ -4,7 +4,7 @@ namespace PackMethods
     using System.Collections.Generic;
     using System.Drawing;
     using System.Globalization;
-    using System.Text;
+    using System.Runtime.InteropServices;
 
     // The placing half of PackMethod: adding a model to the pack, turning it and repacking them all.
     public partial class PackMethod
@@ -47,7 +47,7 @@ namespace PackMethods
             return info;
         }
 
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool doRotateModel(string modelNumber, double deg)
         {
             CmbInfo info = this._cmbList.Find(delegate(CmbInfo c) { return c.modelNumber.ToString(CultureInfo.InvariantCulture) == modelNumber; });
@@ -76,7 +76,7 @@ namespace PackMethods
 
         // Packs every model again from the corner, largest first (turned a quarter when that is allowed
         // and the model does not fit), then centers the pack when asked; false leaves the pack as it was.
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool autoPackJob()
         {
             List<BBox> boxes = new List<BBox>();
