@@ -1,6 +1,5 @@
 namespace PrinterPreview
 {
-    using Microsoft.VisualC;
     using System;
     using System.CodeDom.Compiler;
     using System.Collections;

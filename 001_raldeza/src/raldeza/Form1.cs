@@ -10,6 +10,7 @@ using System.Text;
 using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
+using PrinterPreview;
 
 namespace raldeza
 {
@@ -43,6 +44,7 @@ namespace raldeza
 		private RandDOptions _rndOptions;
 		private StlSize _stlSize;
 		private ButtonPanelControl _buttonPanel;
+		private PrinterPreviewControl _printerPreview;
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
 
@@ -75,7 +77,9 @@ namespace raldeza
 			_stlSize = new StlSize();
 			_subjects.Add(_stlSize);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
+			_printerPreview.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
+			_printerPreview.ImportSubjects(_subjects);
 
 			RestoreSettings();
 
@@ -97,11 +101,13 @@ namespace raldeza
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
 			this.miExit = new System.Windows.Forms.ToolStripMenuItem();
 			this._buttonPanel = new ButtonPanelControl();
+			this._printerPreview = new PrinterPreviewControl();
 			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
+			this.splitContainer1.Panel1.SuspendLayout();
 			this.splitContainer1.Panel2.SuspendLayout();
 			this.splitContainer1.SuspendLayout();
 			this.SuspendLayout();
@@ -159,10 +165,16 @@ namespace raldeza
 			this._buttonPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this._buttonPanel.Name = "_buttonPanel";
 			//
+			// _printerPreview
+			//
+			this._printerPreview.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerPreview.Name = "_printerPreview";
+			//
 			// splitContainer1
 			//
 			this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.splitContainer1.Name = "splitContainer1";
+			this.splitContainer1.Panel1.Controls.Add(this._printerPreview);
 			this.splitContainer1.Panel2.Controls.Add(this.tabControl1);
 			this.splitContainer1.SplitterDistance = 400;
 			//
@@ -193,6 +205,7 @@ namespace raldeza
 			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.menuStrip1.ResumeLayout(false);
 			this.menuStrip1.PerformLayout();
+			this.splitContainer1.Panel1.ResumeLayout(false);
 			this.splitContainer1.Panel2.ResumeLayout(false);
 			this.splitContainer1.ResumeLayout(false);
 			this.ResumeLayout(false);
@@ -292,6 +305,9 @@ namespace raldeza
 		private void EngineStlSizeChange(float x, float y, float z)
 		{
 			_stlSize.SetSize(this, new float[] { x, y, z });
+			// the model view's STL size panel shows the size in the display units
+			PrinterPreviewControl.StaticSetStlSize((float)_displayUnits.LengthToDisplayUnits(x),
+				(float)_displayUnits.LengthToDisplayUnits(y), (float)_displayUnits.LengthToDisplayUnits(z));
 		}
 		#endregion
 
@@ -448,8 +464,17 @@ namespace raldeza
 				_splash.Close();
 				_splash = null;
 			}
+			_printerPreview.initializeGL();
 			if (_commandLine.Length != 0)
 				OpenStl(_commandLine);
+		}
+
+		// The model view's keys: view presets, pan, rotate, zoom and layers
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			if (_printerPreview.ProcessAccelKey(msg, keyData))
+				return true;
+			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
 		protected override void OnFormClosing(FormClosingEventArgs e)

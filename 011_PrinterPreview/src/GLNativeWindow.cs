@@ -1,0 +1,81 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PrinterPreview
+{
+	// How the model view is sized: beside the panels, or expanded over the window
+	public enum ResizeGLMode
+	{
+		Original,
+		Expand
+	}
+
+	// The window the engine draws the model into: a child of the preview box that reports the mouse
+	// buttons to the model view; a right click opens the box's view menu. Mono cannot show a bare
+	// NativeWindow child (it takes every window for a Control's), so the child is a plain Control
+	// whose window this NativeWindow subclasses.
+	public class GLNativeWindow : NativeWindow
+	{
+		private const int WM_LBUTTONDOWN = 0x0201;
+		private const int WM_LBUTTONUP = 0x0202;
+		private const int WM_RBUTTONDOWN = 0x0204;
+		private const int WM_RBUTTONUP = 0x0205;
+		private const int WM_MBUTTONDOWN = 0x0207;
+		private const int WM_MBUTTONUP = 0x0208;
+
+		private Control _parent;
+
+		public event LButtonUpEventHandler LButtonUpEvent;
+		public event MButtonUpEventHandler MButtonUpEvent;
+		public event ButtonDownEventHandler ButtonDownEvent;
+
+		public GLNativeWindow(IntPtr parentHwnd, int w, int h)
+		{
+			_parent = Control.FromHandle(parentHwnd);
+			Control window = new Control();
+			window.Bounds = new Rectangle(0, 0, w, h);
+			window.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			_parent.Controls.Add(window);
+			AssignHandle(window.Handle);
+		}
+
+		protected override void WndProc(ref Message m)
+		{
+			switch (m.Msg)
+			{
+				case WM_LBUTTONDOWN:
+				case WM_MBUTTONDOWN:
+				case WM_RBUTTONDOWN:
+					if (ButtonDownEvent != null)
+						ButtonDownEvent();
+					break;
+
+				case WM_LBUTTONUP:
+					if (LButtonUpEvent != null)
+						LButtonUpEvent();
+					break;
+
+				case WM_MBUTTONUP:
+					if (MButtonUpEvent != null)
+						MButtonUpEvent();
+					break;
+
+				case WM_RBUTTONUP:
+					if (_parent.ContextMenu != null)
+					{
+						int pos = m.LParam.ToInt32();
+						_parent.ContextMenu.Show(_parent, new Point((short)(pos & 0xffff), (short)(pos >> 16)));
+					}
+					break;
+			}
+			base.WndProc(ref m);
+		}
+
+		public delegate void LButtonUpEventHandler();
+
+		public delegate void MButtonUpEventHandler();
+
+		public delegate void ButtonDownEventHandler();
+	}
+}
