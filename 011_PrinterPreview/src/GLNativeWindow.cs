@@ -12,7 +12,8 @@ namespace PrinterPreview
 	}
 
 	// The window the engine draws the model into: a child of the preview box that reports the mouse
-	// buttons to the model view; a right click opens the box's view menu. Mono cannot show a bare
+	// buttons to the model view; a right click goes on to the box's view menu (WM_CONTEXTMENU passes
+	// from the child to its parent in the default window procedure). Mono cannot show a bare
 	// NativeWindow child (it takes every window for a Control's), so the child is a plain Control
 	// whose window this NativeWindow subclasses.
 	public class GLNativeWindow : NativeWindow
@@ -20,11 +21,8 @@ namespace PrinterPreview
 		private const int WM_LBUTTONDOWN = 0x0201;
 		private const int WM_LBUTTONUP = 0x0202;
 		private const int WM_RBUTTONDOWN = 0x0204;
-		private const int WM_RBUTTONUP = 0x0205;
 		private const int WM_MBUTTONDOWN = 0x0207;
 		private const int WM_MBUTTONUP = 0x0208;
-
-		private Control _parent;
 
 		public event LButtonUpEventHandler LButtonUpEvent;
 		public event MButtonUpEventHandler MButtonUpEvent;
@@ -32,11 +30,11 @@ namespace PrinterPreview
 
 		public GLNativeWindow(IntPtr parentHwnd, int w, int h)
 		{
-			_parent = Control.FromHandle(parentHwnd);
+			Control parent = Control.FromHandle(parentHwnd);
 			Control window = new Control();
 			window.Bounds = new Rectangle(0, 0, w, h);
 			window.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			_parent.Controls.Add(window);
+			parent.Controls.Add(window);
 			AssignHandle(window.Handle);
 		}
 
@@ -59,14 +57,6 @@ namespace PrinterPreview
 				case WM_MBUTTONUP:
 					if (MButtonUpEvent != null)
 						MButtonUpEvent();
-					break;
-
-				case WM_RBUTTONUP:
-					if (_parent.ContextMenu != null)
-					{
-						int pos = m.LParam.ToInt32();
-						_parent.ContextMenu.Show(_parent, new Point((short)(pos & 0xffff), (short)(pos >> 16)));
-					}
 					break;
 			}
 			base.WndProc(ref m);
