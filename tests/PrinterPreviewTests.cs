@@ -31,28 +31,53 @@ namespace Tests
 				((Label)Field(preview, "xSize")).Text, ((Label)Field(preview, "ySize")).Text, ((Label)Field(preview, "zSize")).Text);
 		}
 
-		[Fact]
-		public void SizePanelShowsTheOpenedStlInTheDisplayUnits()
+		// Opens the box STL from Form1's command line in the given display units and runs check on its model view.
+		static void WithBoxOpen(string displayUnits, Action<PrinterPreviewControl, DisplayUnits> check)
 		{
 			string stl = Path.Combine(Path.GetDirectoryName(typeof(PrinterPreviewTests).Assembly.Location), "data", "011", "box_2x1x0.5.stl");
 			Form1 form = new Form1(stl);
 			DisplayUnits units = (DisplayUnits)Field(form, "_displayUnits");
-			PrinterPreviewControl preview = (PrinterPreviewControl)Field(form, "_printerPreview");
 			try
 			{
-				units.SetUnits(form, "inches");
+				units.SetUnits(form, displayUnits);
 				form.Show();
 				Application.DoEvents();
-				Assert.Equal("STL Size (in): 2.00 1.00 0.50", SizePanel(preview));
-
-				units.SetUnits(form, "mm");
-				Assert.Equal("STL Size (mm): 50.8 25.4 12.7", SizePanel(preview));
+				check((PrinterPreviewControl)Field(form, "_printerPreview"), units);
 			}
 			finally
 			{
 				form.Close();
 				form.Dispose();
 			}
+		}
+
+		[Fact]
+		public void SizePanelShowsTheOpenedStlInTheDisplayUnits()
+		{
+			WithBoxOpen("inches", delegate(PrinterPreviewControl preview, DisplayUnits units)
+			{
+				Assert.Equal("STL Size (in): 2.00 1.00 0.50", SizePanel(preview));
+				units.SetUnits(this, "mm");
+				Assert.Equal("STL Size (mm): 50.8 25.4 12.7", SizePanel(preview));
+			});
+		}
+
+		[Fact]
+		public void MeasureShowsTheEngineValuesInTheDisplayUnits()
+		{
+			WithBoxOpen("mm", delegate(PrinterPreviewControl preview, DisplayUnits units)
+			{
+				((MenuItem)Field(preview, "mnuMeasure")).PerformClick();
+				// the left button comes up in the view's window
+				GLNativeWindow view = (GLNativeWindow)Field(preview, "glWindow");
+				Message up = Message.Create(view.Handle, 0x0202, IntPtr.Zero, IntPtr.Zero);
+				object[] args = new object[] { up };
+				typeof(GLNativeWindow).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, args);
+				string msg = null;
+				StatusMsgType type = StatusMsgType.Error;
+				RaldezaStatusBar.GetStatusText(ref msg, ref type);
+				Assert.Equal("Measure:  w = 50.80   h = 25.40   d = 56.80", msg);
+			});
 		}
 	}
 }
