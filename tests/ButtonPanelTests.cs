@@ -30,6 +30,7 @@ namespace Tests
 
 		public ButtonPanelTests()
 		{
+			PrinterOptionsTests.ResetOptions();
 			_dir = Path.Combine(Path.GetTempPath(), "bp016-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(_dir);
 			_stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "016", "box.stl");

@@ -24,6 +24,7 @@ namespace Tests
 		{
 			// the entry assembly whose version 009 compares with a CMB's (made by RaldezaTests' class constructor)
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RaldezaTests).TypeHandle);
+			PrinterOptionsTests.ResetOptions();
 			_dir = Path.Combine(Path.GetTempPath(), "pack009-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(_dir);
 			ModelerInfo modeler = new ModelerInfo();

@@ -53,15 +53,9 @@ namespace Tests
 
 		public void Dispose()
 		{
-			Insight("setVar modelerType sst1230");
-			Insight("updateSupportTypes");
-			Insight("setVar sliceHeight 0.010");
-			Insight("setVar partInteriorStyle solid");
-			Insight("setVar supportType smart");
-			Insight("set stlUnits inches");
-			Insight("set stlScale 1.0");
+			_form.Dispose();	// first: the panel's lists may still send a choice as they go
+			ResetOptions();
 			Insight("deleteSlices");
-			_form.Dispose();
 			Directory.Delete(_dir, true);
 		}
 
@@ -73,6 +67,18 @@ namespace Tests
 			options.ImportSubjects(subjects);
 			options.initializeDisplayValues();
 			return options;
+		}
+
+		// The engine's processing options back at their defaults, for the tests that read the volumes of a CMB.
+		internal static void ResetOptions()
+		{
+			Insight("setVar modelerType sst1230");
+			Insight("updateSupportTypes");
+			Insight("setVar sliceHeight 0.010");
+			Insight("setVar partInteriorStyle solid");
+			Insight("setVar supportType smart");
+			Insight("set stlUnits inches");
+			Insight("set stlScale 1.0");
 		}
 
 		private static string Insight(string cmd)
@@ -176,15 +182,22 @@ namespace Tests
 			DisplayUnits units = new DisplayUnits();
 			units.SetUnits(this, "inches");
 			PrinterOptionsControl again = NewOptions(new ArrayList(new object[] { units, new StlSize() }));
-			using (FileStream fs = new FileStream(path, FileMode.Open))
+			try
 			{
-				again.RestoreSettings(new BinaryFormatter(), fs);
-			}
+				using (FileStream fs = new FileStream(path, FileMode.Open))
+				{
+					again.RestoreSettings(new BinaryFormatter(), fs);
+				}
 
-			Assert.Equal("0.0130", Field<ComboBox>(again, "cbcResolution").Text);
-			Assert.Equal("sparseHigh", again.PartInteriorInternal);
-			Assert.Equal("surround", again.SupportFillInternal);
-			Assert.Equal(3m, Field<NumericUpDown>(again, "ncCopies").Value);
+				Assert.Equal("0.0130", Field<ComboBox>(again, "cbcResolution").Text);
+				Assert.Equal("sparseHigh", again.PartInteriorInternal);
+				Assert.Equal("surround", again.SupportFillInternal);
+				Assert.Equal(3m, Field<NumericUpDown>(again, "ncCopies").Value);
+			}
+			finally
+			{
+				again.Dispose();	// a panel left alive would send its options before every later Process STL
+			}
 			Assert.Equal(0.013, double.Parse(Insight("set sliceHeight"), CultureInfo.InvariantCulture), 6);
 			Assert.Equal("sparseHigh", Insight("set partInteriorStyle"));
 			Assert.Equal("surround", Insight("set supportType"));

@@ -53,7 +53,7 @@ proc raldezaStlResize {args} {
     set ::stlSize [stlSizeInches [stlInchFactor]]
     set ::stlReport(stlSize) $::stlSize
     if {[llength [info commands raldezaStlSize]]} {
-        raldezaStlSize {*}$::stlSize
+        raldezaStlSize {*}[varDisplayValue stlSize]
     }
 }
 trace add variable ::stlScale write raldezaStlResize

@@ -109,7 +109,7 @@ proc orientSetFacets {facets} {
     set ::stlReport(stlSize) $::stlSize
     set ::stlReport(baseStlSize) [stlSizeInches [expr {[stlInchFactor] / $::stlScale}]]
     if {[llength [info commands raldezaStlSize]]} {
-        raldezaStlSize {*}$::stlSize
+        raldezaStlSize {*}[varDisplayValue stlSize]
     }
 }
 

@@ -6,7 +6,7 @@
 #                    sets ::layerZs, so that slicesExist answers "true".
 # deleteSlices       drops the slices (ButtonPanel DeleteLayersWithPrompt).
 #
-# raldezaProgress and raldezaStlSize are registered by the engine's C part;
+# raldezaProgress and raldezaStlSize (the size in display units) are registered by the engine's C part;
 # they are called only when they exist, so that plain tclsh can run this file.
 
 set ::partMaterial ABS
@@ -138,7 +138,7 @@ proc openSTL {path} {
     set ::stlReport(baseStlSize) [stlSizeInches [expr {[stlInchFactor] / $::stlScale}]]
     set ::stlReport(stlSize) $::stlSize
     if {[llength [info commands raldezaStlSize]]} {
-        raldezaStlSize {*}$::stlSize
+        raldezaStlSize {*}[varDisplayValue stlSize]
     }
     return ""
 }

@@ -75,13 +75,11 @@ namespace raldeza
 			// Subjects shared by the panels
 			_subjects = new ArrayList();
 			_displayUnits = new DisplayUnits();
+			_displayUnits.SetUnits(this, new Form1Settings().DisplayUnits);	// the default, until RestoreSettings
 			_displayUnits.UnitChangeEvent += new DisplayUnits.DisplayUnitEventHandler(DisplayUnitChangeHandler);
 			_subjects.Add(_displayUnits);
 			_rndOptions = new RandDOptions();
 			_subjects.Add(_rndOptions);
-			_stlSize = new StlSize();
-			_subjects.Add(_stlSize);
-			_stlSize.StlSizeChangeEvent += new StlSize.StlSizeEventHandler(DisplayUnitChangeHandler);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
 			_printerPreview.ExportSubjects(_subjects);
 			_orientPanel.ExportSubjects(_subjects);
@@ -91,6 +89,13 @@ namespace raldeza
 			_orientPanel.ImportSubjects(_subjects);
 			_printerOptions.ImportSubjects(_subjects);
 			_printerOptions.initializeDisplayValues();
+			// the STL size, in display units, is the model view's subject
+			foreach (object subject in _subjects)
+			{
+				if (subject is StlSize)
+					_stlSize = (StlSize)subject;
+			}
+			_stlSize.StlSizeChangeEvent += new StlSize.StlSizeEventHandler(DisplayUnitChangeHandler);
 
 			RestoreSettings();
 
@@ -307,7 +312,7 @@ namespace raldeza
 
 			_progressHandler = new RaldezaProgressHandler(EngineProgress);
 			_interruptedHandler = new RaldezaInterruptedHandler(EngineInterrupted);
-			_stlSizeHandler = new RaldezaStlSizeChangeHandler(EngineStlSizeChange);
+			_stlSizeHandler = new RaldezaStlSizeChangeHandler(PrinterPreviewControl.StaticSetStlSize);
 			Module1.SetInsightProgressCallback(_progressHandler);
 			Module1.SetSpdqProgressCallback(_progressHandler);
 			Module1.SetAdminProgressCallback(_progressHandler);
@@ -343,13 +348,6 @@ namespace raldeza
 			return _buttonPanel.printCanceled() ? 1 : 0;
 		}
 
-		private void EngineStlSizeChange(float x, float y, float z)
-		{
-			_stlSize.SetSize(this, new float[] { x, y, z });
-			// the model view's STL size panel shows the size in the display units
-			PrinterPreviewControl.StaticSetStlSize((float)_displayUnits.LengthToDisplayUnits(x),
-				(float)_displayUnits.LengthToDisplayUnits(y), (float)_displayUnits.LengthToDisplayUnits(z));
-		}
 		#endregion
 
 		#region Settings
@@ -444,9 +442,7 @@ namespace raldeza
 			string format = _displayUnits.Units.Equals("mm") ? "F1" : "F2";
 			float[] size = _stlSize.Size;
 			RaldezaStatusBar.SetStatusText(string.Format("{0}:  {1} x {2} x {3} {4}", Path.GetFileName(_stlPath),
-				_displayUnits.LengthToDisplayUnits(size[0]).ToString(format),
-				_displayUnits.LengthToDisplayUnits(size[1]).ToString(format),
-				_displayUnits.LengthToDisplayUnits(size[2]).ToString(format),
+				size[0].ToString(format), size[1].ToString(format), size[2].ToString(format),
 				_displayUnits.LocalizedUnits), StatusMsgType.Info);
 		}
 
