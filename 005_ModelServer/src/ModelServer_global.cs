@@ -1,7 +1,3 @@
-using Logger;
-using Utilities;
-using module1;
-using StatusDefinitions;
 using System.Configuration.Install;
 using System.Management;
 using System.Runtime.Versioning;

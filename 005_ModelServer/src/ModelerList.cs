@@ -4,8 +4,6 @@ using ModelServerTypes;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Lifetime;
 
-public delegate void delDeviceAddRemove(string i1);
-
 public partial class ModelerList : MarshalByRefObject, IModelerList
 {
      public static delDeviceAddRemove

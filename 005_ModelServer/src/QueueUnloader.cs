@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using ModelServerTypes;
-using ModelerStatusPair = System.Collections.Generic.SortedList<string, ModelServerTypes.ModelerStatusData>;
 
 using ModelerHandle = System.IntPtr;
 
@@ -65,6 +64,67 @@ public class QueueUnloader
     public string ModelerRestrictList
     {
         set { _modelerTypes = value; }
+    }
+
+    public QueueUnloader(StatusQueue queue)
+    {
+        _numinst++;
+        _inst = _numinst;
+        _trace = new TraceSource("TraceMSStatus", SourceLevels.Error);
+        m_Queue = queue;
+        _debugPause = 0;
+        _tempPath = sio.Path.GetTempPath();
+        _modelerTypes = "";
+    }
+
+    // Thread loop: each queued request is worked by a StatusWorker, until the queue is disposed.
+    public void UnloadQueue()
+    {
+        while (!m_Queue.Disposed)
+        {
+            m_Queue.WaitForNonEmpty();
+
+            StatusRequest request = m_Queue.Dequeue();
+            if (request == null)
+            {
+                continue;
+            }
+
+            MSTrace.WriteLine(_trace, TraceEventType.Verbose, string.Format("MS: QueueUnloader #{0} status of {1} ({2})", _inst, request.ModelerName, PriorityString(request.Priority)));
+            StatusWorker worker = new StatusWorker();
+            try
+            {
+                worker.ModelerName = request.ModelerName;
+                worker.ModelerIP = request.ModelerIP;
+                worker.Source = request.Source;
+                worker.TempPath = _tempPath;
+                worker.StatusNotify = _statusNotify;
+                worker.ModelerRestrictList = _modelerTypes;
+                worker.StatusTimeoutMS = request.StatusTimeoutMS;
+                if (request.StatusDelegate != null)
+                {
+                    worker.ModelerStatus += request.StatusDelegate;
+                }
+
+                _thStatus = new Thread(new ThreadStart(worker.GetStatus));
+                _thStatus.IsBackground = true;
+                _thStatus.Start();
+                worker.WaitForWorkDone();
+            }
+            catch (Exception ex)
+            {
+                MSTrace.WriteLine(_trace, TraceEventType.Error, string.Format("MS: QueueUnloader status of {0}: {1}", request.ModelerName, ex.Message));
+            }
+            finally
+            {
+                worker.Dispose();
+            }
+
+            if (_debugPause > 0)
+            {
+                Thread.Sleep(_debugPause);
+            }
+        }
     }
 
     private string PriorityString(StatusPriority priority)

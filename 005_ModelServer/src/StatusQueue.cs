@@ -5,7 +5,6 @@ using System.Collections;
 using System.Threading;
 using System.Diagnostics;
 
-using ModelerStatusPair = System.Collections.Generic.SortedList<string, ModelServerTypes.ModelerStatusData>;
 
 
 public partial class StatusQueue : System.IDisposable

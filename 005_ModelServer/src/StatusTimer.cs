@@ -6,7 +6,6 @@ using System.Collections;
 using System.Threading;
 using System.Diagnostics;
 
-using ModelerStatusPair = System.Collections.Generic.SortedList<string, ModelServerTypes.ModelerStatusData>;
 
 public partial class StatusTimer : System.IDisposable
 {

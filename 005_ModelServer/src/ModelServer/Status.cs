@@ -6,7 +6,6 @@ using System.Threading;
 
 using ModelServerTypes;
 
-using ModelerSetupPair = System.Collections.Generic.SortedList<string, ModelServerTypes.ModelerSetup>;
 using RemoteNotify;
 
 namespace ModelServer
@@ -61,9 +60,9 @@ namespace ModelServer
 
             int index = _modelerSetup.ModelerList.IndexOfName(ModelerName);
 
-            if (0 <= index && index <= _modelerSetup.ModelerList.Count)
+            if (0 <= index && index < _modelerSetup.ModelerList.Count)
             {
-                ModelerSetup modeler = _modelerSetup.ModelerList.GetByIndex(index);
+                Modeler modeler = _modelerSetup.ModelerList.GetByIndex(index);
 
                 string modelerIP = modeler.IPAddress;
 
@@ -81,9 +80,9 @@ namespace ModelServer
 
             int index = _modelerSetup.ModelerList.IndexOfName(ModelerName);
 
-            if (0 <= index && index <= _modelerSetup.ModelerList.Count)
+            if (0 <= index && index < _modelerSetup.ModelerList.Count)
             {
-                ModelerSetup modeler = _modelerSetup.ModelerList.GetByIndex(index);
+                Modeler modeler = _modelerSetup.ModelerList.GetByIndex(index);
 
                 string modelerIP = modeler.IPAddress;
 
