@@ -106,10 +106,7 @@ public class QueueUnloader
                     worker.ModelerStatus += request.StatusDelegate;
                 }
 
-                _thStatus = new Thread(new ThreadStart(worker.GetStatus));
-                _thStatus.IsBackground = true;
-                _thStatus.Start();
-                worker.WaitForWorkDone();
+                worker.GetStatus();
             }
             catch (Exception ex)
             {

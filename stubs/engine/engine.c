@@ -26,6 +26,7 @@ static const char *scriptName[ENGINES] = { "insight", "spdq", "admin" };
 
 typedef struct {
 	Tcl_Interp *interp;
+	Tcl_ThreadId owner;
 	ProgressFn progress;
 	InterruptedFn interrupted;
 	pthread_mutex_t lock;
@@ -123,6 +124,7 @@ static Tcl_Interp *lock(int e)
 		Tcl_Obj *dir, *script;
 		char *slash;
 		en->interp = Tcl_CreateInterp();
+		en->owner = Tcl_GetCurrentThread();
 		if (Tcl_Init(en->interp) != TCL_OK)
 			fprintf(stderr, "engine stand-in: %s\n", Tcl_GetStringResult(en->interp));
 		Tcl_CreateObjCommand(en->interp, "raldezaProgress", progressCmd, (ClientData)(intptr_t)e, NULL);
@@ -194,7 +196,9 @@ static void exitEngine(int e)
 	pthread_once(&once, initOnce);
 	pthread_mutex_lock(&engine[e].lock);
 	if (engine[e].interp != NULL) {
-		Tcl_DeleteInterp(engine[e].interp);
+		/* Tcl deletes an interpreter only on the thread that made it; from another one it is left. */
+		if (engine[e].owner == Tcl_GetCurrentThread())
+			Tcl_DeleteInterp(engine[e].interp);
 		engine[e].interp = NULL;
 	}
 	pthread_mutex_unlock(&engine[e].lock);
