@@ -120,6 +120,18 @@ namespace Tests
 			Assert.NotEqual(0, length);
 		}
 
+		// The printer list (013) rewrites modeler.setup while subscribed: the new printer is polled too.
+		[Fact]
+		public void PrinterAddedToModelerSetup_IsPolled()
+		{
+			_status.Subscribe("printer01");
+			Assert.True(WaitForState("printer01", "Idle", 10000));
+
+			File.AppendAllText(Path.Combine(Path.Combine(_dir, "modelers"), "modeler.setup"), "{printer03} fox 127.0.0.2 {} {} {}\n");
+
+			Assert.True(WaitForState("printer03", "Idle", 5000));
+		}
+
 		private NotifySettings Settings(int port)
 		{
 			NotifySettings settings = new NotifySettings("ModelServer", false, true, null);
