@@ -339,6 +339,10 @@ namespace ModelServer
             _disposed = true;
             Unsubscribe_imp();
             _statusQueue.Dispose();
+            for (int i = 0; i < _modelerSetup.ModelerList.Count; i++)
+            {
+                _modelerSetup.ModelerList.GetByIndex(i).XMLFile = "";
+            }
             _modelerSetup.Dispose();
             GC.SuppressFinalize(this);
         }
