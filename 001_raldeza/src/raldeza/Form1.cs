@@ -196,7 +196,9 @@ namespace raldeza
 			this.splitContainer1.Name = "splitContainer1";
 			this.splitContainer1.Panel1.Controls.Add(this._printerPreview);
 			this.splitContainer1.Panel2.Controls.Add(this.tabControl1);
-			this.splitContainer1.SplitterDistance = 400;
+			this.splitContainer1.FixedPanel = System.Windows.Forms.FixedPanel.Panel2;	// the panels keep their width
+			this.splitContainer1.Size = new Form1Sizes().WindowSize;
+			this.splitContainer1.SplitterDistance = new Form1Sizes().WindowSize.Width - new Form1Sizes().RightSize.Width;
 			//
 			// tabControl1
 			//
