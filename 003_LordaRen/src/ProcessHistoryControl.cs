@@ -257,7 +257,7 @@ namespace LordaRen
                 //Strip off the build file path and extension(s) => if there is
                 //an extra extension added to the file, strip that one off 1st then
                 //the build file extension only will be stripped off
-                newRow["Stl"] = System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetFileName(lp.StlPath)));
+                newRow["STL"] = System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetFileName(lp.StlPath)));
                 newRow["Printer"] = lp.ModelerType;
 
                 // standard units in Meters

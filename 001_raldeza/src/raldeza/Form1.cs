@@ -10,6 +10,7 @@ using System.Text;
 using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
+using LordaRen;
 
 namespace raldeza
 {
@@ -45,6 +46,12 @@ namespace raldeza
 		private ButtonPanelControl _buttonPanel;
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
+		private TabPage tpPartSummary;
+		private PartSummaryControl _partSummary;
+		private TabPage tpProcessHistory;
+		private ProcessHistoryControl _processHistory;
+		private ArrayList _partHistory;	// PartSummaryInfo of each processed part, kept in the settings file
+		private PartSummaryInfo _partInfo;	// the last processed part
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -76,8 +83,13 @@ namespace raldeza
 			_subjects.Add(_stlSize);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
 			_buttonPanel.ImportSubjects(_subjects);
+			_processHistory.ImportSubjects(_subjects);
 
+			_partHistory = new ArrayList();
+			_buttonPanel.STLProcessCompleteEvent += new ButtonPanelControl.STLProcessCompleteEventHandler(STLProcessCompleteHandler);
 			RestoreSettings();
+			ShowPartSummary();
+			_processHistory.Visible = true;
 
 			// A command line left by an instance that did not reach us is stale.
 			File.Delete(CommandLinePath);
@@ -99,6 +111,10 @@ namespace raldeza
 			this._buttonPanel = new ButtonPanelControl();
 			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
+			this.tpPartSummary = new System.Windows.Forms.TabPage();
+			this._partSummary = new PartSummaryControl();
+			this.tpProcessHistory = new System.Windows.Forms.TabPage();
+			this._processHistory = new ProcessHistoryControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -170,6 +186,23 @@ namespace raldeza
 			//
 			this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tabControl1.Name = "tabControl1";
+			this.tabControl1.Controls.Add(this.tpPartSummary);
+			this.tabControl1.Controls.Add(this.tpProcessHistory);
+			this.tabControl1.Selected += new System.Windows.Forms.TabControlEventHandler(this.tabControl1_Selected);
+			//
+			// tpPartSummary
+			//
+			this.tpPartSummary.Controls.Add(this._partSummary);
+			this.tpPartSummary.Name = "tpPartSummary";
+			this.tpPartSummary.Text = "Part Summary";
+			this._partSummary.ResizePartSummaryEvent += new PartSummaryControl.ResizePartSummaryEventHandler(this.PanelResize);
+			//
+			// tpProcessHistory
+			//
+			this.tpProcessHistory.Controls.Add(this._processHistory);
+			this.tpProcessHistory.Name = "tpProcessHistory";
+			this.tpProcessHistory.Text = "Processing History";
+			this._processHistory.ResizeProcessHistoryEvent += new ProcessHistoryControl.ResizeProcessHistoryEventHandler(this.PanelResize);
 			//
 			// openFileDialog1
 			//
@@ -313,12 +346,15 @@ namespace raldeza
 					{
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
+						_partHistory.AddRange((ArrayList)bf.Deserialize(fs));
+						_processHistory.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
 				{
 					Debug.WriteLine(string.Format("Form1.RestoreSettings: {0}", ex.Message));
 					_settings = new Form1Settings();
+					_partHistory.Clear();
 				}
 			}
 
@@ -348,6 +384,8 @@ namespace raldeza
 			{
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
+				bf.Serialize(fs, _partHistory);
+				_processHistory.SaveSettings(bf, fs);
 			}
 		}
 
@@ -394,6 +432,93 @@ namespace raldeza
 		{
 			if (_stlPath != null)
 				ShowStlSize();
+			ShowPartSummary();
+		}
+		#endregion
+
+		#region Part summary and processing history
+		// Process STL wrote the CMB: the part's summary record, from the CMB header and the options it was made with
+		private void STLProcessCompleteHandler(object sender, StlProcessCompleteEventArgs e)
+		{
+			PartSummaryInfo info = new PartSummaryInfo();
+			info.StlPath = _stlPath;
+			info.CmbPath = _buttonPanel.CmbPath;
+			info.StlSize = (float[])_stlSize.Size.Clone();
+			info.StlScale = _stlSize.Scale;
+			ReadCmbHeader(info);
+			info.ModelerType = InsightValue("varDisplayValue modelerType " + info.ModelerTypeInternal);
+			info.PartInteriorInternal = InsightValue("set partInteriorStyle");
+			info.PartInterior = InsightValue("varDisplayValue partInteriorStyle " + info.PartInteriorInternal);
+			info.SupportFillInternal = InsightValue("set supportType");
+			info.SupportFill = InsightValue("varDisplayValue supportType " + info.SupportFillInternal);
+			_partHistory.Add(info);
+			_partInfo = info;
+			e.PartSummaryInfoID = info.ID;
+
+			ShowPartSummary();
+			_partSummary.Visible = true;
+			_processHistory.Visible = true;
+			tabControl1.SelectedTab = tpPartSummary;
+		}
+
+		// The CMB header fields of the summary (layout: GAPS.md "CMB"): layer height, volumes, printer type, time estimate
+		private static void ReadCmbHeader(PartSummaryInfo info)
+		{
+			using (BinaryReader r = new BinaryReader(File.OpenRead(info.CmbPath)))
+			{
+				r.ReadBytes(8);
+				info.LayerRes = r.ReadSingle();
+				info.ModelMatlVolume = r.ReadSingle();
+				info.SupportMatlVolume = r.ReadSingle();
+				CmbString(r);	// part material
+				CmbString(r);	// support material
+				r.ReadBytes(18 * 4 + 8);	// bounding box, 12 unknown, layer count, layer index offset
+				CmbString(r);	// comment
+				for (int n = r.ReadInt32(); n > 0; n--)
+					CmbString(r);	// part names
+				CmbString(r);	// build version
+				info.ModelerTypeInternal = CmbString(r);
+				CmbString(r);	// part tip
+				CmbString(r);	// support tip
+				info.EstimatedBuildTime = TimeSpan.FromSeconds(r.ReadInt32());
+			}
+		}
+
+		private static string CmbString(BinaryReader r)
+		{
+			return Encoding.UTF8.GetString(r.ReadBytes(r.ReadInt32()));
+		}
+
+		private static string InsightValue(string cmd)
+		{
+			StringBuilder result = new StringBuilder(256);
+			Module1.doInsightCmd(cmd, result, result.Capacity);
+			return result.ToString();
+		}
+
+		// The last part and the history, in the current display units
+		private void ShowPartSummary()
+		{
+			if (_partInfo != null)
+				_partSummary.UpdateDisplay(_partInfo, _displayUnits);
+			_processHistory.DisplayHistoryData(_partHistory);
+		}
+
+		// Close on the part summary or the history hides it until its tab is chosen again
+		private void PanelResize(bool expand, string title, Control control)
+		{
+			control.Parent.Visible = expand;
+		}
+
+		private void tabControl1_Selected(object sender, TabControlEventArgs e)
+		{
+			if (e.TabPage == tpPartSummary)
+				_partSummary.Visible = (_partInfo != null);
+			else if (e.TabPage == tpProcessHistory)
+			{
+				_processHistory.DisplayHistoryData(_partHistory);
+				_processHistory.Visible = true;
+			}
 		}
 		#endregion
 

@@ -296,7 +296,7 @@ namespace ButtonPanel
 		/// <summary>
 		/// The CMB that Process STL writes
 		/// </summary>
-		private string CmbPath
+		public string CmbPath
 		{
 			get
 			{
