@@ -1,0 +1,124 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using LordaRen;
+using raldeza;
+using Xunit;
+
+namespace Tests
+{
+	// Issue 11 (003 LordaRen): the part summary record that Process STL makes and the processing history, on Form1.
+	public class LordaRenTests : IDisposable
+	{
+		private readonly string _dir;
+
+		public LordaRenTests()
+		{
+			// RaldezaTests keeps the settings file out of the user's folder and gives the domain an entry assembly
+			RuntimeHelpers.RunClassConstructor(typeof(RaldezaTests).TypeHandle);
+			_dir = Path.Combine(Path.GetTempPath(), "lr003-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(_dir);
+			string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+			File.Copy(Path.Combine(data, "016", "box.stl"), Path.Combine(_dir, "box.stl"));
+			File.Copy(Path.Combine(data, "001", "tetra_ascii.stl"), Path.Combine(_dir, "tetra_ascii.stl"));
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(_dir, true);
+		}
+
+		static object Field(object o, string name)
+		{
+			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		static object Call(object o, string name, params object[] args)
+		{
+			return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+		}
+
+		// Starts the program on box.stl and processes it, then tetra_ascii.stl
+		private Form1 ProcessTwoParts()
+		{
+			Form1 form = new Form1(Path.Combine(_dir, "box.stl"));
+			form.Show();
+			Application.DoEvents();
+			Button process = (Button)((Control)Field(form, "_buttonPanel")).Controls.Find("bcProcessStl", true)[0];
+			process.PerformClick();
+			Call(form, "OpenStl", Path.Combine(_dir, "tetra_ascii.stl"));
+			process.PerformClick();
+			return form;
+		}
+
+		[Fact]
+		public void HistorySavesBothProcessedPartsAsTextAndXml()
+		{
+			Form1 form = ProcessTwoParts();
+			try
+			{
+				ProcessHistoryControl history = (ProcessHistoryControl)Field(form, "_processHistory");
+				string txt = Path.Combine(_dir, "history.txt");
+				string xml = Path.Combine(_dir, "history.xml");
+				Call(history, "SaveTextFile", txt);
+				Call(history, "SaveXmlFile", xml);
+
+				string[] lines = File.ReadAllLines(txt);
+				Assert.StartsWith("STL\tSize (inches)\t", lines[0]);
+				Assert.StartsWith("box\t(2.000, 1.000, 0.500)\t1.0\t", lines[lines.Length - 2]);
+				Assert.Contains("\tsst1230\t0.010\tSolid\tSMART\t", lines[lines.Length - 2]);
+				Assert.StartsWith("tetra_ascii\t(1.000, 1.000, 1.000)\t", lines[lines.Length - 1]);
+
+				DataSet saved = new DataSet();
+				saved.ReadXml(xml);
+				DataRowCollection rows = saved.Tables["ProcessStl"].Rows;
+				Assert.Equal(lines.Length - 1, rows.Count);
+				Assert.Equal("box", rows[rows.Count - 2]["STL"]);
+				Assert.Equal("(2.00, 1.00, 0.50)", rows[rows.Count - 2]["StlSize"]);
+				Assert.Equal("tetra_ascii", rows[rows.Count - 1]["STL"]);
+				Assert.Equal("sst1230", rows[rows.Count - 1]["Printer"]);
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void PartSummaryInfoIsBackAfterARestart()
+		{
+			Form1 form = ProcessTwoParts();
+			PartSummaryInfo made = (PartSummaryInfo)Field(form, "_partInfo");
+			form.Close();
+
+			Form1 again = new Form1("");
+			try
+			{
+				ArrayList history = (ArrayList)Field(again, "_partHistory");
+				PartSummaryInfo read = (PartSummaryInfo)history[history.Count - 1];
+				Assert.Equal(Path.Combine(_dir, "tetra_ascii.stl"), read.StlPath);
+				Assert.Equal(made.CmbPath, read.CmbPath);
+				Assert.Equal("sst1230", read.ModelerType);
+				Assert.Equal("Solid", read.PartInterior);
+				Assert.Equal("SMART", read.SupportFill);
+				Assert.Equal(new float[] { 1f, 1f, 1f }, read.StlSize);
+				Assert.Equal(1f, read.StlScale);
+				Assert.Equal(1.0 / 6, read.ModelMatlVolume, 5);
+				Assert.Equal(made.LayerRes, read.LayerRes, 5);
+				Assert.Equal(made.EstimatedBuildTime, read.EstimatedBuildTime);
+				Assert.True(made.EstimatedBuildTime > TimeSpan.Zero);
+				Assert.Equal(made.CompleteDate, read.CompleteDate);
+				Assert.Equal("box", Path.GetFileNameWithoutExtension(((PartSummaryInfo)history[history.Count - 2]).StlPath));
+			}
+			finally
+			{
+				again.Close();
+				again.Dispose();
+			}
+		}
+	}
+}
