@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using commonnet;
 using LordaRen;
 using raldeza;
 using Xunit;
@@ -48,6 +49,7 @@ namespace Tests
 			Form1 form = new Form1(Path.Combine(_dir, "box.stl"));
 			form.Show();
 			Application.DoEvents();
+			((DisplayUnits)Field(form, "_displayUnits")).SetUnits(form, "inches");	// another test may have left mm
 			Button process = (Button)((Control)Field(form, "_buttonPanel")).Controls.Find("bcProcessStl", true)[0];
 			process.PerformClick();
 			Call(form, "OpenStl", Path.Combine(_dir, "tetra_ascii.stl"));
