@@ -12,6 +12,8 @@ using ButtonPanel;
 using commonnet;
 using PrinterPreview;
 using PrinterOptions;
+using LordaRen;
+using PackMethods;
 
 namespace raldeza
 {
@@ -52,6 +54,12 @@ namespace raldeza
 		private OrientPanel.OrientPanelControl _orientPanel;
 		private TabPage tpOptions;
 		private PrinterOptionsControl _printerOptions;
+		private TabPage tpPartSummary;
+		private PartSummaryControl _partSummary;
+		private TabPage tpProcessHistory;
+		private ProcessHistoryControl _processHistory;
+		private ArrayList _partHistory;	// PartSummaryInfo of each processed part, kept in the settings file
+		private PartSummaryInfo _partInfo;	// the last processed part
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -96,8 +104,13 @@ namespace raldeza
 					_stlSize = (StlSize)subject;
 			}
 			_stlSize.StlSizeChangeEvent += new StlSize.StlSizeEventHandler(DisplayUnitChangeHandler);
+			_processHistory.ImportSubjects(_subjects);
 
+			_partHistory = new ArrayList();
+			_buttonPanel.STLProcessCompleteEvent += new ButtonPanelControl.STLProcessCompleteEventHandler(STLProcessCompleteHandler);
 			RestoreSettings();
+			ShowPartSummary();
+			_processHistory.Visible = true;
 
 			// A command line left by an instance that did not reach us is stale.
 			File.Delete(CommandLinePath);
@@ -124,6 +137,10 @@ namespace raldeza
 			this._orientPanel = new OrientPanel.OrientPanelControl();
 			this.tpOptions = new System.Windows.Forms.TabPage();
 			this._printerOptions = new PrinterOptionsControl();
+			this.tpPartSummary = new System.Windows.Forms.TabPage();
+			this._partSummary = new PartSummaryControl();
+			this.tpProcessHistory = new System.Windows.Forms.TabPage();
+			this._processHistory = new ProcessHistoryControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -230,6 +247,23 @@ namespace raldeza
 			//
 			this._printerOptions.Dock = System.Windows.Forms.DockStyle.Fill;
 			this._printerOptions.Name = "_printerOptions";
+			this.tabControl1.Controls.Add(this.tpPartSummary);
+			this.tabControl1.Controls.Add(this.tpProcessHistory);
+			this.tabControl1.Selected += new System.Windows.Forms.TabControlEventHandler(this.tabControl1_Selected);
+			//
+			// tpPartSummary
+			//
+			this.tpPartSummary.Controls.Add(this._partSummary);
+			this.tpPartSummary.Name = "tpPartSummary";
+			this.tpPartSummary.Text = "Part Summary";
+			this._partSummary.ResizePartSummaryEvent += new PartSummaryControl.ResizePartSummaryEventHandler(this.PanelResize);
+			//
+			// tpProcessHistory
+			//
+			this.tpProcessHistory.Controls.Add(this._processHistory);
+			this.tpProcessHistory.Name = "tpProcessHistory";
+			this.tpProcessHistory.Text = "Processing History";
+			this._processHistory.ResizeProcessHistoryEvent += new ProcessHistoryControl.ResizeProcessHistoryEventHandler(this.PanelResize);
 			//
 			// openFileDialog1
 			//
@@ -371,12 +405,15 @@ namespace raldeza
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
 						_printerOptions.RestoreSettings(bf, fs);
+						_partHistory.AddRange((ArrayList)bf.Deserialize(fs));
+						_processHistory.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
 				{
 					Debug.WriteLine(string.Format("Form1.RestoreSettings: {0}", ex.Message));
 					_settings = new Form1Settings();
+					_partHistory.Clear();
 				}
 			}
 
@@ -407,6 +444,8 @@ namespace raldeza
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
 				_printerOptions.SaveSettings(bf, fs);
+				bf.Serialize(fs, _partHistory);
+				_processHistory.SaveSettings(bf, fs);
 			}
 		}
 
@@ -452,6 +491,71 @@ namespace raldeza
 		{
 			if (_stlPath != null)
 				ShowStlSize();
+			ShowPartSummary();
+		}
+		#endregion
+
+		#region Part summary and processing history
+		// Process STL wrote the CMB: the part's summary record, from the CMB header and the options it was made with
+		private void STLProcessCompleteHandler(object sender, StlProcessCompleteEventArgs e)
+		{
+			PartSummaryInfo info = new PartSummaryInfo();
+			info.StlPath = _stlPath;
+			info.CmbPath = _buttonPanel.CmbPath;
+			info.StlSize = new float[3];	// inches: the history converts to the display units
+			for (int i = 0; i < 3; i++)
+				info.StlSize[i] = (float)_displayUnits.DisplayLengthToInches(_stlSize.Size[i]);
+			info.StlScale = _stlSize.Scale;
+			CmbInfo cmb = new CmbInfo(info.CmbPath, false, -1);
+			info.LayerRes = cmb.sliceHeight;
+			info.ModelMatlVolume = cmb.partVolume;
+			info.SupportMatlVolume = cmb.supportVolume;
+			info.ModelerTypeInternal = cmb.machineType.ToString();
+			info.EstimatedBuildTime = TimeSpan.FromSeconds(cmb.timeEstimate);
+			info.ModelerType = InsightValue("varDisplayValue modelerType " + info.ModelerTypeInternal);
+			info.PartInteriorInternal = InsightValue("set partInteriorStyle");
+			info.PartInterior = InsightValue("varDisplayValue partInteriorStyle " + info.PartInteriorInternal);
+			info.SupportFillInternal = InsightValue("set supportType");
+			info.SupportFill = InsightValue("varDisplayValue supportType " + info.SupportFillInternal);
+			_partHistory.Add(info);
+			_partInfo = info;
+			e.PartSummaryInfoID = info.ID;
+
+			ShowPartSummary();
+			_partSummary.Visible = true;
+			_processHistory.Visible = true;
+		}
+
+		private static string InsightValue(string cmd)
+		{
+			StringBuilder result = new StringBuilder(256);
+			Module1.doInsightCmd(cmd, result, result.Capacity);
+			return result.ToString();
+		}
+
+		// The last part and the history, in the current display units
+		private void ShowPartSummary()
+		{
+			if (_partInfo != null)
+				_partSummary.UpdateDisplay(_partInfo, _displayUnits);
+			_processHistory.DisplayHistoryData(_partHistory);
+		}
+
+		// Close on the part summary or the history hides it until its tab is chosen again
+		private void PanelResize(bool expand, string title, Control control)
+		{
+			control.Parent.Visible = expand;
+		}
+
+		private void tabControl1_Selected(object sender, TabControlEventArgs e)
+		{
+			if (e.TabPage == tpPartSummary)
+				_partSummary.Visible = (_partInfo != null);
+			else if (e.TabPage == tpProcessHistory)
+			{
+				_processHistory.DisplayHistoryData(_partHistory);
+				_processHistory.Visible = true;
+			}
 		}
 		#endregion
 
