@@ -29,9 +29,11 @@ typedef struct {
 	Tcl_ThreadId owner;
 	ProgressFn progress;
 	InterruptedFn interrupted;
-	pthread_mutex_t lock;
 } Engine;
 
+/* One lock for the three engines: Tcl runs on one thread at a time, whichever thread calls
+   (the window, ButtonPanel's nonBlockingCommand worker, the printer status thread). */
+static pthread_mutex_t tclLock;
 static Engine engine[ENGINES];
 static StlSizeFn stlSizeCallback;
 static pthread_once_t once = PTHREAD_ONCE_INIT;
@@ -39,11 +41,9 @@ static pthread_once_t once = PTHREAD_ONCE_INIT;
 static void initOnce(void)
 {
 	pthread_mutexattr_t attr;
-	int i;
 	pthread_mutexattr_init(&attr);
 	pthread_mutexattr_settype(&attr, PTHREAD_MUTEX_RECURSIVE);
-	for (i = 0; i < ENGINES; i++)
-		pthread_mutex_init(&engine[i].lock, &attr);
+	pthread_mutex_init(&tclLock, &attr);
 	Tcl_FindExecutable(NULL);
 }
 
@@ -118,7 +118,7 @@ static Tcl_Interp *lock(int e)
 {
 	Engine *en = &engine[e];
 	pthread_once(&once, initOnce);
-	pthread_mutex_lock(&en->lock);
+	pthread_mutex_lock(&tclLock);
 	if (en->interp == NULL) {
 		Dl_info info;
 		Tcl_Obj *dir, *script;
@@ -154,7 +154,7 @@ static Tcl_Interp *lock(int e)
 
 static void unlock(int e)
 {
-	pthread_mutex_unlock(&engine[e].lock);
+	pthread_mutex_unlock(&tclLock);
 }
 
 static void doCmd(int e, const uint16_t *cmd, uint16_t *result, int length)
@@ -194,14 +194,14 @@ static int startEngine(int e)
 static void exitEngine(int e)
 {
 	pthread_once(&once, initOnce);
-	pthread_mutex_lock(&engine[e].lock);
+	pthread_mutex_lock(&tclLock);
 	if (engine[e].interp != NULL) {
 		/* Tcl deletes an interpreter only on the thread that made it; from another one it is left. */
 		if (engine[e].owner == Tcl_GetCurrentThread())
 			Tcl_DeleteInterp(engine[e].interp);
 		engine[e].interp = NULL;
 	}
-	pthread_mutex_unlock(&engine[e].lock);
+	pthread_mutex_unlock(&tclLock);
 }
 
 /* ---- commands ---- */
