@@ -8,6 +8,7 @@ namespace raldeza
 		[STAThread]
 		unsafe static int Main(string[] args)
 		{
+			ModelServerTypes.MSTrace.Init(typeof(Program).Assembly);
 			fixed (char* cmdLine = string.Join(" ", Array.ConvertAll(args, a => a.IndexOf(' ') >= 0 ? "\"" + a + "\"" : a)))
 			{
 				return Module1.wWinMain(null, null, cmdLine, 1);

@@ -2451,7 +2451,7 @@ namespace ModelServerTypes
             // The logger can be turned on in a config file.
             //
             string switchVal = ConfigurationManager.AppSettings["LogFile"];
-            if (switchVal.ToLower().Equals("on"))
+            if (switchVal != null && switchVal.ToLower().Equals("on"))
             {
                 _On = true;
             }

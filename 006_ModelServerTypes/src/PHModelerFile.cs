@@ -26,7 +26,7 @@ namespace ModelServerTypes
         }
 
         // Reads the list written by an earlier session, once, the first time a data folder is known.
-        private static void ReadPhoneHomeModelerList(string folder)
+        public static void ReadPhoneHomeModelerList(string folder)
         {
             if (_listRead)
             {

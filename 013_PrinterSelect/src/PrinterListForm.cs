@@ -6,9 +6,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using stringWork;
-using FDMSoftware;
-using FDMSoftware.Common;
 
 namespace PrinterSelect {
 	public class PrinterListForm : System.Windows.Forms.Form {

@@ -195,7 +195,7 @@ namespace PrinterSelect
 			_setModelMaterialDelegate = new SetModelMaterialTextDelegate(SetModelMaterialText);
 			_setSupportMaterialDelegate = new SetSupportMaterialTextDelegate(SetSupportMaterialText);
 			_selectedValueDelegate = new SelectedValueDelegate(() => cbcSelect3DPrinterName.SelectedValue);
-			_modelerSetupPath = String.Format("{0}\\modelers\\modeler.setup", _stratadatadir);
+			_modelerSetupPath = Path.Combine(Path.Combine(_stratadatadir, "modelers"), "modeler.setup");
 
 			CreateModelServerClient();
 		}
@@ -948,7 +948,7 @@ namespace PrinterSelect
         {
             string sQuery;
             bool result = true;
-            if (!sOldType.Equals(sNewType))
+            if (sOldType.Length > 0 && !sOldType.Equals(sNewType))
             {
                 DialogResult res;
                 StringBuilder bufStr = new StringBuilder(24);
@@ -1248,7 +1248,7 @@ namespace PrinterSelect
 							if (sNewModelerName.Equals(""))
 								PHModelerFile.RemovePhoneHomeModelerListEntry(sOldModelerName, RaldezaUtil.StrataDatadir);
 							else
-								PHModelerFile.UpdatePhoneHomeModelerListEntry(sOldModelerName, sNewModelerName, "TODO Get Type", "TODO Get IP", RaldezaUtil.StrataDatadir);
+								PHModelerFile.UpdatePhoneHomeModelerListEntry(sOldModelerName, sNewModelerName, _modColl.ModelerList[sNewModelerName].InternalModel, _modColl.ModelerList[sNewModelerName].IPAddress, RaldezaUtil.StrataDatadir);
 
 						}
 					}

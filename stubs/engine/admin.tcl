@@ -1,6 +1,6 @@
 # Stand-in for the product's native engine admindll.dll (printer administration). The printer is the folder
-# of ::adminIP under $RALDEZA_PRINTERS (common.tcl); the code names printers to this engine only by name,
-# so the address stays the default printer's, this machine.
+# of ::adminIP under $RALDEZA_PRINTERS (common.tcl); the code names printers to this engine only by name:
+# adminModelerChanged looks the current one up in modeler.setup (default: this machine).
 
 source [file join $::raldezaEngineDir engine common.tcl]
 
@@ -9,7 +9,12 @@ set ::serialNumber ""
 set ::defaultPW ""
 set ::adminRaldezaTimeData ""
 
+# adminModelerChanged: the printer addressed follows the current modeler (setVar currentModeler {<name>}).
 proc adminModelerChanged {name element} {
+    set ip [raldezaModelerIP $::currentModeler]
+    if {$ip ne ""} {
+        set ::adminIP $ip
+    }
     return ""
 }
 

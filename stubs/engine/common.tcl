@@ -179,6 +179,23 @@ proc raldezaPrinter {ip} {
     return $dir
 }
 
+# The IP of the printer named name in modeler.setup, "" when none. The program keeps modeler.setup in its
+# data folder under the common application data folder (Mono: /usr/share); the newest one that names it counts.
+proc raldezaModelerIP {name} {
+    set setups [concat [glob -nocomplain /usr/share/*/*/modelers/modeler.setup] [glob -nocomplain /usr/share/*/*/*/modelers/modeler.setup]]
+    foreach setup [lsort -command {apply {{a b} {expr {[file mtime $b] - [file mtime $a]}}}} $setups] {
+        set f [open $setup r]
+        set lines [split [read $f] \n]
+        close $f
+        foreach line $lines {
+            if {![catch {lindex $line 0} entry] && $entry eq $name && [llength $line] > 2} {
+                return [lindex $line 2]
+            }
+        }
+    }
+    return ""
+}
+
 proc raldezaUnable {ip} {
     return "Error: Unable to establish a connection to the printer at $ip"
 }

@@ -27,7 +27,12 @@ proc establishConnection {{ip ""}} {
     return [makeConnection $ip]
 }
 
+# currentModelerChanged: the connection follows the current modeler (setVar currentModeler {<name>}).
 proc currentModelerChanged {name element} {
+    set ip [raldezaModelerIP $::currentModeler]
+    if {$ip ne ""} {
+        set ::connectedIP $ip
+    }
     return ""
 }
 

@@ -43,6 +43,7 @@ namespace raldeza
 		private RandDOptions _rndOptions;
 		private StlSize _stlSize;
 		private ButtonPanelControl _buttonPanel;
+		private PrinterSelect.PrinterSelectControl _printerSelect;	// the printer status tab
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
 
@@ -74,10 +75,18 @@ namespace raldeza
 			_subjects.Add(_rndOptions);
 			_stlSize = new StlSize();
 			_subjects.Add(_stlSize);
+			_printerSelect = new PrinterSelect.PrinterSelectControl();
+			_printerSelect.Dock = DockStyle.Fill;
+			tabControl1.TabPages.Add(new TabPage("3D Printer"));
+			tabControl1.TabPages[tabControl1.TabPages.Count - 1].Controls.Add(_printerSelect);
+			_printerSelect.ExportSubjects(_subjects);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
 			_buttonPanel.ImportSubjects(_subjects);
+			_printerSelect.ImportSubjects(_subjects);
+			_printerSelect.initializeLists();
 
 			RestoreSettings();
+			_printerSelect.StartStatus();
 
 			// A command line left by an instance that did not reach us is stale.
 			File.Delete(CommandLinePath);
@@ -313,6 +322,7 @@ namespace raldeza
 					{
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
+						_printerSelect.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -348,6 +358,7 @@ namespace raldeza
 			{
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
+				_printerSelect.SaveSettings(bf, fs);
 			}
 		}
 
