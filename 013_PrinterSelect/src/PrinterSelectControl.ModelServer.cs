@@ -156,10 +156,10 @@ namespace PrinterSelect
 					ColumnFloat(drET, "modelMatlRemainingSpool"), ColumnFloat(drET, "supportMatlRemainingSpool"));
 
 				SetElapsedTimeText(ColumnText(drET, "jobElapsedTime"));
-				// timeRemaining is in seconds; shown as H:MM while a job builds
-				string sRemaining = "";
+				// timeRemaining is H:MM, or seconds; shown while a job builds
+				string sRemaining = (sJob.Length > 0) ? ColumnText(drET, "timeRemaining") : "";
 				int nRemaining;
-				if (sJob.Length > 0 && int.TryParse(ColumnText(drET, "timeRemaining"), NumberStyles.Integer, CultureInfo.InvariantCulture, out nRemaining))
+				if (int.TryParse(sRemaining, NumberStyles.Integer, CultureInfo.InvariantCulture, out nRemaining))
 				{
 					sRemaining = String.Format("{0}:{1:D2}", nRemaining / 3600, (nRemaining % 3600) / 60);
 				}
