@@ -53,6 +53,7 @@ namespace raldeza
 		private ToolStripMenuItem miOpenStl;
 		private ToolStripMenuItem miStlReport;
 		private ToolStripMenuItem miOptions;
+		private ToolStripMenuItem miStatusNotify;
 		private ToolStripSeparator toolStripSeparator1;
 		private ToolStripMenuItem miExit;
 		private OpenFileDialog openFileDialog1;
@@ -103,6 +104,7 @@ namespace raldeza
 			this.miOpenStl = new System.Windows.Forms.ToolStripMenuItem();
 			this.miStlReport = new System.Windows.Forms.ToolStripMenuItem();
 			this.miOptions = new System.Windows.Forms.ToolStripMenuItem();
+			this.miStatusNotify = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
 			this.miExit = new System.Windows.Forms.ToolStripMenuItem();
 			this._buttonPanel = new ButtonPanelControl();
@@ -132,6 +134,7 @@ namespace raldeza
 			this.miOpenStl,
 			this.miStlReport,
 			this.miOptions,
+			this.miStatusNotify,
 			this.toolStripSeparator1,
 			this.miExit});
 			this.miFile.Name = "miFile";
@@ -156,6 +159,12 @@ namespace raldeza
 			this.miOptions.Name = "miOptions";
 			this.miOptions.Text = "O&ptions...";
 			this.miOptions.Click += new System.EventHandler(this.miOptions_Click);
+			//
+			// miStatusNotify
+			//
+			this.miStatusNotify.Name = "miStatusNotify";
+			this.miStatusNotify.Text = "Status &Notification...";
+			this.miStatusNotify.Click += new System.EventHandler(this.miStatusNotify_Click);
 			//
 			// miExit
 			//
@@ -445,6 +454,11 @@ namespace raldeza
 			dlg.Dispose();
 		}
 
+		private void miStatusNotify_Click(object sender, EventArgs e)
+		{
+			_printerSelect.ShowStatusNotifyForm();
+		}
+
 		private void miExit_Click(object sender, EventArgs e)
 		{
 			Close();
@@ -473,6 +487,7 @@ namespace raldeza
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
 			tmrCommandLine.Stop();
+			_printerSelect.StopStatus();
 			base.OnFormClosed(e);
 			StopEngines();
 		}
