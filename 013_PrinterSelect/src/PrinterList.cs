@@ -238,8 +238,6 @@ namespace PrinterSelect
 			Modeler modeler = SelectedModeler();
 			if (modeler == null)
 				return;
-			if (RaiseModalMessage(String.Format("Delete the printer {0}?", modeler.Name), MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
-				return;
 			string sName = modeler.Name;
 			_modColl.ModelerList.Remove(sName);
 			string sCurrent = _currentModeler;
