@@ -64,6 +64,8 @@ namespace PrinterSelect
 
 			if (printerSettings.PrinterName != null && _modColl != null && _modColl.ModelerList.ContainsName(printerSettings.PrinterName))
 			{
+				// the printer of the last session replaces the one first loaded: no type change to confirm
+				_modelerInfo.SetModelerType(this, "");
 				this.set3DPrinterName(printerSettings.PrinterName);
 			}
 		}
