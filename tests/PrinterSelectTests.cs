@@ -22,6 +22,7 @@ namespace Tests
 
 		public PrinterSelectTests()
 		{
+			RaldezaUtil.SetCatalystEXFlag(true);
 			_dir = Path.Combine(Path.GetTempPath(), "ps013-" + Guid.NewGuid().ToString("N"));
 			_printers = Path.Combine(_dir, "printers");
 			Environment.SetEnvironmentVariable("RALDEZA_PRINTERS", _printers);

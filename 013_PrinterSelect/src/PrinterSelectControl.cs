@@ -1618,7 +1618,13 @@ namespace PrinterSelect
 			string sModelerTimeMsg = "";
 
 			threadID = System.Threading.Thread.CurrentThread.ManagedThreadId;
-
+			if (this.InvokeRequired)
+			{
+				// the status comes on the model server's thread: shown (and passed on to the subjects) on the window's
+				if (!this.IsDisposed)
+					this.BeginInvoke(new ModelServerTypes.ModelerStatusHandler(MyOnModelerStatus), new object[] {sModelerName, sFileName, sCmdResult, nCmdResultLength, bDataCached, sSource});
+				return;
+			}
 
 			Debug.WriteLine(String.Format("CATEX: [{0}] MyOnModelerStatus, {1} - [{2}], statusCount = {3}. len={4}", threadID, sModelerName, sCmdResult, Module1.v, nCmdResultLength));
 
