@@ -38,6 +38,16 @@ namespace Tests
 				ab.Save(name.Name + ".exe");
 				AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(config, name.Name + ".exe"));
 			}
+			SeedPrinters();
+		}
+
+		// The printer list of the tests that start the main window: the one printer that 013 seeds when there is
+		// none, this machine (the data folder is the machine's own and may hold another run's printers).
+		internal static void SeedPrinters()
+		{
+			string modelers = Path.Combine(RaldezaUtil.StrataDatadir, "modelers");
+			Directory.CreateDirectory(modelers);
+			File.WriteAllText(Path.Combine(modelers, "modeler.setup"), "{printer01} sst1230 127.0.0.1 {} {} {}\n");
 		}
 
 		static string DataDir

@@ -195,7 +195,7 @@ namespace PrinterSelect
 			_setModelMaterialDelegate = new SetModelMaterialTextDelegate(SetModelMaterialText);
 			_setSupportMaterialDelegate = new SetSupportMaterialTextDelegate(SetSupportMaterialText);
 			_selectedValueDelegate = new SelectedValueDelegate(() => cbcSelect3DPrinterName.SelectedValue);
-			_modelerSetupPath = String.Format("{0}\\modelers\\modeler.setup", _stratadatadir);
+			_modelerSetupPath = Path.Combine(Path.Combine(_stratadatadir, "modelers"), "modeler.setup");
 
 			CreateModelServerClient();
 		}
@@ -948,7 +948,7 @@ namespace PrinterSelect
         {
             string sQuery;
             bool result = true;
-            if (!sOldType.Equals(sNewType))
+            if (sOldType.Length > 0 && !sOldType.Equals(sNewType))
             {
                 DialogResult res;
                 StringBuilder bufStr = new StringBuilder(24);
@@ -1248,7 +1248,7 @@ namespace PrinterSelect
 							if (sNewModelerName.Equals(""))
 								PHModelerFile.RemovePhoneHomeModelerListEntry(sOldModelerName, RaldezaUtil.StrataDatadir);
 							else
-								PHModelerFile.UpdatePhoneHomeModelerListEntry(sOldModelerName, sNewModelerName, "TODO Get Type", "TODO Get IP", RaldezaUtil.StrataDatadir);
+								PHModelerFile.UpdatePhoneHomeModelerListEntry(sOldModelerName, sNewModelerName, _modColl.ModelerList[sNewModelerName].InternalModel, _modColl.ModelerList[sNewModelerName].IPAddress, RaldezaUtil.StrataDatadir);
 
 						}
 					}
@@ -1618,7 +1618,13 @@ namespace PrinterSelect
 			string sModelerTimeMsg = "";
 
 			threadID = System.Threading.Thread.CurrentThread.ManagedThreadId;
-
+			if (this.InvokeRequired)
+			{
+				// the status comes on the model server's thread: shown (and passed on to the subjects) on the window's
+				if (!this.IsDisposed)
+					this.BeginInvoke(new ModelServerTypes.ModelerStatusHandler(MyOnModelerStatus), new object[] {sModelerName, sFileName, sCmdResult, nCmdResultLength, bDataCached, sSource});
+				return;
+			}
 
 			Debug.WriteLine(String.Format("CATEX: [{0}] MyOnModelerStatus, {1} - [{2}], statusCount = {3}. len={4}", threadID, sModelerName, sCmdResult, Module1.v, nCmdResultLength));
 

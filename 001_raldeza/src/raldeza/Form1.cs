@@ -48,6 +48,7 @@ namespace raldeza
 		private StlSize _stlSize;
 		private ButtonPanelControl _buttonPanel;
 		private PrinterPreviewControl _printerPreview;
+		private PrinterSelect.PrinterSelectControl _printerSelect;	// the printer status tab
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
 		private TabPage tpOrient;
@@ -67,6 +68,7 @@ namespace raldeza
 		private ToolStripMenuItem miOpenStl;
 		private ToolStripMenuItem miStlReport;
 		private ToolStripMenuItem miOptions;
+		private ToolStripMenuItem miStatusNotify;
 		private ToolStripSeparator toolStripSeparator1;
 		private ToolStripMenuItem miExit;
 		private OpenFileDialog openFileDialog1;
@@ -88,6 +90,11 @@ namespace raldeza
 			_subjects.Add(_displayUnits);
 			_rndOptions = new RandDOptions();
 			_subjects.Add(_rndOptions);
+			_printerSelect = new PrinterSelect.PrinterSelectControl();
+			_printerSelect.Dock = DockStyle.Fill;
+			tabControl1.TabPages.Add(new TabPage("3D Printer"));
+			tabControl1.TabPages[tabControl1.TabPages.Count - 1].Controls.Add(_printerSelect);
+			_printerSelect.ExportSubjects(_subjects);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
 			_printerPreview.ExportSubjects(_subjects);
 			_orientPanel.ExportSubjects(_subjects);
@@ -105,12 +112,15 @@ namespace raldeza
 			}
 			_stlSize.StlSizeChangeEvent += new StlSize.StlSizeEventHandler(DisplayUnitChangeHandler);
 			_processHistory.ImportSubjects(_subjects);
+			_printerSelect.ImportSubjects(_subjects);
+			_printerSelect.initializeLists();
 
 			_partHistory = new ArrayList();
 			_buttonPanel.STLProcessCompleteEvent += new ButtonPanelControl.STLProcessCompleteEventHandler(STLProcessCompleteHandler);
 			RestoreSettings();
 			ShowPartSummary();
 			_processHistory.Visible = true;
+			_printerSelect.StartStatus();
 
 			// A command line left by an instance that did not reach us is stale.
 			File.Delete(CommandLinePath);
@@ -127,6 +137,7 @@ namespace raldeza
 			this.miOpenStl = new System.Windows.Forms.ToolStripMenuItem();
 			this.miStlReport = new System.Windows.Forms.ToolStripMenuItem();
 			this.miOptions = new System.Windows.Forms.ToolStripMenuItem();
+			this.miStatusNotify = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
 			this.miExit = new System.Windows.Forms.ToolStripMenuItem();
 			this._buttonPanel = new ButtonPanelControl();
@@ -166,6 +177,7 @@ namespace raldeza
 			this.miOpenStl,
 			this.miStlReport,
 			this.miOptions,
+			this.miStatusNotify,
 			this.toolStripSeparator1,
 			this.miExit});
 			this.miFile.Name = "miFile";
@@ -190,6 +202,12 @@ namespace raldeza
 			this.miOptions.Name = "miOptions";
 			this.miOptions.Text = "O&ptions...";
 			this.miOptions.Click += new System.EventHandler(this.miOptions_Click);
+			//
+			// miStatusNotify
+			//
+			this.miStatusNotify.Name = "miStatusNotify";
+			this.miStatusNotify.Text = "Status &Notification...";
+			this.miStatusNotify.Click += new System.EventHandler(this.miStatusNotify_Click);
 			//
 			// miExit
 			//
@@ -407,6 +425,7 @@ namespace raldeza
 						_printerOptions.RestoreSettings(bf, fs);
 						_partHistory.AddRange((ArrayList)bf.Deserialize(fs));
 						_processHistory.RestoreSettings(bf, fs);
+						_printerSelect.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -446,6 +465,7 @@ namespace raldeza
 				_printerOptions.SaveSettings(bf, fs);
 				bf.Serialize(fs, _partHistory);
 				_processHistory.SaveSettings(bf, fs);
+				_printerSelect.SaveSettings(bf, fs);
 			}
 		}
 
@@ -596,6 +616,11 @@ namespace raldeza
 			dlg.Dispose();
 		}
 
+		private void miStatusNotify_Click(object sender, EventArgs e)
+		{
+			_printerSelect.ShowStatusNotifyForm();
+		}
+
 		private void miExit_Click(object sender, EventArgs e)
 		{
 			Close();
@@ -633,6 +658,7 @@ namespace raldeza
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
 			tmrCommandLine.Stop();
+			_printerSelect.StopStatus();
 			base.OnFormClosed(e);
 			StopEngines();
 		}
