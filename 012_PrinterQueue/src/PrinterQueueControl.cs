@@ -184,6 +184,50 @@ namespace PrinterQueue
             }
         }
 
+        private void DisplayQueue(DataSet ds)
+        {
+            string ip = "";
+            int modCount = -1;
+            DateTime serverTime = new DateTime(1);
+
+            // a status that repeats the one shown changes nothing
+            if (ds.Tables.Contains("ExtractedStatus") && ds.Tables["ExtractedStatus"].Rows.Count != 0
+                && ds.Tables["ExtractedStatus"].Columns.Contains("currentModelerIP"))
+                ip = ds.Tables["ExtractedStatus"].Rows[0]["currentModelerIP"].ToString();
+            if (ds.Tables.Contains("General") && ds.Tables["General"].Rows.Count != 0)
+            {
+                DataRow genRow = ds.Tables["General"].Rows[0];
+                if (genRow.Table.Columns.Contains("modCount"))
+                    int.TryParse(genRow["modCount"].ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out modCount);
+                if (genRow.Table.Columns.Contains("serverTime"))
+                    DateTime.TryParse(genRow["serverTime"].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out serverTime);
+            }
+            if (modCount != -1 && gcBuildQueue.DataSource != null && ip == _curDisplayIP
+                && modCount == _curDisplayModCount && serverTime == _curDisplayServerTime)
+            {
+                _numSkippedStatusUpdates++;
+                return;
+            }
+            _curDisplayIP = ip;
+            _curDisplayModCount = modCount;
+            _curDisplayServerTime = serverTime;
+            _numSkippedStatusUpdates = 0;
+
+            // a cleared status, or one without a queue, shows an empty grid
+            _ds = ds;
+            DataTable queueTable = ds.Tables["QueueItem"];
+            if (queueTable == null)
+            {
+                queueTable = new DataTable(tsQueueStyle.MappingName);
+                foreach (DataGridColumnStyle column in tsQueueStyle.GridColumnStyles)
+                    queueTable.Columns.Add(column.MappingName);
+            }
+            DataView queueView = new DataView(queueTable);
+            queueView.AllowEdit = false;
+            queueView.AllowNew = false;
+            gcBuildQueue.DataSource = queueView;
+        }
+
         private DataSet GetQueueDataSet()
         {
             Stream xmlQueue;

@@ -334,6 +334,27 @@ proc raldezaXmlElement {name fields} {
     return "$out/>\n"
 }
 
+# The inline schema of the status XML: every table with its columns (tables: name columns ...), so that a
+# table without rows, an empty queue, still reaches the reader's DataSet. Cassette and QueueItem rows sit
+# in a Cassettes and a Queue element.
+proc raldezaXmlSchema {tables} {
+    set xml "<xs:schema id=\"Status\" xmlns=\"\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\"\
+        xmlns:msdata=\"urn:schemas-microsoft-com:xml-msdata\">\n<xs:element name=\"Status\" msdata:IsDataSet=\"true\">\
+        <xs:complexType><xs:choice minOccurs=\"0\" maxOccurs=\"unbounded\">\n"
+    foreach {name columns} $tables {
+        set element "<xs:element name=\"$name\" minOccurs=\"0\" maxOccurs=\"unbounded\"><xs:complexType>"
+        foreach column [lsort -unique $columns] {
+            append element "<xs:attribute name=\"$column\" type=\"xs:string\"/>"
+        }
+        append element "</xs:complexType></xs:element>"
+        if {[dict exists {Cassette Cassettes QueueItem Queue} $name]} {
+            set element "<xs:element name=\"[dict get {Cassette Cassettes QueueItem Queue} $name]\"><xs:complexType><xs:sequence>$element</xs:sequence></xs:complexType></xs:element>"
+        }
+        append xml $element \n
+    }
+    return "$xml</xs:choice></xs:complexType></xs:element>\n</xs:schema>\n"
+}
+
 proc raldeza_saveXmlStatus {file} {
     set dir [raldezaPrinter $::connectedIP]
     if {$dir eq ""} {
@@ -383,11 +404,13 @@ proc raldeza_saveXmlStatus {file} {
     if {$building && [dict exists $general elapsedBuildTime]} {
         set time [expr {$time - [dict get $general elapsedBuildTime]}]
     }
+    set queueColumns {warning jobName jobid owner submitTime estimatedBuildTime partTip supportTip partMatlName supportMatlName
+        partTotalMatl supportTotalMatl pack remainingPart remainingSupport completetime}
     set rows ""
     set i 0
     foreach job $jobs {
         set row [dict create warning [expr {$i == 0 && $building ? "01:Active" : ""}]]
-        foreach key {jobName jobid owner submitTime estimatedBuildTime partTip supportTip partMatlName supportMatlName partTotalMatl supportTotalMatl pack} {
+        foreach key [lrange $queueColumns 1 end-3] {
             dict set row $key [expr {[dict exists $job $key] ? [dict get $job $key] : ""}]
         }
         foreach side {0 1} total {partTotalMatl supportTotalMatl} used {partConsumed supportConsumed} {
@@ -406,24 +429,32 @@ proc raldeza_saveXmlStatus {file} {
         incr i
     }
 
-    set xml "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Status>\n"
-    append xml [raldezaXmlElement ExtractedStatus $extracted] [raldezaXmlElement General $general]
-    foreach {name body} $blocks {
+    set body [raldezaXmlElement ExtractedStatus $extracted][raldezaXmlElement General $general]
+    set tables [list ExtractedStatus [dict keys $extracted] General [dict keys $general]]
+    foreach {name block} $blocks {
         if {$name ni {general cassette previousJob currentJob queue}} {
-            append xml [raldezaXmlElement [expr {$name eq "mariner" ? "Mariner" : $name}] [raldezaFlat $body]]
+            set name [expr {$name eq "mariner" ? "Mariner" : $name}]
+            append body [raldezaXmlElement $name [raldezaFlat $block]]
+            lappend tables $name [dict keys [raldezaFlat $block]]
         }
     }
-    append xml "<Cassettes>\n"
+    append body "<Cassettes>\n"
+    set columns {}
     foreach c $cassettes {
-        append xml [raldezaXmlElement Cassette $c]
+        append body [raldezaXmlElement Cassette $c]
+        lappend columns {*}[dict keys $c]
     }
-    append xml "</Cassettes>\n"
+    append body "</Cassettes>\n"
+    lappend tables Cassette $columns
     foreach {name element} {currentJob MachineStatusCurrentJob previousJob MachineStatusPreviousJob} {
         if {[dict exists $blocks $name]} {
-            append xml [raldezaXmlElement $element [raldezaFlat [dict get $blocks $name]]]
+            append body [raldezaXmlElement $element [raldezaFlat [dict get $blocks $name]]]
+            lappend tables $element [dict keys [raldezaFlat [dict get $blocks $name]]]
         }
     }
-    append xml "<Queue>\n$rows</Queue>\n</Status>\n"
+    append body "<Queue>\n$rows</Queue>\n"
+    lappend tables QueueItem $queueColumns
+    set xml "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Status>\n[raldezaXmlSchema $tables]$body</Status>\n"
     set f [open $file w]
     fconfigure $f -encoding utf-8
     puts -nonewline $f $xml

@@ -45,6 +45,8 @@ namespace raldeza
 		private ButtonPanelControl _buttonPanel;
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
+		private TabPage tpQueue;
+		private PrinterQueue.PrinterQueueControl _printerQueue;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -75,7 +77,9 @@ namespace raldeza
 			_stlSize = new StlSize();
 			_subjects.Add(_stlSize);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
+			_printerQueue.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
+			_printerQueue.ImportSubjects(_subjects);
 
 			RestoreSettings();
 
@@ -99,6 +103,8 @@ namespace raldeza
 			this._buttonPanel = new ButtonPanelControl();
 			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
+			this.tpQueue = new System.Windows.Forms.TabPage();
+			this._printerQueue = new PrinterQueue.PrinterQueueControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -170,6 +176,18 @@ namespace raldeza
 			//
 			this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tabControl1.Name = "tabControl1";
+			this.tabControl1.TabPages.Add(this.tpQueue);
+			//
+			// tpQueue
+			//
+			this.tpQueue.Controls.Add(this._printerQueue);
+			this.tpQueue.Name = "tpQueue";
+			this.tpQueue.Text = "Queue";
+			//
+			// _printerQueue
+			//
+			this._printerQueue.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerQueue.Name = "_printerQueue";
 			//
 			// openFileDialog1
 			//
@@ -313,6 +331,7 @@ namespace raldeza
 					{
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
+						_printerQueue.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -348,6 +367,7 @@ namespace raldeza
 			{
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
+				_printerQueue.SaveSettings(bf, fs);
 			}
 		}
 
