@@ -61,6 +61,8 @@ namespace raldeza
 		private ProcessHistoryControl _processHistory;
 		private ArrayList _partHistory;	// PartSummaryInfo of each processed part, kept in the settings file
 		private PartSummaryInfo _partInfo;	// the last processed part
+		private TabPage tpQueue;
+		private PrinterQueue.PrinterQueueControl _printerQueue;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -99,6 +101,7 @@ namespace raldeza
 			_printerPreview.ExportSubjects(_subjects);
 			_orientPanel.ExportSubjects(_subjects);
 			_printerOptions.ExportSubjects(_subjects);
+			_printerQueue.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
 			_printerPreview.ImportSubjects(_subjects);
 			_orientPanel.ImportSubjects(_subjects);
@@ -114,6 +117,7 @@ namespace raldeza
 			_processHistory.ImportSubjects(_subjects);
 			_printerSelect.ImportSubjects(_subjects);
 			_printerSelect.initializeLists();
+			_printerQueue.ImportSubjects(_subjects);
 
 			_partHistory = new ArrayList();
 			_buttonPanel.STLProcessCompleteEvent += new ButtonPanelControl.STLProcessCompleteEventHandler(STLProcessCompleteHandler);
@@ -152,6 +156,8 @@ namespace raldeza
 			this._partSummary = new PartSummaryControl();
 			this.tpProcessHistory = new System.Windows.Forms.TabPage();
 			this._processHistory = new ProcessHistoryControl();
+			this.tpQueue = new System.Windows.Forms.TabPage();
+			this._printerQueue = new PrinterQueue.PrinterQueueControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -282,6 +288,18 @@ namespace raldeza
 			this.tpProcessHistory.Name = "tpProcessHistory";
 			this.tpProcessHistory.Text = "Processing History";
 			this._processHistory.ResizeProcessHistoryEvent += new ProcessHistoryControl.ResizeProcessHistoryEventHandler(this.PanelResize);
+			this.tabControl1.TabPages.Add(this.tpQueue);
+			//
+			// tpQueue
+			//
+			this.tpQueue.Controls.Add(this._printerQueue);
+			this.tpQueue.Name = "tpQueue";
+			this.tpQueue.Text = "Queue";
+			//
+			// _printerQueue
+			//
+			this._printerQueue.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerQueue.Name = "_printerQueue";
 			//
 			// openFileDialog1
 			//
@@ -426,6 +444,7 @@ namespace raldeza
 						_partHistory.AddRange((ArrayList)bf.Deserialize(fs));
 						_processHistory.RestoreSettings(bf, fs);
 						_printerSelect.RestoreSettings(bf, fs);
+						_printerQueue.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -466,6 +485,7 @@ namespace raldeza
 				bf.Serialize(fs, _partHistory);
 				_processHistory.SaveSettings(bf, fs);
 				_printerSelect.SaveSettings(bf, fs);
+				_printerQueue.SaveSettings(bf, fs);
 			}
 		}
 
