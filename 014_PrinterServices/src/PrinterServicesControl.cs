@@ -1930,7 +1930,6 @@ namespace PrinterServices
                             case ModelerState.PAUSED:
                                 RaldezaStatusBar.SetStatusText(_rmApp.GetString("PrinterServices.ErrorNoChangePrinting"), StatusMsgType.Error);
                                 return;
-                            case ModelerState.IDLE:
                             case ModelerState.WAITING_FOR_UPGRADE:
                             case ModelerState.IDLE_WITH_ERRORS:
                             case ModelerState.UNKNOWN_STATE:

@@ -84,7 +84,7 @@ proc sendFile {ip file user kind} {
     return ""
 }
 
-# sendScript purge: empties the printer's queue.
+# sendScript purge: empties the printer's job history (`joblog` in its folder).
 proc sendScript {script args} {
     set dir [raldezaPrinter $::adminIP]
     if {$dir eq ""} {
@@ -93,7 +93,7 @@ proc sendScript {script args} {
     if {$script ne "purge"} {
         return "Error: Unknown script $script"
     }
-    raldezaSetQueue $dir [raldezaReadStatus $dir] {}
+    close [open [file join $dir joblog] w]
     return ""
 }
 

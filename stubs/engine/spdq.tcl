@@ -334,12 +334,12 @@ proc raldezaXmlElement {name fields} {
     return "$out/>\n"
 }
 
-# The inline schema of the status XML: every table with its columns (tables: name columns ...), so that a
+# The inline schema of a status or job log XML (root element root): every table with its columns (tables: name columns ...), so that a
 # table without rows, an empty queue, still reaches the reader's DataSet. Cassette and QueueItem rows sit
 # in a Cassettes and a Queue element.
-proc raldezaXmlSchema {tables} {
-    set xml "<xs:schema id=\"Status\" xmlns=\"\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\"\
-        xmlns:msdata=\"urn:schemas-microsoft-com:xml-msdata\">\n<xs:element name=\"Status\" msdata:IsDataSet=\"true\">\
+proc raldezaXmlSchema {root tables} {
+    set xml "<xs:schema id=\"$root\" xmlns=\"\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\"\
+        xmlns:msdata=\"urn:schemas-microsoft-com:xml-msdata\">\n<xs:element name=\"$root\" msdata:IsDataSet=\"true\">\
         <xs:complexType><xs:choice minOccurs=\"0\" maxOccurs=\"unbounded\">\n"
     foreach {name columns} $tables {
         set element "<xs:element name=\"$name\" minOccurs=\"0\" maxOccurs=\"unbounded\"><xs:complexType>"
@@ -454,7 +454,7 @@ proc raldeza_saveXmlStatus {file} {
     }
     append body "<Queue>\n$rows</Queue>\n"
     lappend tables QueueItem $queueColumns
-    set xml "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Status>\n[raldezaXmlSchema $tables]$body</Status>\n"
+    set xml "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Status>\n[raldezaXmlSchema Status $tables]$body</Status>\n"
     set f [open $file w]
     fconfigure $f -encoding utf-8
     puts -nonewline $f $xml

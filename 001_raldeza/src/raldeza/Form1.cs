@@ -47,6 +47,8 @@ namespace raldeza
 		private TabControl tabControl1;
 		private TabPage tpQueue;
 		private PrinterQueue.PrinterQueueControl _printerQueue;
+		private TabPage tpServices;
+		private PrinterServices.PrinterServicesControl _printerServices;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -78,8 +80,10 @@ namespace raldeza
 			_subjects.Add(_stlSize);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
 			_printerQueue.ExportSubjects(_subjects);
+			_printerServices.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
 			_printerQueue.ImportSubjects(_subjects);
+			_printerServices.ImportSubjects(_subjects);
 
 			RestoreSettings();
 
@@ -105,6 +109,8 @@ namespace raldeza
 			this.tabControl1 = new System.Windows.Forms.TabControl();
 			this.tpQueue = new System.Windows.Forms.TabPage();
 			this._printerQueue = new PrinterQueue.PrinterQueueControl();
+			this.tpServices = new System.Windows.Forms.TabPage();
+			this._printerServices = new PrinterServices.PrinterServicesControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -177,6 +183,7 @@ namespace raldeza
 			this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tabControl1.Name = "tabControl1";
 			this.tabControl1.TabPages.Add(this.tpQueue);
+			this.tabControl1.TabPages.Add(this.tpServices);
 			//
 			// tpQueue
 			//
@@ -188,6 +195,18 @@ namespace raldeza
 			//
 			this._printerQueue.Dock = System.Windows.Forms.DockStyle.Fill;
 			this._printerQueue.Name = "_printerQueue";
+			//
+			// tpServices
+			//
+			this.tpServices.Controls.Add(this._printerServices);
+			this.tpServices.Name = "tpServices";
+			this.tpServices.Text = "Services";
+			//
+			// _printerServices
+			//
+			this._printerServices.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerServices.Name = "_printerServices";
+			this._printerServices.ResizePrinterHistoryEvent += new PrinterServices.PrinterServicesControl.ResizePrinterHistoryEventHandler(this.ResizePrinterHistoryHandler);
 			//
 			// openFileDialog1
 			//
@@ -332,6 +351,7 @@ namespace raldeza
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
 						_printerQueue.RestoreSettings(bf, fs);
+						_printerServices.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -368,6 +388,7 @@ namespace raldeza
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
 				_printerQueue.SaveSettings(bf, fs);
+				_printerServices.SaveSettings(bf, fs);
 			}
 		}
 
@@ -459,6 +480,23 @@ namespace raldeza
 			Close();
 		}
 		#endregion
+
+		// The services tab's printer history opens over the panels and goes back when it is closed.
+		private void ResizePrinterHistoryHandler(bool expand, string title, Control control)
+		{
+			control.Text = title;
+			control.Visible = expand;
+			if (expand)
+			{
+				control.Dock = DockStyle.Fill;
+				Controls.Add(control);
+				control.BringToFront();
+			}
+			else
+			{
+				_printerServices.Controls.Add(control);
+			}
+		}
 
 		protected override void OnShown(EventArgs e)
 		{

@@ -1,7 +1,7 @@
 namespace PrinterServices {
     using System.Runtime.InteropServices;
 
-    internal class NativeMethods {
+    internal class Module1 {
         [DllImport("insight.dll", CallingConvention=CallingConvention.Cdecl, CharSet=CharSet.Unicode)]
         public static extern bool isModelerVT2ClassChar([MarshalAs(UnmanagedType.LPWStr)] string wcModelerType);
         
