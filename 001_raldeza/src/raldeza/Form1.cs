@@ -63,6 +63,8 @@ namespace raldeza
 		private PartSummaryInfo _partInfo;	// the last processed part
 		private TabPage tpQueue;
 		private PrinterQueue.PrinterQueueControl _printerQueue;
+		private TabPage tpServices;
+		private PrinterServices.PrinterServicesControl _printerServices;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -102,6 +104,7 @@ namespace raldeza
 			_orientPanel.ExportSubjects(_subjects);
 			_printerOptions.ExportSubjects(_subjects);
 			_printerQueue.ExportSubjects(_subjects);
+			_printerServices.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
 			_printerPreview.ImportSubjects(_subjects);
 			_orientPanel.ImportSubjects(_subjects);
@@ -118,6 +121,7 @@ namespace raldeza
 			_printerSelect.ImportSubjects(_subjects);
 			_printerSelect.initializeLists();
 			_printerQueue.ImportSubjects(_subjects);
+			_printerServices.ImportSubjects(_subjects);
 
 			_partHistory = new ArrayList();
 			_buttonPanel.STLProcessCompleteEvent += new ButtonPanelControl.STLProcessCompleteEventHandler(STLProcessCompleteHandler);
@@ -158,6 +162,8 @@ namespace raldeza
 			this._processHistory = new ProcessHistoryControl();
 			this.tpQueue = new System.Windows.Forms.TabPage();
 			this._printerQueue = new PrinterQueue.PrinterQueueControl();
+			this.tpServices = new System.Windows.Forms.TabPage();
+			this._printerServices = new PrinterServices.PrinterServicesControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -289,6 +295,7 @@ namespace raldeza
 			this.tpProcessHistory.Text = "Processing History";
 			this._processHistory.ResizeProcessHistoryEvent += new ProcessHistoryControl.ResizeProcessHistoryEventHandler(this.PanelResize);
 			this.tabControl1.TabPages.Add(this.tpQueue);
+			this.tabControl1.TabPages.Add(this.tpServices);
 			//
 			// tpQueue
 			//
@@ -300,6 +307,18 @@ namespace raldeza
 			//
 			this._printerQueue.Dock = System.Windows.Forms.DockStyle.Fill;
 			this._printerQueue.Name = "_printerQueue";
+			//
+			// tpServices
+			//
+			this.tpServices.Controls.Add(this._printerServices);
+			this.tpServices.Name = "tpServices";
+			this.tpServices.Text = "Services";
+			//
+			// _printerServices
+			//
+			this._printerServices.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerServices.Name = "_printerServices";
+			this._printerServices.ResizePrinterHistoryEvent += new PrinterServices.PrinterServicesControl.ResizePrinterHistoryEventHandler(this.ResizePrinterHistoryHandler);
 			//
 			// openFileDialog1
 			//
@@ -445,6 +464,7 @@ namespace raldeza
 						_processHistory.RestoreSettings(bf, fs);
 						_printerSelect.RestoreSettings(bf, fs);
 						_printerQueue.RestoreSettings(bf, fs);
+						_printerServices.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -486,6 +506,7 @@ namespace raldeza
 				_processHistory.SaveSettings(bf, fs);
 				_printerSelect.SaveSettings(bf, fs);
 				_printerQueue.SaveSettings(bf, fs);
+				_printerServices.SaveSettings(bf, fs);
 			}
 		}
 
@@ -646,6 +667,23 @@ namespace raldeza
 			Close();
 		}
 		#endregion
+
+		// The services tab's printer history opens over the panels and goes back when it is closed.
+		private void ResizePrinterHistoryHandler(bool expand, string title, Control control)
+		{
+			control.Text = title;
+			control.Visible = expand;
+			if (expand)
+			{
+				control.Dock = DockStyle.Fill;
+				Controls.Add(control);
+				control.BringToFront();
+			}
+			else
+			{
+				_printerServices.Controls.Add(control);
+			}
+		}
 
 		protected override void OnShown(EventArgs e)
 		{
