@@ -27,7 +27,10 @@ namespace PackMethods
         UserCancel,
         InvalidFileName,
         MaxCountLimit,
-        NumberOfCodes
+        NumberOfCodes,
+        OneModelOK = Success, MissingCMBDimsOrPartCount = MissingCmb, CMBTypeMismatch = IncompatibleModeler, CMBModelFormulationIncompat = UnavailableMaterial, CMBLayerResolutionIncompat = IncompatibleLayerResolution, CMBModelTypeIncompat = IncompatiblePartMaterial, CMBSupportTypeIncompat = IncompatibleSupportMaterial, CMBPartTipSizeIncompat = IncompatiblePartTip, CMBSupportTipSizeIncompat = IncompatibleSupportTip, CMBBuildModeIncompat = IncompatibleBuildMode,
+        PartsOverlap = PartDoesNotFit, CannotFit = PartLargerThanEnvelope, PriorVersionCmb = PriorSWVersion, CouldNotConnectToModer = UnableToConnect, DownloadedStatusOnModeler = PrintFailed, CMBOutsideEnvelopeOrMissingEnvelope = OutOfEnvelope,
+        CMBXOutsideEnvelope = EnvelopeMaxX, CMBXYOutsideEnvelope = EnvelopeMinX, CMBYOutsideEnvelope = EnvelopeMaxY, CMBZOutsideEnvelope = EnvelopeMinY, CanceledByOperator = UserCancel, PartsNamesExceedLimit = InvalidFileName, ModelerMaxCount = MaxCountLimit
 	}
 
     public class PackCompatInfo
