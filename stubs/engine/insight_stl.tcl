@@ -58,6 +58,7 @@ proc stlAddFacet {v1 v2 v3} {
     set ::stlRawVolume [expr {$::stlRawVolume + ($x1*($y2*$z3 - $z2*$y3)
         - $y1*($x2*$z3 - $z2*$x3) + $z1*($x2*$y3 - $y2*$x3)) / 6.0}]
     incr ::stlFacets
+    lappend ::stlFacetList [list $v1 $v2 $v3]
 }
 
 proc openSTL {path} {
@@ -75,7 +76,9 @@ proc openSTL {path} {
     set ::stlMax {-1e30 -1e30 -1e30}
     set ::stlRawVolume 0.0
     set ::stlFacets 0
+    set ::stlFacetList {}
     set ::stlIsOpen false
+    set ::stlScale 1.0
     deleteSlices
 
     set size [string length $data]
@@ -128,6 +131,8 @@ proc openSTL {path} {
     set ::stlReport(memorySize) [expr {$size / 1024.0}]
 
     set ::stlPath $path
+    set ::stlOriginalFacets $::stlFacetList
+    set ::orientUndo {}
     set ::stlIsOpen true
     set ::stlSize [stlSizeInches [stlInchFactor]]
     set ::stlReport(baseStlSize) [stlSizeInches [expr {[stlInchFactor] / $::stlScale}]]
@@ -169,8 +174,8 @@ proc processSTL {cmbPath} {
     lassign [stlSizeInches $f] w d h
     set sliceHeight [expr {double($::sliceHeight)}]
     set numLayers [expr {max(1, int(ceil($h / $sliceHeight - 1e-9)))}]
-    set partVolume [expr {abs($::stlRawVolume) * $f * $f * $f}]
-    set supportVolume 0.0
+    set partVolume [raldezaPartVolume [expr {abs($::stlRawVolume) * $f * $f * $f}]]
+    set supportVolume [raldezaSupportVolume $w $d $sliceHeight]
     # stand-in estimate: one cubic inch an hour plus 10 s a layer
     set timeEstimate [expr {int($partVolume * 3600 + $numLayers * 10)}]
 

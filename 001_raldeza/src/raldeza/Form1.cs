@@ -10,6 +10,8 @@ using System.Text;
 using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
+using PrinterPreview;
+using PrinterOptions;
 
 namespace raldeza
 {
@@ -43,8 +45,13 @@ namespace raldeza
 		private RandDOptions _rndOptions;
 		private StlSize _stlSize;
 		private ButtonPanelControl _buttonPanel;
+		private PrinterPreviewControl _printerPreview;
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
+		private TabPage tpOrient;
+		private OrientPanel.OrientPanelControl _orientPanel;
+		private TabPage tpOptions;
+		private PrinterOptionsControl _printerOptions;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -74,8 +81,16 @@ namespace raldeza
 			_subjects.Add(_rndOptions);
 			_stlSize = new StlSize();
 			_subjects.Add(_stlSize);
+			_stlSize.StlSizeChangeEvent += new StlSize.StlSizeEventHandler(DisplayUnitChangeHandler);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
+			_printerPreview.ExportSubjects(_subjects);
+			_orientPanel.ExportSubjects(_subjects);
+			_printerOptions.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
+			_printerPreview.ImportSubjects(_subjects);
+			_orientPanel.ImportSubjects(_subjects);
+			_printerOptions.ImportSubjects(_subjects);
+			_printerOptions.initializeDisplayValues();
 
 			RestoreSettings();
 
@@ -97,11 +112,17 @@ namespace raldeza
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
 			this.miExit = new System.Windows.Forms.ToolStripMenuItem();
 			this._buttonPanel = new ButtonPanelControl();
+			this._printerPreview = new PrinterPreviewControl();
 			this.splitContainer1 = new System.Windows.Forms.SplitContainer();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
+			this.tpOrient = new System.Windows.Forms.TabPage();
+			this._orientPanel = new OrientPanel.OrientPanelControl();
+			this.tpOptions = new System.Windows.Forms.TabPage();
+			this._printerOptions = new PrinterOptionsControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
+			this.splitContainer1.Panel1.SuspendLayout();
 			this.splitContainer1.Panel2.SuspendLayout();
 			this.splitContainer1.SuspendLayout();
 			this.SuspendLayout();
@@ -159,10 +180,16 @@ namespace raldeza
 			this._buttonPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this._buttonPanel.Name = "_buttonPanel";
 			//
+			// _printerPreview
+			//
+			this._printerPreview.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerPreview.Name = "_printerPreview";
+			//
 			// splitContainer1
 			//
 			this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.splitContainer1.Name = "splitContainer1";
+			this.splitContainer1.Panel1.Controls.Add(this._printerPreview);
 			this.splitContainer1.Panel2.Controls.Add(this.tabControl1);
 			this.splitContainer1.SplitterDistance = 400;
 			//
@@ -170,6 +197,32 @@ namespace raldeza
 			//
 			this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tabControl1.Name = "tabControl1";
+			this.tabControl1.Controls.Add(this.tpOrient);
+			this.tabControl1.Controls.Add(this.tpOptions);
+			//
+			// tpOrient
+			//
+			this.tpOrient.Controls.Add(this._orientPanel);
+			this.tpOrient.Name = "tpOrient";
+			this.tpOrient.Text = "Orient";
+			//
+			// _orientPanel
+			//
+			this._orientPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._orientPanel.Name = "_orientPanel";
+			this._printerPreview.LButtonUpEvent += new PrinterPreviewControl.LButtonUpEventHandler(this._orientPanel.LButtonUpHandler);
+			this._printerPreview.MButtonUpEvent += new PrinterPreviewControl.MButtonUpEventHandler(this._orientPanel.MButtonUpHandler);
+			//
+			// tpOptions
+			//
+			this.tpOptions.Controls.Add(this._printerOptions);
+			this.tpOptions.Name = "tpOptions";
+			this.tpOptions.Text = "Options";
+			//
+			// _printerOptions
+			//
+			this._printerOptions.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerOptions.Name = "_printerOptions";
 			//
 			// openFileDialog1
 			//
@@ -193,6 +246,7 @@ namespace raldeza
 			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.menuStrip1.ResumeLayout(false);
 			this.menuStrip1.PerformLayout();
+			this.splitContainer1.Panel1.ResumeLayout(false);
 			this.splitContainer1.Panel2.ResumeLayout(false);
 			this.splitContainer1.ResumeLayout(false);
 			this.ResumeLayout(false);
@@ -292,6 +346,9 @@ namespace raldeza
 		private void EngineStlSizeChange(float x, float y, float z)
 		{
 			_stlSize.SetSize(this, new float[] { x, y, z });
+			// the model view's STL size panel shows the size in the display units
+			PrinterPreviewControl.StaticSetStlSize((float)_displayUnits.LengthToDisplayUnits(x),
+				(float)_displayUnits.LengthToDisplayUnits(y), (float)_displayUnits.LengthToDisplayUnits(z));
 		}
 		#endregion
 
@@ -313,6 +370,7 @@ namespace raldeza
 					{
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
+						_printerOptions.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -348,6 +406,7 @@ namespace raldeza
 			{
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
+				_printerOptions.SaveSettings(bf, fs);
 			}
 		}
 
@@ -375,6 +434,7 @@ namespace raldeza
 			_buttonPanel.StlPath = path;
 			_stlSize.SetScale(this, 1f, false);	// a new STL opens at full scale
 			miStlReport.Enabled = true;
+			_orientPanel.StlOpenEventHandler();
 			ShowStlSize();
 		}
 
@@ -448,8 +508,17 @@ namespace raldeza
 				_splash.Close();
 				_splash = null;
 			}
+			_printerPreview.initializeGL();
 			if (_commandLine.Length != 0)
 				OpenStl(_commandLine);
+		}
+
+		// The model view's keys: view presets, pan, rotate, zoom and layers
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			if (_printerPreview.ProcessAccelKey(msg, keyData))
+				return true;
+			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
 		protected override void OnFormClosing(FormClosingEventArgs e)
