@@ -46,6 +46,7 @@ namespace raldeza
 		private StlSize _stlSize;
 		private ButtonPanelControl _buttonPanel;
 		private PrinterPreviewControl _printerPreview;
+		private PrinterSelect.PrinterSelectControl _printerSelect;	// the printer status tab
 		private SplitContainer splitContainer1;	// the model view on the left, the tabs on the right
 		private TabControl tabControl1;
 		private TabPage tpOrient;
@@ -82,6 +83,11 @@ namespace raldeza
 			_stlSize = new StlSize();
 			_subjects.Add(_stlSize);
 			_stlSize.StlSizeChangeEvent += new StlSize.StlSizeEventHandler(DisplayUnitChangeHandler);
+			_printerSelect = new PrinterSelect.PrinterSelectControl();
+			_printerSelect.Dock = DockStyle.Fill;
+			tabControl1.TabPages.Add(new TabPage("3D Printer"));
+			tabControl1.TabPages[tabControl1.TabPages.Count - 1].Controls.Add(_printerSelect);
+			_printerSelect.ExportSubjects(_subjects);
 			// each panel's ExportSubjects adds here; then every panel imports the whole list
 			_printerPreview.ExportSubjects(_subjects);
 			_orientPanel.ExportSubjects(_subjects);
@@ -91,8 +97,11 @@ namespace raldeza
 			_orientPanel.ImportSubjects(_subjects);
 			_printerOptions.ImportSubjects(_subjects);
 			_printerOptions.initializeDisplayValues();
+			_printerSelect.ImportSubjects(_subjects);
+			_printerSelect.initializeLists();
 
 			RestoreSettings();
+			_printerSelect.StartStatus();
 
 			// A command line left by an instance that did not reach us is stale.
 			File.Delete(CommandLinePath);
@@ -371,6 +380,7 @@ namespace raldeza
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
 						_printerOptions.RestoreSettings(bf, fs);
+						_printerSelect.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -407,6 +417,7 @@ namespace raldeza
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
 				_printerOptions.SaveSettings(bf, fs);
+				_printerSelect.SaveSettings(bf, fs);
 			}
 		}
 
