@@ -12,6 +12,7 @@ using ButtonPanel;
 using commonnet;
 using PrinterPreview;
 using PrinterOptions;
+using PrinterPacking;
 
 namespace raldeza
 {
@@ -53,6 +54,8 @@ namespace raldeza
 		private OrientPanel.OrientPanelControl _orientPanel;
 		private TabPage tpOptions;
 		private PrinterOptionsControl _printerOptions;
+		private TabPage tpPack;
+		private PrinterPackingControl _printerPacking;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -92,6 +95,7 @@ namespace raldeza
 			_printerPreview.ExportSubjects(_subjects);
 			_orientPanel.ExportSubjects(_subjects);
 			_printerOptions.ExportSubjects(_subjects);
+			_printerPacking.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
 			_printerPreview.ImportSubjects(_subjects);
 			_orientPanel.ImportSubjects(_subjects);
@@ -99,6 +103,10 @@ namespace raldeza
 			_printerOptions.initializeDisplayValues();
 			_printerSelect.ImportSubjects(_subjects);
 			_printerSelect.initializeLists();
+			_printerPacking.ImportSubjects(_subjects);
+			_printerPacking.AddToScheduleEvent += new PrinterPackingControl.AddToScheduleHandler(AddToSchedule);
+			ButtonPanelControl.AddToPackEvent += new ButtonPanelControl.AddToPackEventHandler(ShowPack);
+			tabControl1_SelectedIndexChanged(this, EventArgs.Empty);
 
 			RestoreSettings();
 			_printerSelect.StartStatus();
@@ -128,6 +136,8 @@ namespace raldeza
 			this._orientPanel = new OrientPanel.OrientPanelControl();
 			this.tpOptions = new System.Windows.Forms.TabPage();
 			this._printerOptions = new PrinterOptionsControl();
+			this.tpPack = new System.Windows.Forms.TabPage();
+			this._printerPacking = new PrinterPackingControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -232,6 +242,16 @@ namespace raldeza
 			//
 			this._printerOptions.Dock = System.Windows.Forms.DockStyle.Fill;
 			this._printerOptions.Name = "_printerOptions";
+			this.tabControl1.TabPages.Add(this.tpPack);
+			this.tabControl1.SelectedIndexChanged += new System.EventHandler(this.tabControl1_SelectedIndexChanged);
+			//
+			// tpPack
+			//
+			this.tpPack.Controls.Add(this._printerPacking);
+			this.tpPack.Name = "tpPack";
+			this.tpPack.Text = "Pack";
+			this._printerPacking.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerPacking.Name = "_printerPacking";
 			//
 			// openFileDialog1
 			//
@@ -381,6 +401,7 @@ namespace raldeza
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
 						_printerOptions.RestoreSettings(bf, fs);
 						_printerSelect.RestoreSettings(bf, fs);
+						_printerPacking.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -418,6 +439,7 @@ namespace raldeza
 				// the panels' SaveSettings(bf, fs) follow
 				_printerOptions.SaveSettings(bf, fs);
 				_printerSelect.SaveSettings(bf, fs);
+				_printerPacking.SaveSettings(bf, fs);
 			}
 		}
 
@@ -511,6 +533,28 @@ namespace raldeza
 		}
 		#endregion
 
+		#region Pack
+		// The button panel shows the pack buttons (Download, Schedule, Clear) on the pack tab.
+		private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			_buttonPanel.Context = (tabControl1.SelectedTab == tpPack) ? CommandContext.PackOpt : CommandContext.StlOpt;
+		}
+
+		// Add to Pack (the pack panel handled it first): the pack tab shows the parts.
+		private bool ShowPack(string cmbPath, int copies, int partID)
+		{
+			if (_printerPacking.getPackCount() > 0)
+				tabControl1.SelectedTab = tpPack;
+			return true;
+		}
+
+		// Schedule: the merged pack job is ready for the printer's schedule.
+		private void AddToSchedule(string jobPath)
+		{
+			RaldezaStatusBar.SetStatusText(string.Format("Scheduled {0}", jobPath), StatusMsgType.Info);
+		}
+		#endregion
+
 		protected override void OnShown(EventArgs e)
 		{
 			base.OnShown(e);
@@ -524,9 +568,11 @@ namespace raldeza
 				OpenStl(_commandLine);
 		}
 
-		// The model view's keys: view presets, pan, rotate, zoom and layers
+		// The model view's keys: view presets, pan, rotate, zoom and layers; Delete on the pack tab removes the selected parts
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
+			if (tabControl1.SelectedTab == tpPack && _printerPacking.ProcessAccelKey(ref msg, keyData))
+				return true;
 			if (_printerPreview.ProcessAccelKey(msg, keyData))
 				return true;
 			return base.ProcessCmdKey(ref msg, keyData);
@@ -542,6 +588,7 @@ namespace raldeza
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
 			tmrCommandLine.Stop();
+			ButtonPanelControl.AddToPackEvent -= new ButtonPanelControl.AddToPackEventHandler(ShowPack);
 			base.OnFormClosed(e);
 			StopEngines();
 		}
