@@ -101,9 +101,9 @@ namespace raldeza
 			_orientPanel.ImportSubjects(_subjects);
 			_printerOptions.ImportSubjects(_subjects);
 			_printerOptions.initializeDisplayValues();
+			_printerPacking.ImportSubjects(_subjects);
 			_printerSelect.ImportSubjects(_subjects);
 			_printerSelect.initializeLists();
-			_printerPacking.ImportSubjects(_subjects);
 			_printerPacking.AddToScheduleEvent += new PrinterPackingControl.AddToScheduleHandler(AddToSchedule);
 			ButtonPanelControl.AddToPackEvent += new ButtonPanelControl.AddToPackEventHandler(ShowPack);
 			tabControl1_SelectedIndexChanged(this, EventArgs.Empty);
