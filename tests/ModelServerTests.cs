@@ -170,6 +170,10 @@ namespace Tests
 				_status.Subscribe("printer01");
 				Assert.True(WaitForState("printer01", "Idle", 10000));
 				Assert.True(WaitForState("printer02", "Idle", 10000));
+				while (smtp.WaitForMail(500) != null)
+				{
+					// a notice of the printers coming up, before this test's changes
+				}
 
 				SetPrinterState("127.0.0.2", "Building");
 				Assert.True(WaitForState("printer02", "Building", 3000));

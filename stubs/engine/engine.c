@@ -5,6 +5,10 @@
  * code declares from them.  Each engine is one Tcl interpreter that sources
  * <folder of the .so>/engine/<insight|spdq|admin>.tcl; the commands the code sends are
  * procs in those scripts.  Strings cross as UTF-16 (what Mono passes for LPWStr).
+ * Tcl allows an interpreter only on the thread that made it, while the program calls from
+ * several (the window, ButtonPanel's nonBlockingCommand workers, the printer status thread):
+ * every call runs on one Tcl thread of this file, and the callbacks the scripts make
+ * (progress, interrupted, STL size) run back on the calling thread, which may call in again.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -26,25 +30,124 @@ static const char *scriptName[ENGINES] = { "insight", "spdq", "admin" };
 
 typedef struct {
 	Tcl_Interp *interp;
-	Tcl_ThreadId owner;
 	ProgressFn progress;
 	InterruptedFn interrupted;
 } Engine;
 
-/* One lock for the three engines: Tcl runs on one thread at a time, whichever thread calls
-   (the window, ButtonPanel's nonBlockingCommand worker, the printer status thread). */
-static pthread_mutex_t tclLock;
 static Engine engine[ENGINES];
 static StlSizeFn stlSizeCallback;
 static pthread_once_t once = PTHREAD_ONCE_INIT;
 
+/* ---- the Tcl thread ---- */
+
+typedef struct Job {
+	void (*fn)(void *);
+	void *arg;
+	pthread_t caller;
+	int done;
+	struct Job *next;
+} Job;
+
+typedef struct {	/* a callback of the scripts, run on the caller's thread */
+	void (*fn)(void *);
+	void *arg;
+	pthread_t caller;
+	int done;
+} Callback;
+
+static pthread_mutex_t mutex = PTHREAD_MUTEX_INITIALIZER;
+static pthread_cond_t changed = PTHREAD_COND_INITIALIZER;
+static pthread_t tclThread;
+static Job *queue;		/* calls waiting for the Tcl thread */
+static int depth;		/* calls running on it, nested ones included */
+static pthread_t owner;		/* whose call runs (depth > 0): only its calls may nest */
+static Callback *callback;	/* waiting for its caller to take it */
+
+/* On the Tcl thread, mutex held: runs one call it may take now; 0 when there is none. */
+static int runJob(void)
+{
+	Job **p, *j;
+	pthread_t outer = owner;
+	for (p = &queue; *p != NULL; p = &(*p)->next)
+		if (depth == 0 || pthread_equal((*p)->caller, owner))
+			break;
+	if ((j = *p) == NULL)
+		return 0;
+	*p = j->next;
+	owner = j->caller;
+	depth++;
+	pthread_mutex_unlock(&mutex);
+	j->fn(j->arg);
+	pthread_mutex_lock(&mutex);
+	depth--;
+	owner = outer;
+	j->done = 1;
+	pthread_cond_broadcast(&changed);
+	return 1;
+}
+
+static void *tclMain(void *unused)
+{
+	Tcl_FindExecutable(NULL);
+	pthread_mutex_lock(&mutex);
+	for (;;)
+		if (!runJob())
+			pthread_cond_wait(&changed, &mutex);
+	return NULL;
+}
+
 static void initOnce(void)
 {
-	pthread_mutexattr_t attr;
-	pthread_mutexattr_init(&attr);
-	pthread_mutexattr_settype(&attr, PTHREAD_MUTEX_RECURSIVE);
-	pthread_mutex_init(&tclLock, &attr);
-	Tcl_FindExecutable(NULL);
+	pthread_create(&tclThread, NULL, tclMain, NULL);
+}
+
+/* Runs fn(arg) on the Tcl thread and waits, meanwhile running the callbacks it hands back. */
+static void runOnTcl(void (*fn)(void *), void *arg)
+{
+	Job j;
+	Job **p;
+	pthread_once(&once, initOnce);
+	j.fn = fn;
+	j.arg = arg;
+	j.caller = pthread_self();
+	j.done = 0;
+	j.next = NULL;
+	pthread_mutex_lock(&mutex);
+	for (p = &queue; *p != NULL; p = &(*p)->next)
+		;
+	*p = &j;
+	pthread_cond_broadcast(&changed);
+	while (!j.done) {
+		if (callback != NULL && pthread_equal(callback->caller, j.caller)) {
+			Callback *c = callback;
+			callback = NULL;
+			pthread_mutex_unlock(&mutex);
+			c->fn(c->arg);
+			pthread_mutex_lock(&mutex);
+			c->done = 1;
+			pthread_cond_broadcast(&changed);
+		} else {
+			pthread_cond_wait(&changed, &mutex);
+		}
+	}
+	pthread_mutex_unlock(&mutex);
+}
+
+/* On the Tcl thread: runs fn(arg) on the thread whose call runs, taking its nested calls meanwhile. */
+static void runOnCaller(void (*fn)(void *), void *arg)
+{
+	Callback c;
+	c.fn = fn;
+	c.arg = arg;
+	c.caller = owner;
+	c.done = 0;
+	pthread_mutex_lock(&mutex);
+	callback = &c;
+	pthread_cond_broadcast(&changed);
+	while (!c.done)
+		if (!runJob())
+			pthread_cond_wait(&changed, &mutex);
+	pthread_mutex_unlock(&mutex);
 }
 
 /* Copies a Tcl value into the caller's UTF-16 buffer: at most length chars with the NUL. */
@@ -72,59 +175,86 @@ static int engineOf(ClientData cd)
 	return (int)(intptr_t)cd;
 }
 
+typedef struct {	/* the arguments of a callback */
+	int e, pct, r;
+	const uint16_t *msg;
+	float size[3];
+} CallbackArgs;
+
+static void progressOnCaller(void *p)
+{
+	CallbackArgs *a = p;
+	if (engine[a->e].progress)
+		engine[a->e].progress(a->pct, a->msg);
+}
+
+static void interruptedOnCaller(void *p)
+{
+	CallbackArgs *a = p;
+	a->r = engine[a->e].interrupted ? engine[a->e].interrupted() : 0;
+}
+
+static void stlSizeOnCaller(void *p)
+{
+	CallbackArgs *a = p;
+	if (stlSizeCallback)
+		stlSizeCallback(a->size[0], a->size[1], a->size[2]);
+}
+
 /* raldezaProgress pct msg */
 static int progressCmd(ClientData cd, Tcl_Interp *interp, int objc, Tcl_Obj *const objv[])
 {
-	int pct;
-	ProgressFn fn = engine[engineOf(cd)].progress;
+	CallbackArgs a;
 	if (objc != 3) {
 		Tcl_WrongNumArgs(interp, 1, objv, "pct msg");
 		return TCL_ERROR;
 	}
-	if (Tcl_GetIntFromObj(interp, objv[1], &pct) != TCL_OK)
+	if (Tcl_GetIntFromObj(interp, objv[1], &a.pct) != TCL_OK)
 		return TCL_ERROR;
-	if (fn)
-		fn(pct, (const uint16_t *)Tcl_GetUnicode(objv[2]));
+	a.e = engineOf(cd);
+	a.msg = (const uint16_t *)Tcl_GetUnicode(objv[2]);
+	runOnCaller(progressOnCaller, &a);
 	return TCL_OK;
 }
 
 /* raldezaInterrupted */
 static int interruptedCmd(ClientData cd, Tcl_Interp *interp, int objc, Tcl_Obj *const objv[])
 {
-	InterruptedFn fn = engine[engineOf(cd)].interrupted;
-	Tcl_SetObjResult(interp, Tcl_NewIntObj(fn ? fn() : 0));
+	CallbackArgs a;
+	a.e = engineOf(cd);
+	runOnCaller(interruptedOnCaller, &a);
+	Tcl_SetObjResult(interp, Tcl_NewIntObj(a.r));
 	return TCL_OK;
 }
 
 /* raldezaStlSize x y z */
 static int stlSizeCmd(ClientData cd, Tcl_Interp *interp, int objc, Tcl_Obj *const objv[])
 {
-	double v[3];
+	double v;
 	int i;
+	CallbackArgs a;
 	if (objc != 4) {
 		Tcl_WrongNumArgs(interp, 1, objv, "x y z");
 		return TCL_ERROR;
 	}
-	for (i = 0; i < 3; i++)
-		if (Tcl_GetDoubleFromObj(interp, objv[i + 1], &v[i]) != TCL_OK)
+	for (i = 0; i < 3; i++) {
+		if (Tcl_GetDoubleFromObj(interp, objv[i + 1], &v) != TCL_OK)
 			return TCL_ERROR;
-	if (stlSizeCallback)
-		stlSizeCallback((float)v[0], (float)v[1], (float)v[2]);
+		a.size[i] = (float)v;
+	}
+	runOnCaller(stlSizeOnCaller, &a);
 	return TCL_OK;
 }
 
-/* Creates the engine's interpreter on first use and locks the engine; unlock() after. */
+/* On the Tcl thread: the engine's interpreter, made on first use; unlock() after. */
 static Tcl_Interp *lock(int e)
 {
 	Engine *en = &engine[e];
-	pthread_once(&once, initOnce);
-	pthread_mutex_lock(&tclLock);
 	if (en->interp == NULL) {
 		Dl_info info;
 		Tcl_Obj *dir, *script;
 		char *slash;
 		en->interp = Tcl_CreateInterp();
-		en->owner = Tcl_GetCurrentThread();
 		if (Tcl_Init(en->interp) != TCL_OK)
 			fprintf(stderr, "engine stand-in: %s\n", Tcl_GetStringResult(en->interp));
 		Tcl_CreateObjCommand(en->interp, "raldezaProgress", progressCmd, (ClientData)(intptr_t)e, NULL);
@@ -154,7 +284,6 @@ static Tcl_Interp *lock(int e)
 
 static void unlock(int e)
 {
-	pthread_mutex_unlock(&tclLock);
 }
 
 static void doCmd(int e, const uint16_t *cmd, uint16_t *result, int length)
@@ -193,32 +322,72 @@ static int startEngine(int e)
 
 static void exitEngine(int e)
 {
-	pthread_once(&once, initOnce);
-	pthread_mutex_lock(&tclLock);
 	if (engine[e].interp != NULL) {
-		/* Tcl deletes an interpreter only on the thread that made it; from another one it is left. */
-		if (engine[e].owner == Tcl_GetCurrentThread())
-			Tcl_DeleteInterp(engine[e].interp);
+		Tcl_DeleteInterp(engine[e].interp);
 		engine[e].interp = NULL;
 	}
-	pthread_mutex_unlock(&tclLock);
+}
+
+/* ---- the exported calls: each runs its body (a *OnTcl function) on the Tcl thread ---- */
+
+typedef struct {
+	int e, n, r, length, timeout;
+	const uint16_t *a, *b;
+	const char *name;
+	uint16_t *out;
+	const int *in;
+	int *outs;
+	void *info;
+} Call;
+
+static void doCmdOnTcl(void *p)
+{
+	Call *c = p;
+	doCmd(c->e, c->a, c->out, c->length);
+}
+
+static void startOnTcl(void *p)
+{
+	startEngine(((Call *)p)->e);
+}
+
+static void exitOnTcl(void *p)
+{
+	exitEngine(((Call *)p)->e);
+}
+
+static void onTcl(int e, void (*fn)(void *))
+{
+	Call c;
+	c.e = e;
+	runOnTcl(fn, &c);
+}
+
+static void cmdOnTcl(int e, const uint16_t *cmd, uint16_t *result, int length)
+{
+	Call c;
+	c.e = e;
+	c.a = cmd;
+	c.out = result;
+	c.length = length;
+	runOnTcl(doCmdOnTcl, &c);
 }
 
 /* ---- commands ---- */
 
-void doInsightCmd(const uint16_t *cmd, uint16_t *result, int length) { doCmd(INSIGHT, cmd, result, length); }
-void doSpdqCmd(const uint16_t *cmd, uint16_t *result, int length) { doCmd(SPDQ, cmd, result, length); }
-void doAdminCmd(const uint16_t *cmd, uint16_t *result, int length) { doCmd(ADMIN, cmd, result, length); }
+void doInsightCmd(const uint16_t *cmd, uint16_t *result, int length) { cmdOnTcl(INSIGHT, cmd, result, length); }
+void doSpdqCmd(const uint16_t *cmd, uint16_t *result, int length) { cmdOnTcl(SPDQ, cmd, result, length); }
+void doAdminCmd(const uint16_t *cmd, uint16_t *result, int length) { cmdOnTcl(ADMIN, cmd, result, length); }
 
 /* ---- start, exit, callbacks ---- */
 
-int insightMain(int argc, uint16_t **argv) { return startEngine(INSIGHT); }
-int spdqMain(int argc, uint16_t **argv) { return startEngine(SPDQ); }
-int adminMain(int argc, uint16_t **argv) { return startEngine(ADMIN); }
+int insightMain(int argc, uint16_t **argv) { onTcl(INSIGHT, startOnTcl); return 0; }
+int spdqMain(int argc, uint16_t **argv) { onTcl(SPDQ, startOnTcl); return 0; }
+int adminMain(int argc, uint16_t **argv) { onTcl(ADMIN, startOnTcl); return 0; }
 
-void insightExit(void) { exitEngine(INSIGHT); }
-void spdqExit(void) { exitEngine(SPDQ); }
-void adminExit(void) { exitEngine(ADMIN); }
+void insightExit(void) { onTcl(INSIGHT, exitOnTcl); }
+void spdqExit(void) { onTcl(SPDQ, exitOnTcl); }
+void adminExit(void) { onTcl(ADMIN, exitOnTcl); }
 
 void SetInsightProgressCallback(ProgressFn fn) { engine[INSIGHT].progress = fn; }
 void SetSpdqProgressCallback(ProgressFn fn) { engine[SPDQ].progress = fn; }
@@ -230,15 +399,25 @@ void SetStlSizeCallback(StlSizeFn fn) { stlSizeCallback = fn; }
 /* ---- insight queries ---- */
 
 /* The value of ::insightString(<name>) if set, else name. */
-void getInsightString(const uint16_t *name, uint16_t *out, int length)
+static void insightStringOnTcl(void *p)
 {
+	Call *c = p;
 	Tcl_Interp *interp = lock(INSIGHT);
-	Tcl_Obj *key = wideObj(name), *value;
+	Tcl_Obj *key = wideObj(c->a), *value;
 	Tcl_IncrRefCount(key);
 	value = Tcl_GetVar2Ex(interp, "::insightString", Tcl_GetString(key), TCL_GLOBAL_ONLY);
-	copyOut(value ? value : key, out, length);
+	copyOut(value ? value : key, c->out, c->length);
 	Tcl_DecrRefCount(key);
 	unlock(INSIGHT);
+}
+
+void getInsightString(const uint16_t *name, uint16_t *out, int length)
+{
+	Call c;
+	c.a = name;
+	c.out = out;
+	c.length = length;
+	runOnTcl(insightStringOnTcl, &c);
 }
 
 typedef struct {
@@ -279,8 +458,9 @@ static void reportList(Tcl_Interp *interp, const char *field, double *out)
 }
 
 /* Fills the report from ::stlReport(<field>); the two strings go into the caller's 256-char buffers. */
-void getStlReportInfo(StlReportInfo *info)
+static void stlReportOnTcl(void *p)
 {
+	StlReportInfo *info = ((Call *)p)->info;
 	Tcl_Interp *interp = lock(INSIGHT);
 	int i;
 	copyOut(Tcl_GetVar2Ex(interp, "::stlReport", "stlPath", TCL_GLOBAL_ONLY), info->stlPath, 256);
@@ -293,19 +473,36 @@ void getStlReportInfo(StlReportInfo *info)
 	unlock(INSIGHT);
 }
 
-/* Answers `raldezaModelerClass <type> <class>` from the class table in insight.tcl. */
-static int modelerIs(const uint16_t *type, const char *cls)
+void getStlReportInfo(StlReportInfo *info)
 {
+	Call c;
+	c.info = info;
+	runOnTcl(stlReportOnTcl, &c);
+}
+
+/* Answers `raldezaModelerClass <type> <class>` from the class table in insight.tcl. */
+static void modelerIsOnTcl(void *p)
+{
+	Call *c = p;
 	Tcl_Interp *interp = lock(INSIGHT);
 	Tcl_Obj *args[2];
-	int b = 0;
-	args[0] = wideObj(type);
-	args[1] = Tcl_NewStringObj(cls, -1);
-	if (callProc(interp, "raldezaModelerClass", 2, args) != TCL_OK
-		|| Tcl_GetBooleanFromObj(NULL, Tcl_GetObjResult(interp), &b) != TCL_OK)
-		b = 0;
+	c->r = 0;
+	args[0] = wideObj(c->a);
+	args[1] = c->b ? wideObj(c->b) : Tcl_NewStringObj(c->name, -1);
+	if (callProc(interp, c->b ? "raldezaCompatibleVT2" : "raldezaModelerClass", 2, args) != TCL_OK
+		|| Tcl_GetBooleanFromObj(NULL, Tcl_GetObjResult(interp), &c->r) != TCL_OK)
+		c->r = 0;
 	unlock(INSIGHT);
-	return b;
+}
+
+static int modelerIs(const uint16_t *type, const char *cls)
+{
+	Call c;
+	c.a = type;
+	c.b = NULL;
+	c.name = cls;
+	runOnTcl(modelerIsOnTcl, &c);
+	return c.r;
 }
 
 int isModelerPClassChar(const uint16_t *t) { return modelerIs(t, "P"); }
@@ -322,16 +519,11 @@ int modelerCanAcceptBuildModeChar(const uint16_t *t) { return modelerIs(t, "Buil
 /* True when a job made for type b may be built on type a (both VT2 class, same envelope or smaller). */
 int isCompatibleVT2ModelerChar(const uint16_t *a, const uint16_t *b)
 {
-	Tcl_Interp *interp = lock(INSIGHT);
-	Tcl_Obj *args[2];
-	int r = 0;
-	args[0] = wideObj(a);
-	args[1] = wideObj(b);
-	if (callProc(interp, "raldezaCompatibleVT2", 2, args) != TCL_OK
-		|| Tcl_GetBooleanFromObj(NULL, Tcl_GetObjResult(interp), &r) != TCL_OK)
-		r = 0;
-	unlock(INSIGHT);
-	return r;
+	Call c;
+	c.a = a;
+	c.b = b;
+	runOnTcl(modelerIsOnTcl, &c);
+	return c.r;
 }
 
 /* The renderer: nothing is drawn. */
@@ -341,8 +533,11 @@ int resizeGLWindow(int width, int height) { return 0; }
 /* ---- spdq ---- */
 
 /* overlap[i] = non-zero when pack model modelNumbers[i] overlaps another one (spdq `PackCmbOverlapAll`). */
-int PackCmbOverlapAll(int n, const int *modelNumbers, int *overlap)
+static void overlapOnTcl(void *p)
 {
+	Call *c = p;
+	int n = c->n, *overlap = c->outs;
+	const int *modelNumbers = c->in;
 	Tcl_Interp *interp = lock(SPDQ);
 	Tcl_Obj *list = Tcl_NewObj(), **elem;
 	int i, count = 0, v;
@@ -356,23 +551,43 @@ int PackCmbOverlapAll(int n, const int *modelNumbers, int *overlap)
 			if (Tcl_GetIntFromObj(NULL, elem[i], &v) == TCL_OK)
 				overlap[i] = v;
 	unlock(SPDQ);
+}
+
+int PackCmbOverlapAll(int n, const int *modelNumbers, int *overlap)
+{
+	Call c;
+	c.n = n;
+	c.in = modelNumbers;
+	c.outs = overlap;
+	runOnTcl(overlapOnTcl, &c);
 	return 0;
+}
+
+static void clientGetOnTcl(void *p)
+{
+	Call *c = p;
+	Tcl_Interp *interp = lock(SPDQ);
+	Tcl_Obj *args[4];
+	args[0] = wideObj(c->a);
+	args[1] = wideObj(c->b);
+	args[2] = Tcl_NewIntObj(c->timeout);
+	args[3] = wideObj(c->out);
+	if (callProc(interp, c->name, 4, args) != TCL_OK
+		|| Tcl_GetIntFromObj(NULL, Tcl_GetObjResult(interp), &c->r) != TCL_OK)
+		c->r = -1;
+	unlock(SPDQ);
 }
 
 static int clientGet(const char *proc, const uint16_t *name, const uint16_t *ip, int timeoutMS, const uint16_t *file)
 {
-	Tcl_Interp *interp = lock(SPDQ);
-	Tcl_Obj *args[4];
-	int r = -1;
-	args[0] = wideObj(name);
-	args[1] = wideObj(ip);
-	args[2] = Tcl_NewIntObj(timeoutMS);
-	args[3] = wideObj(file);
-	if (callProc(interp, proc, 4, args) != TCL_OK
-		|| Tcl_GetIntFromObj(NULL, Tcl_GetObjResult(interp), &r) != TCL_OK)
-		r = -1;
-	unlock(SPDQ);
-	return r;
+	Call c;
+	c.name = proc;
+	c.a = name;
+	c.b = ip;
+	c.timeout = timeoutMS;
+	c.out = (uint16_t *)file;
+	runOnTcl(clientGetOnTcl, &c);
+	return c.r;
 }
 
 /* Writes the printer's status file / raw job log into file; 0 = done. */

@@ -14,6 +14,7 @@ using PrinterPreview;
 using PrinterOptions;
 using LordaRen;
 using PackMethods;
+using PrinterPacking;
 
 namespace raldeza
 {
@@ -65,6 +66,8 @@ namespace raldeza
 		private PrinterQueue.PrinterQueueControl _printerQueue;
 		private TabPage tpServices;
 		private PrinterServices.PrinterServicesControl _printerServices;
+		private TabPage tpPack;
+		private PrinterPackingControl _printerPacking;
 
 		private RaldezaStatusBar _statusBar;
 		private MenuStrip menuStrip1;
@@ -105,6 +108,7 @@ namespace raldeza
 			_printerOptions.ExportSubjects(_subjects);
 			_printerQueue.ExportSubjects(_subjects);
 			_printerServices.ExportSubjects(_subjects);
+			_printerPacking.ExportSubjects(_subjects);
 			_buttonPanel.ImportSubjects(_subjects);
 			_printerPreview.ImportSubjects(_subjects);
 			_orientPanel.ImportSubjects(_subjects);
@@ -118,10 +122,14 @@ namespace raldeza
 			}
 			_stlSize.StlSizeChangeEvent += new StlSize.StlSizeEventHandler(DisplayUnitChangeHandler);
 			_processHistory.ImportSubjects(_subjects);
+			_printerPacking.ImportSubjects(_subjects);	// before the printer list's first type change
 			_printerSelect.ImportSubjects(_subjects);
 			_printerSelect.initializeLists();
 			_printerQueue.ImportSubjects(_subjects);
 			_printerServices.ImportSubjects(_subjects);
+			_printerPacking.AddToScheduleEvent += new PrinterPackingControl.AddToScheduleHandler(AddToSchedule);
+			ButtonPanelControl.AddToPackEvent += new ButtonPanelControl.AddToPackEventHandler(ShowPack);
+			tabControl1_SelectedIndexChanged(this, EventArgs.Empty);
 
 			_partHistory = new ArrayList();
 			_buttonPanel.STLProcessCompleteEvent += new ButtonPanelControl.STLProcessCompleteEventHandler(STLProcessCompleteHandler);
@@ -164,6 +172,8 @@ namespace raldeza
 			this._printerQueue = new PrinterQueue.PrinterQueueControl();
 			this.tpServices = new System.Windows.Forms.TabPage();
 			this._printerServices = new PrinterServices.PrinterServicesControl();
+			this.tpPack = new System.Windows.Forms.TabPage();
+			this._printerPacking = new PrinterPackingControl();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.tmrCommandLine = new System.Windows.Forms.Timer(this.components);
 			this.menuStrip1.SuspendLayout();
@@ -319,6 +329,16 @@ namespace raldeza
 			this._printerServices.Dock = System.Windows.Forms.DockStyle.Fill;
 			this._printerServices.Name = "_printerServices";
 			this._printerServices.ResizePrinterHistoryEvent += new PrinterServices.PrinterServicesControl.ResizePrinterHistoryEventHandler(this.ResizePrinterHistoryHandler);
+			this.tabControl1.TabPages.Add(this.tpPack);
+			this.tabControl1.SelectedIndexChanged += new System.EventHandler(this.tabControl1_SelectedIndexChanged);
+			//
+			// tpPack
+			//
+			this.tpPack.Controls.Add(this._printerPacking);
+			this.tpPack.Name = "tpPack";
+			this.tpPack.Text = "Pack";
+			this._printerPacking.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._printerPacking.Name = "_printerPacking";
 			//
 			// openFileDialog1
 			//
@@ -465,6 +485,7 @@ namespace raldeza
 						_printerSelect.RestoreSettings(bf, fs);
 						_printerQueue.RestoreSettings(bf, fs);
 						_printerServices.RestoreSettings(bf, fs);
+						_printerPacking.RestoreSettings(bf, fs);
 					}
 				}
 				catch (Exception ex)
@@ -507,6 +528,7 @@ namespace raldeza
 				_printerSelect.SaveSettings(bf, fs);
 				_printerQueue.SaveSettings(bf, fs);
 				_printerServices.SaveSettings(bf, fs);
+				_printerPacking.SaveSettings(bf, fs);
 			}
 		}
 
@@ -685,6 +707,28 @@ namespace raldeza
 			}
 		}
 
+		#region Pack
+		// The button panel shows the pack buttons (Download, Schedule, Clear) on the pack tab.
+		private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			_buttonPanel.Context = (tabControl1.SelectedTab == tpPack) ? CommandContext.PackOpt : CommandContext.StlOpt;
+		}
+
+		// Add to Pack (the pack panel handled it first): the pack tab shows the parts.
+		private bool ShowPack(string cmbPath, int copies, int partID)
+		{
+			if (_printerPacking.getPackCount() > 0)
+				tabControl1.SelectedTab = tpPack;
+			return true;
+		}
+
+		// Schedule: the merged pack job is ready for the printer's schedule.
+		private void AddToSchedule(string jobPath)
+		{
+			RaldezaStatusBar.SetStatusText(string.Format("Scheduled {0}", jobPath), StatusMsgType.Info);
+		}
+		#endregion
+
 		protected override void OnShown(EventArgs e)
 		{
 			base.OnShown(e);
@@ -698,9 +742,11 @@ namespace raldeza
 				OpenStl(_commandLine);
 		}
 
-		// The model view's keys: view presets, pan, rotate, zoom and layers
+		// The model view's keys: view presets, pan, rotate, zoom and layers; Delete on the pack tab removes the selected parts
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
+			if (tabControl1.SelectedTab == tpPack && _printerPacking.ProcessAccelKey(ref msg, keyData))
+				return true;
 			if (_printerPreview.ProcessAccelKey(msg, keyData))
 				return true;
 			return base.ProcessCmdKey(ref msg, keyData);
@@ -717,6 +763,7 @@ namespace raldeza
 		{
 			tmrCommandLine.Stop();
 			_printerSelect.StopStatus();
+			ButtonPanelControl.AddToPackEvent -= new ButtonPanelControl.AddToPackEventHandler(ShowPack);
 			base.OnFormClosed(e);
 			StopEngines();
 		}
