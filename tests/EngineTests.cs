@@ -36,12 +36,20 @@ namespace Tests
 			_dir = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(_dir);
 			// The printer stand-in: a folder per printer address under RALDEZA_PRINTERS.
-			Environment.SetEnvironmentVariable("RALDEZA_PRINTERS", _dir);
+			SetPrinters(_dir);
 		}
 
 		public void Dispose()
 		{
 			Directory.Delete(_dir, true);
+		}
+
+		// Points the printer stand-in at a folder of printers. The engines' Tcl thread sets RALDEZA_PRINTERS itself,
+		// so that no poll of a printer status thread reads the environment while it changes.
+		internal static void SetPrinters(string dir)
+		{
+			StringBuilder result = new StringBuilder(256);
+			Spdqcmdnet.doSpdqCmd("set ::env(RALDEZA_PRINTERS) {" + dir + "}", result, result.Capacity);
 		}
 
 		// A Titan (not P class, so tips and materials are checked) building one job with one more queued

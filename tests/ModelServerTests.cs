@@ -26,7 +26,7 @@ namespace Tests
 		{
 			_dir = Path.Combine(Path.GetTempPath(), "ms-" + Guid.NewGuid().ToString("N"));
 			_printers = Path.Combine(_dir, "printers");
-			Environment.SetEnvironmentVariable("RALDEZA_PRINTERS", _printers);
+			EngineTests.SetPrinters(_printers);
 			SetPrinterState("127.0.0.1", "Idle");
 			SetPrinterState("127.0.0.2", "Idle");
 			Directory.CreateDirectory(Path.Combine(_dir, "modelers"));
@@ -53,7 +53,13 @@ namespace Tests
 			string folder = Path.Combine(_printers, ip);
 			Directory.CreateDirectory(folder);
 			string idle = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "015", "idle.status"));
-			File.WriteAllText(Path.Combine(folder, "status"), idle.Replace("{Idle}", "{" + state + "}"));
+			// written whole and moved in, as the printer would: a poll never reads half a file
+			string next = Path.Combine(folder, "status.new");
+			File.WriteAllText(next, idle.Replace("{Idle}", "{" + state + "}"));
+			if (File.Exists(Path.Combine(folder, "status")))
+				File.Replace(next, Path.Combine(folder, "status"), null);
+			else
+				File.Move(next, Path.Combine(folder, "status"));
 		}
 
 		// As 013's MyOnModelerStatus: the XML file read for the state (an error result = disconnected), then deleted.

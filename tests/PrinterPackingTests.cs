@@ -39,7 +39,7 @@ namespace Tests
 		public PrinterPackingTests()
 		{
 			_dir = Path.Combine(Path.GetTempPath(), "pack010-" + Guid.NewGuid().ToString("N"));
-			Environment.SetEnvironmentVariable("RALDEZA_PRINTERS", Path.Combine(_dir, "printers"));
+			EngineTests.SetPrinters(Path.Combine(_dir, "printers"));
 			_printer = Path.Combine(_dir, "printers", "127.0.0.1");
 			Directory.CreateDirectory(_printer);
 			Engine(doInsightCmd, "setVar modelerType sst1230");

@@ -27,7 +27,7 @@ namespace Tests
 			_dir = Path.Combine(Path.GetTempPath(), "pq012-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(_dir, "127.0.0.1"));
 			_status = Path.Combine(_dir, "127.0.0.1", "status");
-			Environment.SetEnvironmentVariable("RALDEZA_PRINTERS", _dir);
+			EngineTests.SetPrinters(_dir);
 			Assert.Equal("", Spdq("makeConnection 127.0.0.1"));
 
 			_form = new Form();

@@ -25,7 +25,7 @@ namespace Tests
 			RaldezaUtil.SetCatalystEXFlag(true);
 			_dir = Path.Combine(Path.GetTempPath(), "ps013-" + Guid.NewGuid().ToString("N"));
 			_printers = Path.Combine(_dir, "printers");
-			Environment.SetEnvironmentVariable("RALDEZA_PRINTERS", _printers);
+			EngineTests.SetPrinters(_printers);
 			AddPrinterFolder("127.0.0.1");
 			AddPrinterFolder("127.0.0.2");
 			_setupPath = Path.Combine(Path.Combine(RaldezaUtil.StrataDatadir, "modelers"), "modeler.setup");

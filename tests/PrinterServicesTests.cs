@@ -32,7 +32,7 @@ namespace Tests
 				"set machineStatus(general) {-modelerType sst1230 -modelerStatus {Idle} -modCount 1};\n" +
 				"set machineStatus(cassette) {};\nset machineStatus(previousJob) {};\nset machineStatus(currentJob) {};\n" +
 				"set machineStatus(queue) {};\nset machineStatus(mariner) {};\n");
-			Environment.SetEnvironmentVariable("RALDEZA_PRINTERS", _dir);
+			EngineTests.SetPrinters(_dir);
 			StringBuilder result = new StringBuilder(256);
 			Spdqcmdnet.doSpdqCmd("makeConnection 127.0.0.1", result, result.Capacity);
 			Assert.Equal("", result.ToString());
