@@ -1618,12 +1618,14 @@ namespace PrinterSelect
 			string sModelerTimeMsg = "";
 
 			threadID = System.Threading.Thread.CurrentThread.ManagedThreadId;
-			if (this.InvokeRequired || !this.IsHandleCreated)
+			// the status comes on the model server's thread: shown (and passed on to the subjects) on the window's;
+			// a panel without its window (closed) takes none
+			Form window = this.FindForm();
+			if (window == null || !window.IsHandleCreated || this.IsDisposed)
+				return;
+			if (window.InvokeRequired)
 			{
-				// the status comes on the model server's thread: shown (and passed on to the subjects) on the window's;
-				// a panel without its window (closed) takes none
-				if (this.IsHandleCreated && !this.IsDisposed)
-					this.BeginInvoke(new ModelServerTypes.ModelerStatusHandler(MyOnModelerStatus), new object[] {sModelerName, sFileName, sCmdResult, nCmdResultLength, bDataCached, sSource});
+				window.BeginInvoke(new ModelServerTypes.ModelerStatusHandler(MyOnModelerStatus), new object[] {sModelerName, sFileName, sCmdResult, nCmdResultLength, bDataCached, sSource});
 				return;
 			}
 
