@@ -709,9 +709,12 @@ namespace raldeza
 
 		#region Pack
 		// The button panel shows the pack buttons (Download, Schedule, Clear) on the pack tab.
+		// The pack tab, with its grid, takes the width of its panel (650) from the model view; the other tabs the panels' width.
 		private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			_buttonPanel.Context = (tabControl1.SelectedTab == tpPack) ? CommandContext.PackOpt : CommandContext.StlOpt;
+			int right = (tabControl1.SelectedTab == tpPack) ? 670 : new Form1Sizes().RightSize.Width;
+			splitContainer1.SplitterDistance = Math.Max(splitContainer1.Panel1MinSize, splitContainer1.Width - right);
 		}
 
 		// Add to Pack (the pack panel handled it first): the pack tab shows the parts.
