@@ -75,8 +75,13 @@ proc getConfigFiles {name file} {
     return ""
 }
 
+# adminQueueReadyForUpgrade: "true" when the printer's queue is empty, as an upgrade needs.
 proc adminQueueReadyForUpgrade {} {
-    return [expr {[getAdminModelerState] eq "Idle" ? "true" : "false"}]
+    set dir [raldezaPrinter $::adminIP]
+    if {$dir eq "" || [llength [raldezaQueue [raldezaReadStatus $dir]]] != 0} {
+        return false
+    }
+    return true
 }
 
 # sendFile <ip> <file> <user> <kind>: the file copied into the printer's folder.
