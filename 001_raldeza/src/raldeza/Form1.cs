@@ -97,6 +97,7 @@ namespace raldeza
 			_subjects.Add(_displayUnits);
 			_rndOptions = new RandDOptions();
 			_subjects.Add(_rndOptions);
+			// the printer status panel starts its status server as it is made: after the engines
 			_printerSelect = new PrinterSelect.PrinterSelectControl();
 			_printerSelect.Dock = DockStyle.Fill;
 			tabControl1.TabPages.Add(new TabPage("3D Printer"));
