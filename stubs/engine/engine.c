@@ -246,8 +246,8 @@ static int stlSizeCmd(ClientData cd, Tcl_Interp *interp, int objc, Tcl_Obj *cons
 	return TCL_OK;
 }
 
-/* On the Tcl thread: the engine's interpreter, made on first use; unlock() after. */
-static Tcl_Interp *lock(int e)
+/* On the Tcl thread: the engine's interpreter, made on first use. */
+static Tcl_Interp *interpOf(int e)
 {
 	Engine *en = &engine[e];
 	if (en->interp == NULL) {
@@ -261,7 +261,7 @@ static Tcl_Interp *lock(int e)
 		Tcl_CreateObjCommand(en->interp, "raldezaInterrupted", interruptedCmd, (ClientData)(intptr_t)e, NULL);
 		if (e == INSIGHT)
 			Tcl_CreateObjCommand(en->interp, "raldezaStlSize", stlSizeCmd, NULL, NULL);
-		dladdr((void *)lock, &info);
+		dladdr((void *)interpOf, &info);
 		dir = Tcl_NewStringObj(info.dli_fname ? info.dli_fname : ".", -1);
 		Tcl_IncrRefCount(dir);
 		slash = strrchr(Tcl_GetString(dir), '/');
@@ -282,19 +282,15 @@ static Tcl_Interp *lock(int e)
 	return en->interp;
 }
 
-static void unlock(int e)
-{
-}
 
 static void doCmd(int e, const uint16_t *cmd, uint16_t *result, int length)
 {
-	Tcl_Interp *interp = lock(e);
+	Tcl_Interp *interp = interpOf(e);
 	Tcl_Obj *script = wideObj(cmd);
 	Tcl_IncrRefCount(script);
 	Tcl_EvalObjEx(interp, script, TCL_EVAL_GLOBAL);
 	Tcl_DecrRefCount(script);
 	copyOut(Tcl_GetObjResult(interp), result, length);
-	unlock(e);
 }
 
 /* Calls the proc name with the given arguments; the result stays in the interp. */
@@ -315,8 +311,7 @@ static int callProc(Tcl_Interp *interp, const char *name, int objc, Tcl_Obj **ar
 
 static int startEngine(int e)
 {
-	lock(e);
-	unlock(e);
+	interpOf(e);
 	return 0;
 }
 
@@ -402,13 +397,12 @@ void SetStlSizeCallback(StlSizeFn fn) { stlSizeCallback = fn; }
 static void insightStringOnTcl(void *p)
 {
 	Call *c = p;
-	Tcl_Interp *interp = lock(INSIGHT);
+	Tcl_Interp *interp = interpOf(INSIGHT);
 	Tcl_Obj *key = wideObj(c->a), *value;
 	Tcl_IncrRefCount(key);
 	value = Tcl_GetVar2Ex(interp, "::insightString", Tcl_GetString(key), TCL_GLOBAL_ONLY);
 	copyOut(value ? value : key, c->out, c->length);
 	Tcl_DecrRefCount(key);
-	unlock(INSIGHT);
 }
 
 void getInsightString(const uint16_t *name, uint16_t *out, int length)
@@ -461,7 +455,7 @@ static void reportList(Tcl_Interp *interp, const char *field, double *out)
 static void stlReportOnTcl(void *p)
 {
 	StlReportInfo *info = ((Call *)p)->info;
-	Tcl_Interp *interp = lock(INSIGHT);
+	Tcl_Interp *interp = interpOf(INSIGHT);
 	int i;
 	copyOut(Tcl_GetVar2Ex(interp, "::stlReport", "stlPath", TCL_GLOBAL_ONLY), info->stlPath, 256);
 	copyOut(Tcl_GetVar2Ex(interp, "::stlReport", "stlComment", TCL_GLOBAL_ONLY), info->stlComment, 256);
@@ -470,7 +464,6 @@ static void stlReportOnTcl(void *p)
 	info->memorySize = (float)reportNumber(interp, "memorySize");
 	reportList(interp, "stlSize", info->stlSize);
 	reportList(interp, "baseStlSize", info->baseStlSize);
-	unlock(INSIGHT);
 }
 
 void getStlReportInfo(StlReportInfo *info)
@@ -484,7 +477,7 @@ void getStlReportInfo(StlReportInfo *info)
 static void modelerIsOnTcl(void *p)
 {
 	Call *c = p;
-	Tcl_Interp *interp = lock(INSIGHT);
+	Tcl_Interp *interp = interpOf(INSIGHT);
 	Tcl_Obj *args[2];
 	c->r = 0;
 	args[0] = wideObj(c->a);
@@ -492,7 +485,6 @@ static void modelerIsOnTcl(void *p)
 	if (callProc(interp, c->b ? "raldezaCompatibleVT2" : "raldezaModelerClass", 2, args) != TCL_OK
 		|| Tcl_GetBooleanFromObj(NULL, Tcl_GetObjResult(interp), &c->r) != TCL_OK)
 		c->r = 0;
-	unlock(INSIGHT);
 }
 
 static int modelerIs(const uint16_t *type, const char *cls)
@@ -538,7 +530,7 @@ static void overlapOnTcl(void *p)
 	Call *c = p;
 	int n = c->n, *overlap = c->outs;
 	const int *modelNumbers = c->in;
-	Tcl_Interp *interp = lock(SPDQ);
+	Tcl_Interp *interp = interpOf(SPDQ);
 	Tcl_Obj *list = Tcl_NewObj(), **elem;
 	int i, count = 0, v;
 	for (i = 0; i < n; i++) {
@@ -550,7 +542,6 @@ static void overlapOnTcl(void *p)
 		for (i = 0; i < n && i < count; i++)
 			if (Tcl_GetIntFromObj(NULL, elem[i], &v) == TCL_OK)
 				overlap[i] = v;
-	unlock(SPDQ);
 }
 
 int PackCmbOverlapAll(int n, const int *modelNumbers, int *overlap)
@@ -566,7 +557,7 @@ int PackCmbOverlapAll(int n, const int *modelNumbers, int *overlap)
 static void clientGetOnTcl(void *p)
 {
 	Call *c = p;
-	Tcl_Interp *interp = lock(SPDQ);
+	Tcl_Interp *interp = interpOf(SPDQ);
 	Tcl_Obj *args[4];
 	args[0] = wideObj(c->a);
 	args[1] = wideObj(c->b);
@@ -575,7 +566,6 @@ static void clientGetOnTcl(void *p)
 	if (callProc(interp, c->name, 4, args) != TCL_OK
 		|| Tcl_GetIntFromObj(NULL, Tcl_GetObjResult(interp), &c->r) != TCL_OK)
 		c->r = -1;
-	unlock(SPDQ);
 }
 
 static int clientGet(const char *proc, const uint16_t *name, const uint16_t *ip, int timeoutMS, const uint16_t *file)
