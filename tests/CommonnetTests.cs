@@ -190,6 +190,7 @@ namespace Tests
 				InsightReply("setVar partInteriorStyle sparseLow");
 				InsightUtil.MapInsightModeValue("partInteriorStyle", combo, modes);
 				Assert.Equal("Sparse - low density", combo.SelectedItem);
+				InsightReply("setVar partInteriorStyle solid");	// the default back, for the tests that process
 			}
 		}
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -12,7 +14,8 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 11 (003 LordaRen): the part summary record that Process STL makes and the processing history, on Form1.
+	// Issue 11 (003 LordaRen): the part summary record that Process STL makes and the processing history, on Form1;
+	// issue 20: the part summary saves the model view as an image.
 	public class LordaRenTests : IDisposable
 	{
 		private readonly string _dir;
@@ -83,6 +86,28 @@ namespace Tests
 				Assert.Equal("(2.00, 1.00, 0.50)", rows[rows.Count - 2]["StlSize"]);
 				Assert.Equal("tetra_ascii", rows[rows.Count - 1]["STL"]);
 				Assert.Equal("sst1230", rows[rows.Count - 1]["Printer"]);
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void PartSummarySavesTheModelViewAsAJpeg()
+		{
+			Form1 form = new Form1(Path.Combine(_dir, "box.stl"));
+			form.Show();
+			Application.DoEvents();
+			try
+			{
+				string jpg = Path.Combine(_dir, "box.jpg");
+				((PartSummaryControl.ScreenSaveHandler)Field(Field(form, "_partSummary"), "_screenSave"))(jpg);
+				using (Image image = Image.FromFile(jpg))
+				{
+					Assert.Equal(ImageFormat.Jpeg, image.RawFormat);
+					Assert.Equal(((Control)Field(form, "_printerPreview")).ClientSize, image.Size);
+				}
 			}
 			finally
 			{

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
@@ -10,12 +11,13 @@ using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
 using PrinterOptions;
+using raldeza;
 using Xunit;
 
 namespace Tests
 {
 	// Issue 9: the processing options reach the CMB that Process STL writes; the scale refuses what is not
-	// a positive number; units and scale resize the STL; the choices come back after a restart.
+	// a positive number; units and scale resize the STL; the choices come back after a restart of the main window.
 	// This class plays Form1's part: the subjects, the button panel and the options panel on a form.
 	public class PrinterOptionsTests : IDisposable
 	{
@@ -93,6 +95,11 @@ namespace Tests
 			return (T)typeof(PrinterOptionsControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(options);
 		}
 
+		private static object FormField(Form1 form, string name)
+		{
+			return typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+		}
+
 		private static string ReadString(BinaryReader reader)
 		{
 			return Encoding.ASCII.GetString(reader.ReadBytes(reader.ReadInt32()));
@@ -165,42 +172,41 @@ namespace Tests
 		[Fact]
 		public void ChoicesComeBackAfterARestart()
 		{
-			_modelerInfo.SetModelerType(this, "fox");
-			Field<ComboBox>(_options, "cbcResolution").SelectedItem = "0.0130";
-			_options.PartInterior = "sparseHigh";
-			_options.SupportFill = "surround";
-			_options.Copies = 3;
-			string path = Path.Combine(_dir, "settings");
-			using (FileStream fs = new FileStream(path, FileMode.Create))
-			{
-				_options.SaveSettings(new BinaryFormatter(), fs);
-			}
+			// RaldezaTests keeps the settings file out of the user's folder and seeds the printer list
+			RuntimeHelpers.RunClassConstructor(typeof(RaldezaTests).TypeHandle);
+			Form1 form = new Form1("");
+			form.Show();
+			Application.DoEvents();
+			((DisplayUnits)FormField(form, "_displayUnits")).SetUnits(form, "inches");	// another test may have left mm
+			PrinterOptionsControl options = (PrinterOptionsControl)FormField(form, "_printerOptions");
+			Field<ComboBox>(options, "cbcResolution").SelectedItem = "0.0130";
+			options.PartInterior = "sparseHigh";
+			options.SupportFill = "surround";
+			options.Copies = 3;
+			form.Close();
 
-			Insight("setVar sliceHeight 0.007");
+			Insight("setVar sliceHeight 0.010");
 			Insight("setVar partInteriorStyle solid");
 			Insight("setVar supportType basic");
-			DisplayUnits units = new DisplayUnits();
-			units.SetUnits(this, "inches");
-			PrinterOptionsControl again = NewOptions(new ArrayList(new object[] { units, new StlSize() }));
+			Form1 again = new Form1("");
 			try
 			{
-				using (FileStream fs = new FileStream(path, FileMode.Open))
-				{
-					again.RestoreSettings(new BinaryFormatter(), fs);
-				}
-
-				Assert.Equal("0.0130", Field<ComboBox>(again, "cbcResolution").Text);
-				Assert.Equal("sparseHigh", again.PartInteriorInternal);
-				Assert.Equal("surround", again.SupportFillInternal);
-				Assert.Equal(3m, Field<NumericUpDown>(again, "ncCopies").Value);
+				options = (PrinterOptionsControl)FormField(again, "_printerOptions");
+				Assert.Equal("0.0130", Field<ComboBox>(options, "cbcResolution").Text);
+				Assert.Equal("sparseHigh", options.PartInteriorInternal);
+				Assert.Equal("surround", options.SupportFillInternal);
+				Assert.Equal(3m, Field<NumericUpDown>(options, "ncCopies").Value);
+				Assert.Equal(0.013, double.Parse(Insight("set sliceHeight"), CultureInfo.InvariantCulture), 6);
+				Assert.Equal("sparseHigh", Insight("set partInteriorStyle"));
+				Assert.Equal("surround", Insight("set supportType"));
 			}
 			finally
 			{
-				again.Dispose();	// a panel left alive would send its options before every later Process STL
+				again.Close();
+				again.Dispose();
+				// the tests that start the main window after this one begin with the default options
+				File.Delete(Path.Combine(RaldezaUtil.GetUserAppDataPath(false), "CatalystEX.settings"));
 			}
-			Assert.Equal(0.013, double.Parse(Insight("set sliceHeight"), CultureInfo.InvariantCulture), 6);
-			Assert.Equal("sparseHigh", Insight("set partInteriorStyle"));
-			Assert.Equal("surround", Insight("set supportType"));
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace PrinterSelect
 			if (printerSettings.PrinterName != null && _modColl != null && _modColl.ModelerList.ContainsName(printerSettings.PrinterName))
 			{
 				// the printer of the last session replaces the one first loaded: no type change to confirm
-				_modelerInfo.SetModelerType(this, "");
+				_modelerInfo.SetModelerType(this, _modColl.ModelerList[printerSettings.PrinterName].InternalModel);
 				this.set3DPrinterName(printerSettings.PrinterName);
 			}
 		}

@@ -298,6 +298,7 @@ namespace raldeza
 			this.tpPartSummary.Name = "tpPartSummary";
 			this.tpPartSummary.Text = "Part Summary";
 			this._partSummary.ResizePartSummaryEvent += new PartSummaryControl.ResizePartSummaryEventHandler(this.PanelResize);
+			this._partSummary.ScreenSaveCallback = new PartSummaryControl.ScreenSaveHandler(this.SaveScreen);
 			//
 			// tpProcessHistory
 			//
@@ -480,10 +481,11 @@ namespace raldeza
 					{
 						_settings = (Form1Settings)bf.Deserialize(fs);
 						// the panels' RestoreSettings(bf, fs) follow, in the order SaveSettings wrote them
+						// the printer first: a printer type change puts the type's default options back
+						_printerSelect.RestoreSettings(bf, fs);
 						_printerOptions.RestoreSettings(bf, fs);
 						_partHistory.AddRange((ArrayList)bf.Deserialize(fs));
 						_processHistory.RestoreSettings(bf, fs);
-						_printerSelect.RestoreSettings(bf, fs);
 						_printerQueue.RestoreSettings(bf, fs);
 						_printerServices.RestoreSettings(bf, fs);
 						_printerPacking.RestoreSettings(bf, fs);
@@ -523,10 +525,10 @@ namespace raldeza
 			{
 				bf.Serialize(fs, _settings);
 				// the panels' SaveSettings(bf, fs) follow
+				_printerSelect.SaveSettings(bf, fs);
 				_printerOptions.SaveSettings(bf, fs);
 				bf.Serialize(fs, _partHistory);
 				_processHistory.SaveSettings(bf, fs);
-				_printerSelect.SaveSettings(bf, fs);
 				_printerQueue.SaveSettings(bf, fs);
 				_printerServices.SaveSettings(bf, fs);
 				_printerPacking.SaveSettings(bf, fs);
@@ -623,6 +625,15 @@ namespace raldeza
 			if (_partInfo != null)
 				_partSummary.UpdateDisplay(_partInfo, _displayUnits);
 			_processHistory.DisplayHistoryData(_partHistory);
+		}
+
+		// Part Summary > Save As image: the model view, as the window shows it, as a JPEG
+		private void SaveScreen(string filename)
+		{
+			using (Image image = ScreenImage.GetScreenshot(_printerPreview.Handle, Point.Empty, _printerPreview.ClientSize))
+			{
+				image.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+			}
 		}
 
 		// Close on the part summary or the history hides it until its tab is chosen again
