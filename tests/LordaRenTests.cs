@@ -53,6 +53,7 @@ namespace Tests
 			Button process = (Button)((Control)Field(form, "_buttonPanel")).Controls.Find("bcProcessStl", true)[0];
 			process.PerformClick();
 			Call(form, "OpenStl", Path.Combine(_dir, "tetra_ascii.stl"));
+			Assert.True(((Control)Field(Field(form, "_orientPanel"), "gbcMouseAction")).Visible);	// the new part is in orient state
 			process.PerformClick();
 			return form;
 		}

@@ -271,6 +271,7 @@ namespace ButtonPanel
 				bcProcessStl.Enabled = (value != null);
 				bcAddToPack.Enabled = (value != null) && !_suppressPrintPackEnable;
 				bcPrint.Enabled = (value != null) && !_suppressPrintPackEnable;
+				raise_SlicesExistEvent(false);	// a new STL has no slices: the orient controls come back
 			}
 		}
 
