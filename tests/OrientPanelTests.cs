@@ -190,9 +190,14 @@ namespace Tests
 			Assert.False(section.Checked);
 			Assert.False(panel.IsSectionLineValid());
 
-			// File > Open STL: a part wider than the envelope (10 in) and within two
+			// File > Open STL: a part wider than the envelope (10 in) and within two; then a file that is no STL keeps it
+			MethodInfo openStl = typeof(Form1).GetMethod("OpenStl", BindingFlags.NonPublic | BindingFlags.Instance);
 			File.Copy(Path.Combine(DataDir, "wide.stl"), Path.Combine(_dir, "wide.stl"));
-			typeof(Form1).GetMethod("OpenStl", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_form, new object[] { Path.Combine(_dir, "wide.stl") });
+			openStl.Invoke(_form, new object[] { Path.Combine(_dir, "wide.stl") });
+			File.WriteAllText(Path.Combine(_dir, "bad.stl"), "no STL");
+			answer = WhenDialog("MessageBoxForm", box => box.Close());
+			openStl.Invoke(_form, new object[] { Path.Combine(_dir, "bad.stl") });
+			answer.Dispose();
 			Assert.True(section.Enabled);
 			section.Checked = true;
 			Assert.True(panel.IsSectionLineValid());

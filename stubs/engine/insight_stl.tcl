@@ -1,7 +1,8 @@
 # insight_stl.tcl -- part of the stand-in for the product's native engine
 # (insight.dll, model preparation). Sourced by insight.tcl, after common.tcl.
 #
-# openSTL {path}     reads an ASCII or binary STL for its size and facets.
+# openSTL {path}     reads an ASCII or binary STL for its size and facets; a file
+#                    that is no STL leaves the open one.
 # processSTL {cmb}   writes a CMB for the open STL (layout: GAPS.md "CMB") and
 #                    sets ::layerZs, so that slicesExist answers "true".
 # deleteSlices       drops the slices (ButtonPanel DeleteLayersWithPrompt).
@@ -68,6 +69,38 @@ proc openSTL {path} {
     set data [read $f]
     close $f
 
+    # the new file's facets, checked before the open model is dropped
+    set facets {}
+    set size [string length $data]
+    set fileFacets -1
+    if {$size >= 84} {
+        binary scan $data @80iu fileFacets
+    }
+    if {$fileFacets >= 0 && $size == 84 + 50 * $fileFacets} {
+        # binary STL: 80-byte header, count, 50 bytes a facet
+        set comment [string trim [string map [list \0 ""] [string range $data 0 79]]]
+        for {set i 0} {$i < $fileFacets} {incr i} {
+            binary scan $data @[expr {84 + 50 * $i + 12}]r9 c
+            lappend facets [list [lrange $c 0 2] [lrange $c 3 5] [lrange $c 6 8]]
+        }
+    } elseif {[regexp {^\s*solid([^\n]*)} $data -> comment]} {
+        set comment [string trim $comment]
+        set vertices {}
+        foreach {-> x y z} [regexp -all -inline {vertex\s+(\S+)\s+(\S+)\s+(\S+)} $data] {
+            lappend vertices [list $x $y $z]
+            if {[llength $vertices] == 3} {
+                lappend facets $vertices
+                set vertices {}
+            }
+        }
+        set fileFacets [regexp -all {facet\s+normal} $data]
+    } else {
+        return "Invalid STL file $path"
+    }
+    if {[llength $facets] == 0} {
+        return "No facets in STL file $path"
+    }
+
     array unset ::stlVertexIds
     array unset ::stlEdgeUses
     array set ::stlVertexIds {}
@@ -80,35 +113,8 @@ proc openSTL {path} {
     set ::stlIsOpen false
     set ::stlScale 1.0
     deleteSlices
-
-    set size [string length $data]
-    set fileFacets -1
-    if {$size >= 84} {
-        binary scan $data @80iu fileFacets
-    }
-    if {$fileFacets >= 0 && $size == 84 + 50 * $fileFacets} {
-        # binary STL: 80-byte header, count, 50 bytes a facet
-        set comment [string trim [string map [list \0 ""] [string range $data 0 79]]]
-        for {set i 0} {$i < $fileFacets} {incr i} {
-            binary scan $data @[expr {84 + 50 * $i + 12}]r9 c
-            stlAddFacet [lrange $c 0 2] [lrange $c 3 5] [lrange $c 6 8]
-        }
-    } elseif {[regexp {^\s*solid([^\n]*)} $data -> comment]} {
-        set comment [string trim $comment]
-        set vertices {}
-        foreach {-> x y z} [regexp -all -inline {vertex\s+(\S+)\s+(\S+)\s+(\S+)} $data] {
-            lappend vertices [list $x $y $z]
-            if {[llength $vertices] == 3} {
-                stlAddFacet {*}$vertices
-                set vertices {}
-            }
-        }
-        set fileFacets [regexp -all {facet\s+normal} $data]
-    } else {
-        return "Invalid STL file $path"
-    }
-    if {$::stlFacets == 0} {
-        return "No facets in STL file $path"
+    foreach facet $facets {
+        stlAddFacet {*}$facet
     }
 
     set freeEdges 0
