@@ -102,7 +102,16 @@ namespace Tests
 			return timer;
 		}
 
-		// The layer heights of a CMB: the trailer gives the layer index and count, each layer block 0x05 + f32 z.
+		// Process STL; the CMB it wrote
+		private static string ProcessStl()
+		{
+			Click(ButtonPanelControl._buttons, "bcProcessStl");
+			string processed = StatusText();
+			return processed.Substring(processed.IndexOf(": ") + 2);
+		}
+
+		// The layer heights of a CMB: the trailer gives the layer index and count, each layer block 0x05 + f32 z
+		// (+ "pause" where the build pauses).
 		private static List<string> CmbLayerHeights(string cmb)
 		{
 			byte[] data = File.ReadAllBytes(cmb);
@@ -113,7 +122,7 @@ namespace Tests
 			{
 				int block = BitConverter.ToInt32(data, index + 4 * i);
 				Assert.Equal(5, data[block]);
-				heights.Add(BitConverter.ToSingle(data, block + 1).ToString("F3", CultureInfo.InvariantCulture));
+				heights.Add(BitConverter.ToSingle(data, block + 1).ToString("F3", CultureInfo.InvariantCulture) + (data[block + 5] == 'p' ? " pause" : ""));
 			}
 			return heights;
 		}
@@ -145,12 +154,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LayerSteppingAfterProcessingShowsTheCmbLayerHeights_GoToZClampsToThePart()
+		public void LayerSteppingAfterProcessingShowsTheCmbLayerHeights_GoToZClampsToThePart_APauseReachesTheCmb()
 		{
 			OrientPanelControl panel = Start("box.stl");
-			Click(ButtonPanelControl._buttons, "bcProcessStl");
-			string processed = StatusText();
-			List<string> heights = CmbLayerHeights(processed.Substring(processed.IndexOf(": ") + 2));
+			string cmb = ProcessStl();
+			List<string> heights = CmbLayerHeights(cmb);
 			Assert.Equal(100, heights.Count);
 
 			Click(panel, "bcBottomLayer");
@@ -160,6 +168,7 @@ namespace Tests
 			Assert.Equal(heights[2], LayerZ());
 			Click(panel, "bcStepDown");
 			Assert.Equal(heights[1], LayerZ());
+			Click(panel, "btnInsertPause");
 			Click(panel, "bcTopLayer");
 			Assert.Equal(heights[99], LayerZ());
 			Click(panel, "bcStepUp");
@@ -176,6 +185,13 @@ namespace Tests
 				Click(panel, "bcGoToZ");
 				Assert.Equal(z == "7" ? heights[99] : "0.500", LayerZ());
 			}
+
+			// processed again, the CMB pauses at the second layer; Clear pauses takes the pause out
+			List<string> paused = CmbLayerHeights(ProcessStl());
+			Click(panel, "btnClearPause");
+			Assert.Equal(heights, CmbLayerHeights(ProcessStl()));
+			heights[1] += " pause";
+			Assert.Equal(heights, paused);
 		}
 
 		[Fact]

@@ -4,8 +4,11 @@
 # openSTL {path}     reads an ASCII or binary STL for its size and facets; a file
 #                    that is no STL leaves the open one.
 # processSTL {cmb}   writes a CMB for the open STL (layout: GAPS.md "CMB") and
-#                    sets ::layerZs, so that slicesExist answers "true".
-# deleteSlices       drops the slices (ButtonPanel DeleteLayersWithPrompt).
+#                    sets ::layerZs, so that slicesExist answers "true". The block of
+#                    a layer that holds a pause point (::pauseZs) carries the word
+#                    "pause" before its end; processing again keeps the slices' pauses.
+# deleteSlices       drops the slices and their pauses (ButtonPanel
+#                    DeleteLayersWithPrompt, a new STL or orientation).
 #
 # raldezaProgress and raldezaStlSize (the size in display units) are registered by the engine's C part;
 # they are called only when they exist, so that plain tclsh can run this file.
@@ -20,6 +23,7 @@ set ::processCanceled false
 proc deleteSlices {} {
     set ::layerZs {}
     set ::currentLayerZ 0
+    set ::pauseZs {}
     return ""
 }
 
@@ -166,6 +170,7 @@ proc cmbString {s} {
 
 proc processSTL {cmbPath} {
     set ::processCanceled false
+    set pauseZs $::pauseZs
     deleteSlices
     if {!$::stlIsOpen} {
         return "No STL file is open"
@@ -202,9 +207,9 @@ proc processSTL {cmbPath} {
     foreach {x y} [list 0.0 0.0 $w 0.0 $w $d 0.0 $d] {
         append head2 [binary format crr 0x12 $x $y]
     }
-    # one block a layer (0x05, f32 z, 0x0b), then 07 03, the layer offsets, the trailer
+    # one block a layer (0x05, f32 z, "pause" when the build pauses there, 0x0b), then 07 03,
+    # the layer offsets, the trailer
     set layerStart [expr {[string length $head1] + 4 + [string length $head2]}]
-    set indexOffset [expr {$layerStart + 6 * $numLayers + 2}]
     set layers ""
     set offsets ""
     set zs {}
@@ -220,9 +225,16 @@ proc processSTL {cmbPath} {
         }
         set z [expr {[lindex $lo 2] + ($i + 1) * $sliceHeight}]
         lappend zs $z
-        append offsets [binary format i [expr {$layerStart + 6 * $i}]]
-        append layers [binary format crc 0x05 $z 0x0b]
+        append offsets [binary format i [expr {$layerStart + [string length $layers]}]]
+        set pause ""
+        foreach p $pauseZs {
+            if {$p <= $z + 1e-6 && ($i == 0 || $p > $z - $sliceHeight + 1e-6)} {
+                set pause pause
+            }
+        }
+        append layers [binary format cr 0x05 $z]$pause[binary format c 0x0b]
     }
+    set indexOffset [expr {$layerStart + [string length $layers] + 2}]
     if {[catch {open $cmbPath wb} out]} {
         return "Unable to write CMB file $cmbPath"
     }
@@ -234,5 +246,6 @@ proc processSTL {cmbPath} {
     }
     set ::layerZs $zs
     set ::currentLayerZ [lindex $zs end]
+    set ::pauseZs $pauseZs
     return ""
 }
