@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
 using OrientPanel;
+using PackMethods;
 using raldeza;
 using Xunit;
 
@@ -195,7 +196,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SectionPart_APartOverTwoEnvelopesIsRefused_TheRightSectionIsProcessedUnderTheEngineJobName()
+		public void SectionPart_APartOverTwoEnvelopesIsRefused_EachSectionIsProcessedApart_TheRightUnderTheEngineJobName()
 		{
 			OrientPanelControl panel = Start("huge.stl");
 			CheckBox section = (CheckBox)Member(panel, "chkSectionPart");
@@ -217,10 +218,15 @@ namespace Tests
 			Assert.True(section.Enabled);
 			section.Checked = true;
 			Assert.True(panel.IsSectionLineValid());
-			Click(ButtonPanelControl._buttons, "bcProcessStl");
+
+			// the left section (the line is in the middle of the 15 x 2 x 1 inch part), then the right one
+			CmbInfo left = new CmbInfo(ProcessStl(), false, -1);
 			Click(panel, "btnProcessRight");
-			Click(ButtonPanelControl._buttons, "bcProcessStl");
-			Assert.EndsWith("wide_right.cmb", StatusText());
+			string right = ProcessStl();
+			Assert.EndsWith("wide_right.cmb", right);
+			Assert.Equal(new double[,] { { 0, 0, 0 }, { 7.5, 2, 1 } }, left.boundingBox);
+			Assert.Equal(new double[,] { { 7.5, 0, 0 }, { 15, 2, 1 } }, new CmbInfo(right, false, -1).boundingBox);
+			Assert.Equal(15, left.partVolume, 4);
 		}
 	}
 }

@@ -23,6 +23,7 @@ set ::selectMode off
 set ::orientation original
 set ::doVRegistration false
 set ::sectionV false
+set ::sectionPart ""
 set ::pauseZs {}
 foreach v {measureWidth measureHeight measureDiagonal} {
     set ::$v 0
@@ -162,6 +163,7 @@ proc sectionDrawMidpointLine {} {
 proc doRightSectionWrap {} {
     if {$::stlIsOpen} {
         set ::jobNameRight [file rootname [file tail $::stlPath]]_right
+        set ::sectionPart right
     }
     return ""
 }

@@ -2,7 +2,7 @@
 # (insight.dll, model preparation). Sourced by insight.tcl, after insight_stl.tcl.
 # What 007 OrientPanel needs beyond the procs of insight.tcl: turning the open
 # STL's facets (orientByFacet, orientSTL), the layer that `setGlobal currentLayerZ`
-# lands on, and the section line.
+# lands on, the section line and the section that processSTL slices.
 #
 # There is no renderer, so no mouse picks a facet: the facet a click would select
 # is ::selectedFacet (an index into the STL's facets) when set, else the largest one.
@@ -183,4 +183,48 @@ trace add variable ::currentLayerZ write orientLandOnLayer
 # the envelope X, Y, Z of the current printer type, in inches
 proc orientEnvelope {} {
     return [lrange [set ::$::modelerType:envelope] 1 3]
+}
+
+# orientSectionPart ""|left|right: the min and max corners and the volume (STL units) of the
+# open STL, or of its section left of the section line (from the part's minimum X) or right of
+# it. Each facet is cut at the line; the volume is taken about a point on the line, so that the
+# cut face adds nothing to it.
+proc orientSectionPart {side} {
+    if {$side eq ""} {
+        return [list $::stlMin $::stlMax [expr {abs($::stlRawVolume)}]]
+    }
+    set cut [expr {[lindex $::stlMin 0] + $::sectionLineX / [stlInchFactor]}]
+    set keep [expr {$side eq "left" ? 1 : -1}]
+    set min {1e30 1e30 1e30}
+    set max {-1e30 -1e30 -1e30}
+    set volume 0.0
+    foreach facet $::stlFacetList {
+        # the part of the facet on the kept side, a polygon about the point (cut, 0, 0)
+        set poly {}
+        foreach a $facet b [concat [lrange $facet 1 end] [lrange $facet 0 0]] {
+            set da [expr {$keep * ($cut - [lindex $a 0])}]
+            set db [expr {$keep * ($cut - [lindex $b 0])}]
+            if {$da >= 0} {
+                lappend poly [orientVecSub $a [list $cut 0 0]]
+            }
+            if {($da < 0) != ($db < 0)} {
+                set t [expr {$da / ($da - $db)}]
+                lappend poly [list 0 [expr {[lindex $a 1] + ([lindex $b 1] - [lindex $a 1]) * $t}] \
+                    [expr {[lindex $a 2] + ([lindex $b 2] - [lindex $a 2]) * $t}]]
+            }
+        }
+        foreach v $poly {
+            foreach i {0 1 2} c $v {
+                if {$c < [lindex $min $i]} {lset min $i $c}
+                if {$c > [lindex $max $i]} {lset max $i $c}
+            }
+        }
+        for {set i 2} {$i < [llength $poly]} {incr i} {
+            set n [orientVecCross [lindex $poly $i-1] [lindex $poly $i]]
+            set volume [expr {$volume + [orientVecDot [lindex $poly 0] $n] / 6.0}]
+        }
+    }
+    lset min 0 [expr {[lindex $min 0] + $cut}]
+    lset max 0 [expr {[lindex $max 0] + $cut}]
+    return [list $min $max [expr {abs($volume)}]]
 }

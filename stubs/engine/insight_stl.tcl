@@ -6,8 +6,10 @@
 # processSTL {cmb}   writes a CMB for the open STL (layout: GAPS.md "CMB") and
 #                    sets ::layerZs, so that slicesExist answers "true". The block of
 #                    a layer that holds a pause point (::pauseZs) carries the word
-#                    "pause" before its end; processing again keeps the slices' pauses.
-# deleteSlices       drops the slices and their pauses (ButtonPanel
+#                    "pause" before its end. While sectioning is on (::sectionV) it
+#                    writes the left section, after doRightSectionWrap the right one;
+#                    processing again keeps the slices' pauses and section.
+# deleteSlices       drops the slices, their pauses and section (ButtonPanel
 #                    DeleteLayersWithPrompt, a new STL or orientation).
 #
 # raldezaProgress and raldezaStlSize (the size in display units) are registered by the engine's C part;
@@ -24,6 +26,7 @@ proc deleteSlices {} {
     set ::layerZs {}
     set ::currentLayerZ 0
     set ::pauseZs {}
+    set ::sectionPart ""
     return ""
 }
 
@@ -171,21 +174,25 @@ proc cmbString {s} {
 proc processSTL {cmbPath} {
     set ::processCanceled false
     set pauseZs $::pauseZs
+    set section [expr {$::sectionV ? "left" : $::sectionPart}]
     deleteSlices
     if {!$::stlIsOpen} {
         return "No STL file is open"
     }
     set f [stlInchFactor]
+    lassign [orientSectionPart $section] min max volume
     set lo {}
     set hi {}
-    foreach a $::stlMin b $::stlMax {
+    set size {}
+    foreach a $min b $max {
         lappend lo [expr {$a * $f}]
         lappend hi [expr {$b * $f}]
+        lappend size [expr {($b - $a) * $f}]
     }
-    lassign [stlSizeInches $f] w d h
+    lassign $size w d h
     set sliceHeight [expr {double($::sliceHeight)}]
     set numLayers [expr {max(1, int(ceil($h / $sliceHeight - 1e-9)))}]
-    set partVolume [raldezaPartVolume [expr {abs($::stlRawVolume) * $f * $f * $f}]]
+    set partVolume [raldezaPartVolume [expr {$volume * $f * $f * $f}]]
     set supportVolume [raldezaSupportVolume $w $d $sliceHeight]
     # stand-in estimate: one cubic inch an hour plus 10 s a layer
     set timeEstimate [expr {int($partVolume * 3600 + $numLayers * 10)}]
@@ -247,5 +254,6 @@ proc processSTL {cmbPath} {
     set ::layerZs $zs
     set ::currentLayerZ [lindex $zs end]
     set ::pauseZs $pauseZs
+    set ::sectionPart $section
     return ""
 }
