@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
 using OrientPanel;
+using PackMethods;
 using raldeza;
 using Xunit;
 
@@ -102,7 +103,16 @@ namespace Tests
 			return timer;
 		}
 
-		// The layer heights of a CMB: the trailer gives the layer index and count, each layer block 0x05 + f32 z.
+		// Process STL; the CMB it wrote
+		private static string ProcessStl()
+		{
+			Click(ButtonPanelControl._buttons, "bcProcessStl");
+			string processed = StatusText();
+			return processed.Substring(processed.IndexOf(": ") + 2);
+		}
+
+		// The layer heights of a CMB: the trailer gives the layer index and count, each layer block 0x05 + f32 z
+		// (+ "pause" where the build pauses).
 		private static List<string> CmbLayerHeights(string cmb)
 		{
 			byte[] data = File.ReadAllBytes(cmb);
@@ -113,7 +123,7 @@ namespace Tests
 			{
 				int block = BitConverter.ToInt32(data, index + 4 * i);
 				Assert.Equal(5, data[block]);
-				heights.Add(BitConverter.ToSingle(data, block + 1).ToString("F3", CultureInfo.InvariantCulture));
+				heights.Add(BitConverter.ToSingle(data, block + 1).ToString("F3", CultureInfo.InvariantCulture) + (data[block + 5] == 'p' ? " pause" : ""));
 			}
 			return heights;
 		}
@@ -145,12 +155,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LayerSteppingAfterProcessingShowsTheCmbLayerHeights_GoToZClampsToThePart()
+		public void LayerSteppingAfterProcessingShowsTheCmbLayerHeights_GoToZClampsToThePart_APauseReachesTheCmb()
 		{
 			OrientPanelControl panel = Start("box.stl");
-			Click(ButtonPanelControl._buttons, "bcProcessStl");
-			string processed = StatusText();
-			List<string> heights = CmbLayerHeights(processed.Substring(processed.IndexOf(": ") + 2));
+			string cmb = ProcessStl();
+			List<string> heights = CmbLayerHeights(cmb);
 			Assert.Equal(100, heights.Count);
 
 			Click(panel, "bcBottomLayer");
@@ -160,6 +169,7 @@ namespace Tests
 			Assert.Equal(heights[2], LayerZ());
 			Click(panel, "bcStepDown");
 			Assert.Equal(heights[1], LayerZ());
+			Click(panel, "btnInsertPause");
 			Click(panel, "bcTopLayer");
 			Assert.Equal(heights[99], LayerZ());
 			Click(panel, "bcStepUp");
@@ -176,10 +186,17 @@ namespace Tests
 				Click(panel, "bcGoToZ");
 				Assert.Equal(z == "7" ? heights[99] : "0.500", LayerZ());
 			}
+
+			// processed again, the CMB pauses at the second layer; Clear pauses takes the pause out
+			List<string> paused = CmbLayerHeights(ProcessStl());
+			Click(panel, "btnClearPause");
+			Assert.Equal(heights, CmbLayerHeights(ProcessStl()));
+			heights[1] += " pause";
+			Assert.Equal(heights, paused);
 		}
 
 		[Fact]
-		public void SectionPart_APartOverTwoEnvelopesIsRefused_TheRightSectionIsProcessedUnderTheEngineJobName()
+		public void SectionPart_APartOverTwoEnvelopesIsRefused_EachSectionIsProcessedApart_TheRightUnderTheEngineJobName()
 		{
 			OrientPanelControl panel = Start("huge.stl");
 			CheckBox section = (CheckBox)Member(panel, "chkSectionPart");
@@ -190,16 +207,26 @@ namespace Tests
 			Assert.False(section.Checked);
 			Assert.False(panel.IsSectionLineValid());
 
-			// File > Open STL: a part wider than the envelope (10 in) and within two
+			// File > Open STL: a part wider than the envelope (10 in) and within two; then a file that is no STL keeps it
+			MethodInfo openStl = typeof(Form1).GetMethod("OpenStl", BindingFlags.NonPublic | BindingFlags.Instance);
 			File.Copy(Path.Combine(DataDir, "wide.stl"), Path.Combine(_dir, "wide.stl"));
-			typeof(Form1).GetMethod("OpenStl", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_form, new object[] { Path.Combine(_dir, "wide.stl") });
+			openStl.Invoke(_form, new object[] { Path.Combine(_dir, "wide.stl") });
+			File.WriteAllText(Path.Combine(_dir, "bad.stl"), "no STL");
+			answer = WhenDialog("MessageBoxForm", box => box.Close());
+			openStl.Invoke(_form, new object[] { Path.Combine(_dir, "bad.stl") });
+			answer.Dispose();
 			Assert.True(section.Enabled);
 			section.Checked = true;
 			Assert.True(panel.IsSectionLineValid());
-			Click(ButtonPanelControl._buttons, "bcProcessStl");
+
+			// the left section (the line is in the middle of the 15 x 2 x 1 inch part), then the right one
+			CmbInfo left = new CmbInfo(ProcessStl(), false, -1);
 			Click(panel, "btnProcessRight");
-			Click(ButtonPanelControl._buttons, "bcProcessStl");
-			Assert.EndsWith("wide_right.cmb", StatusText());
+			string right = ProcessStl();
+			Assert.EndsWith("wide_right.cmb", right);
+			Assert.Equal(new double[,] { { 0, 0, 0 }, { 7.5, 2, 1 } }, left.boundingBox);
+			Assert.Equal(new double[,] { { 7.5, 0, 0 }, { 15, 2, 1 } }, new CmbInfo(right, false, -1).boundingBox);
+			Assert.Equal(15, left.partVolume, 4);
 		}
 	}
 }

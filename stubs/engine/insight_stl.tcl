@@ -1,10 +1,16 @@
 # insight_stl.tcl -- part of the stand-in for the product's native engine
 # (insight.dll, model preparation). Sourced by insight.tcl, after common.tcl.
 #
-# openSTL {path}     reads an ASCII or binary STL for its size and facets.
+# openSTL {path}     reads an ASCII or binary STL for its size and facets; a file
+#                    that is no STL leaves the open one.
 # processSTL {cmb}   writes a CMB for the open STL (layout: GAPS.md "CMB") and
-#                    sets ::layerZs, so that slicesExist answers "true".
-# deleteSlices       drops the slices (ButtonPanel DeleteLayersWithPrompt).
+#                    sets ::layerZs, so that slicesExist answers "true". The block of
+#                    a layer that holds a pause point (::pauseZs) carries the word
+#                    "pause" before its end. While sectioning is on (::sectionV) it
+#                    writes the left section, after doRightSectionWrap the right one;
+#                    processing again keeps the slices' pauses and section.
+# deleteSlices       drops the slices, their pauses and section (ButtonPanel
+#                    DeleteLayersWithPrompt, a new STL or orientation).
 #
 # raldezaProgress and raldezaStlSize (the size in display units) are registered by the engine's C part;
 # they are called only when they exist, so that plain tclsh can run this file.
@@ -19,6 +25,8 @@ set ::processCanceled false
 proc deleteSlices {} {
     set ::layerZs {}
     set ::currentLayerZ 0
+    set ::pauseZs {}
+    set ::sectionPart ""
     return ""
 }
 
@@ -68,6 +76,38 @@ proc openSTL {path} {
     set data [read $f]
     close $f
 
+    # the new file's facets, checked before the open model is dropped
+    set facets {}
+    set size [string length $data]
+    set fileFacets -1
+    if {$size >= 84} {
+        binary scan $data @80iu fileFacets
+    }
+    if {$fileFacets >= 0 && $size == 84 + 50 * $fileFacets} {
+        # binary STL: 80-byte header, count, 50 bytes a facet
+        set comment [string trim [string map [list \0 ""] [string range $data 0 79]]]
+        for {set i 0} {$i < $fileFacets} {incr i} {
+            binary scan $data @[expr {84 + 50 * $i + 12}]r9 c
+            lappend facets [list [lrange $c 0 2] [lrange $c 3 5] [lrange $c 6 8]]
+        }
+    } elseif {[regexp {^\s*solid([^\n]*)} $data -> comment]} {
+        set comment [string trim $comment]
+        set vertices {}
+        foreach {-> x y z} [regexp -all -inline {vertex\s+(\S+)\s+(\S+)\s+(\S+)} $data] {
+            lappend vertices [list $x $y $z]
+            if {[llength $vertices] == 3} {
+                lappend facets $vertices
+                set vertices {}
+            }
+        }
+        set fileFacets [regexp -all {facet\s+normal} $data]
+    } else {
+        return "Invalid STL file $path"
+    }
+    if {[llength $facets] == 0} {
+        return "No facets in STL file $path"
+    }
+
     array unset ::stlVertexIds
     array unset ::stlEdgeUses
     array set ::stlVertexIds {}
@@ -80,35 +120,8 @@ proc openSTL {path} {
     set ::stlIsOpen false
     set ::stlScale 1.0
     deleteSlices
-
-    set size [string length $data]
-    set fileFacets -1
-    if {$size >= 84} {
-        binary scan $data @80iu fileFacets
-    }
-    if {$fileFacets >= 0 && $size == 84 + 50 * $fileFacets} {
-        # binary STL: 80-byte header, count, 50 bytes a facet
-        set comment [string trim [string map [list \0 ""] [string range $data 0 79]]]
-        for {set i 0} {$i < $fileFacets} {incr i} {
-            binary scan $data @[expr {84 + 50 * $i + 12}]r9 c
-            stlAddFacet [lrange $c 0 2] [lrange $c 3 5] [lrange $c 6 8]
-        }
-    } elseif {[regexp {^\s*solid([^\n]*)} $data -> comment]} {
-        set comment [string trim $comment]
-        set vertices {}
-        foreach {-> x y z} [regexp -all -inline {vertex\s+(\S+)\s+(\S+)\s+(\S+)} $data] {
-            lappend vertices [list $x $y $z]
-            if {[llength $vertices] == 3} {
-                stlAddFacet {*}$vertices
-                set vertices {}
-            }
-        }
-        set fileFacets [regexp -all {facet\s+normal} $data]
-    } else {
-        return "Invalid STL file $path"
-    }
-    if {$::stlFacets == 0} {
-        return "No facets in STL file $path"
+    foreach facet $facets {
+        stlAddFacet {*}$facet
     }
 
     set freeEdges 0
@@ -160,21 +173,26 @@ proc cmbString {s} {
 
 proc processSTL {cmbPath} {
     set ::processCanceled false
+    set pauseZs $::pauseZs
+    set section [expr {$::sectionV ? "left" : $::sectionPart}]
     deleteSlices
     if {!$::stlIsOpen} {
         return "No STL file is open"
     }
     set f [stlInchFactor]
+    lassign [orientSectionPart $section] min max volume
     set lo {}
     set hi {}
-    foreach a $::stlMin b $::stlMax {
+    set size {}
+    foreach a $min b $max {
         lappend lo [expr {$a * $f}]
         lappend hi [expr {$b * $f}]
+        lappend size [expr {($b - $a) * $f}]
     }
-    lassign [stlSizeInches $f] w d h
+    lassign $size w d h
     set sliceHeight [expr {double($::sliceHeight)}]
     set numLayers [expr {max(1, int(ceil($h / $sliceHeight - 1e-9)))}]
-    set partVolume [raldezaPartVolume [expr {abs($::stlRawVolume) * $f * $f * $f}]]
+    set partVolume [raldezaPartVolume [expr {$volume * $f * $f * $f}]]
     set supportVolume [raldezaSupportVolume $w $d $sliceHeight]
     # stand-in estimate: one cubic inch an hour plus 10 s a layer
     set timeEstimate [expr {int($partVolume * 3600 + $numLayers * 10)}]
@@ -196,9 +214,9 @@ proc processSTL {cmbPath} {
     foreach {x y} [list 0.0 0.0 $w 0.0 $w $d 0.0 $d] {
         append head2 [binary format crr 0x12 $x $y]
     }
-    # one block a layer (0x05, f32 z, 0x0b), then 07 03, the layer offsets, the trailer
+    # one block a layer (0x05, f32 z, "pause" when the build pauses there, 0x0b), then 07 03,
+    # the layer offsets, the trailer
     set layerStart [expr {[string length $head1] + 4 + [string length $head2]}]
-    set indexOffset [expr {$layerStart + 6 * $numLayers + 2}]
     set layers ""
     set offsets ""
     set zs {}
@@ -214,9 +232,16 @@ proc processSTL {cmbPath} {
         }
         set z [expr {[lindex $lo 2] + ($i + 1) * $sliceHeight}]
         lappend zs $z
-        append offsets [binary format i [expr {$layerStart + 6 * $i}]]
-        append layers [binary format crc 0x05 $z 0x0b]
+        append offsets [binary format i [expr {$layerStart + [string length $layers]}]]
+        set pause ""
+        foreach p $pauseZs {
+            if {$p <= $z + 1e-6 && ($i == 0 || $p > $z - $sliceHeight + 1e-6)} {
+                set pause pause
+            }
+        }
+        append layers [binary format cr 0x05 $z]$pause[binary format c 0x0b]
     }
+    set indexOffset [expr {$layerStart + [string length $layers] + 2}]
     if {[catch {open $cmbPath wb} out]} {
         return "Unable to write CMB file $cmbPath"
     }
@@ -228,5 +253,7 @@ proc processSTL {cmbPath} {
     }
     set ::layerZs $zs
     set ::currentLayerZ [lindex $zs end]
+    set ::pauseZs $pauseZs
+    set ::sectionPart $section
     return ""
 }
