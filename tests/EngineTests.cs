@@ -137,7 +137,7 @@ namespace Tests
 			Assert.Equal(CmbSendStatus.Success, cmbUtil.sendCmb("127.0.0.1", job, "carol", "bracket pack", false));
 			Assert.Equal(CmbSendStatus.UnableToConnect, cmbUtil.sendCmb("127.0.0.2", job, "carol", "bracket pack", false));
 
-			Assert.True(File.Exists(Path.Combine(printer, "bracket.cmb")));
+			Assert.True(File.Exists(Path.Combine(printer, "18-bracket.cmb")));
 			string xml = Path.Combine(_dir, "status.xml");
 			Assert.Equal(StsFileStatus.Success, new StatusFileReader(Path.Combine(printer, "status")).SaveXML(xml, "printer01", "127.0.0.1", "inches"));
 			DataSet ds = new DataSet();

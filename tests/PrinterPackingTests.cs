@@ -132,13 +132,15 @@ namespace Tests
 			Assert.True(_pack.AddToPack(MakeCmb("right"), 1, -1));
 			Assert.Equal(2, _pack.getPackCount());
 
+			// two downloads in a row: two jobs, each with a file of its own
+			((Button)_buttons.Controls.Find("bcDownload", true)[0]).PerformClick();
 			((Button)_buttons.Controls.Find("bcDownload", true)[0]).PerformClick();
 
-			Assert.Single(Directory.GetFiles(_printer, "*.cmb*"));
+			Assert.Equal(2, Directory.GetFiles(_printer, "*.cmb*").Length);
 			DataTable queue = ReadStatus().Tables["QueueItem"];
-			Assert.Equal(1, queue.Rows.Count);
+			Assert.Equal(2, queue.Rows.Count);
 			// one job holding both parts, named after their STL
-			Assert.Equal(new string[] { "block.stl", "block.stl" }, queue.Rows[0]["pack"].ToString().Split(','));
+			Assert.Equal(new string[] { "block.stl", "block.stl" }, queue.Rows[1]["pack"].ToString().Split(','));
 		}
 
 		// CheckPMConditions after a download: the alert shows the due part marked, or does not show.

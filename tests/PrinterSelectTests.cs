@@ -146,10 +146,13 @@ namespace Tests
 			_buttons.CmbDir = _dir;
 
 			((Button)Find(_buttons, "bcPrint")).PerformClick();
+			((Button)Find(_buttons, "bcPrint")).PerformClick();
 
+			// printed twice: two jobs, each with a file of its own
 			string folder = Path.Combine(_printers, "127.0.0.1");
-			Assert.True(File.Exists(Path.Combine(folder, "box.cmb")));
-			Assert.Contains("-jobName box.stl -jobid 1", File.ReadAllText(Path.Combine(folder, "status")));
+			Assert.True(File.Exists(Path.Combine(folder, "1-box.cmb")));
+			Assert.True(File.Exists(Path.Combine(folder, "2-box.cmb")));
+			Assert.Contains("-jobName box.stl -jobid 2", File.ReadAllText(Path.Combine(folder, "status")));
 			Assert.DoesNotContain("box.stl", File.ReadAllText(Path.Combine(Path.Combine(_printers, "127.0.0.2"), "status")));
 		}
 	}

@@ -111,7 +111,8 @@ proc raldezaCmbInfo {path} {
         -estimatedBuildTime [dict get $h timeEstimate] -pack [join [dict get $h names] ,]]
 }
 
-# sendFileCMB <ip> <job> <user> <pack>: the job file copied into the printer's folder and queued.
+# sendFileCMB <ip> <job> <user> <pack>: the job file copied into the printer's folder as <jobid>-<file name>
+# (a file of its own for each queued job) and queued.
 proc sendFileCMB {ip job user pack} {
     set dir [raldezaPrinter $ip]
     if {$dir eq ""} {
@@ -120,7 +121,6 @@ proc sendFileCMB {ip job user pack} {
     if {![file isfile [file join $dir status]]} {
         return "Error: Not responding"
     }
-    file copy -force $job [file join $dir [file tail $job]]
     set blocks [raldezaReadStatus $dir]
     set queue [raldezaQueue $blocks]
     set jobid 0
@@ -129,10 +129,11 @@ proc sendFileCMB {ip job user pack} {
             set jobid [dict get $item -jobid]
         }
     }
+    file copy -force $job [file join $dir [incr jobid]-[file tail $job]]
     if {[catch {raldezaCmbInfo $job} info]} {
         set info [list -estimatedBuildTime 0 -pack [file tail $job]]
     }
-    lappend queue [concat [list -jobName $pack -jobid [incr jobid] -owner $user -submitTime [clock seconds]] $info]
+    lappend queue [concat [list -jobName $pack -jobid $jobid -owner $user -submitTime [clock seconds]] $info]
     raldezaSetQueue $dir $blocks $queue
     return ""
 }
