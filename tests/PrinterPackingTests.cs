@@ -124,6 +124,14 @@ namespace Tests
 			return cmb;
 		}
 
+		// Save As without its dialog: the pack merged into path with the pack's comment
+		private void SavePack(string path)
+		{
+			MethodInfo build = typeof(PrinterPackingControl).GetMethod("buildCmbComment", BindingFlags.NonPublic | BindingFlags.Instance);
+			MethodInfo save = typeof(PrinterPackingControl).GetMethod("SaveAndUpdatePack", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True((bool)save.Invoke(_pack, new object[] { path, build.Invoke(_pack, null) }));
+		}
+
 		[Fact]
 		public void PackOfTwoPartsIsDownloadedIntoThePrintersQueue()
 		{
@@ -131,6 +139,7 @@ namespace Tests
 			Assert.True(_pack.AddToPack(MakeCmb("left"), 1, -1));
 			Assert.True(_pack.AddToPack(MakeCmb("right"), 1, -1));
 			Assert.Equal(2, _pack.getPackCount());
+			_pack.Controls.Find("cmbComment", true)[0].Text = "Cube and bar";
 
 			// two downloads in a row: two jobs, each with a file of its own
 			((Button)_buttons.Controls.Find("bcDownload", true)[0]).PerformClick();
@@ -141,6 +150,14 @@ namespace Tests
 			Assert.Equal(2, queue.Rows.Count);
 			// one job holding both parts, named after their STL
 			Assert.Equal(new string[] { "block.stl", "block.stl" }, queue.Rows[1]["pack"].ToString().Split(','));
+
+			// the saved pack re-added alone and saved again keeps its comment once
+			string saved = Path.Combine(_dir, "saved.cmb.gz");
+			SavePack(saved);
+			((Button)_buttons.Controls.Find("bcClear", true)[0]).PerformClick();
+			Assert.True(_pack.AddToPack(saved, 1, -1));
+			SavePack(Path.Combine(_dir, "resaved.cmb.gz"));
+			Assert.Equal("!!!!!Cube and bar", new PackMethods.CmbInfo(Path.Combine(_dir, "resaved.cmb.gz"), false, -1).comment.ToString());
 		}
 
 		// CheckPMConditions after a download: the alert shows the due part marked, or does not show.

@@ -2812,7 +2812,7 @@ namespace PrinterPacking
 			string csSep = "!!!!!";
 
 			nIndex = cmbFileComment.IndexOf(csSep);
-			if (nIndex <= 0)
+			if (nIndex < 0)
 			{
 				_prgCmbComment = String.Copy(cmbFileComment);
 				_initialUserComment = String.Copy(cmbFileComment);
