@@ -128,7 +128,6 @@ namespace raldeza
 			_printerSelect.initializeLists();
 			_printerQueue.ImportSubjects(_subjects);
 			_printerServices.ImportSubjects(_subjects);
-			_printerPacking.AddToScheduleEvent += new PrinterPackingControl.AddToScheduleHandler(AddToSchedule);
 			ButtonPanelControl.AddToPackEvent += new ButtonPanelControl.AddToPackEventHandler(ShowPack);
 			tabControl1_SelectedIndexChanged(this, EventArgs.Empty);
 
@@ -709,7 +708,7 @@ namespace raldeza
 		}
 
 		#region Pack
-		// The button panel shows the pack buttons (Download, Schedule, Clear) on the pack tab.
+		// The button panel shows the pack buttons (Download, Clear) on the pack tab.
 		// The pack tab, with its grid, takes the width of its panel (650) from the model view; the other tabs the panels' width.
 		private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
 		{
@@ -724,12 +723,6 @@ namespace raldeza
 			if (_printerPacking.getPackCount() > 0)
 				tabControl1.SelectedTab = tpPack;
 			return true;
-		}
-
-		// Schedule: the merged pack job is ready for the printer's schedule.
-		private void AddToSchedule(string jobPath)
-		{
-			RaldezaStatusBar.SetStatusText(string.Format("Scheduled {0}", jobPath), StatusMsgType.Info);
 		}
 		#endregion
 

@@ -10,7 +10,7 @@ namespace ButtonPanel
 {
 	/// <summary>
 	/// The command buttons under the main window's panels: Process STL, Add to Pack,
-	/// Print and Cancel; Download, Schedule and Clear when Context is PackOpt.
+	/// Print and Cancel; Download and Clear when Context is PackOpt.
 	/// The host (Form1) sets StlPath after a successful "openSTL", CmbDir when the
 	/// user chose a folder for the CMBs (else they go beside the STL), Context as
 	/// the screen changes, and passes its subjects to ImportSubjects (ModelerInfo).
@@ -66,7 +66,6 @@ namespace ButtonPanel
 		private System.Windows.Forms.Button bcAddToPack;
 		private System.Windows.Forms.Button bcPrint;
 		private System.Windows.Forms.Button bcDownload;
-		private System.Windows.Forms.Button bcSchedule;
 		private System.Windows.Forms.Button bcClear;
 		private System.Windows.Forms.Button bcCancel;
 
@@ -169,7 +168,6 @@ namespace ButtonPanel
 			enable = enable && !_suppressPrintPackEnable;
 			bcPrint.Enabled = enable && _stlPath != null;
 			bcDownload.Enabled = enable;
-			bcSchedule.Enabled = enable;
 		}
 
 		/// <summary>
@@ -339,7 +337,6 @@ namespace ButtonPanel
 				bcAddToPack.Visible = !pack;
 				bcPrint.Visible = !pack;
 				bcDownload.Visible = pack;
-				bcSchedule.Visible = pack;
 				bcClear.Visible = pack;
 			}
 		}
@@ -510,10 +507,6 @@ namespace ButtonPanel
 			{
 				raise_PrinterPackingEvent(PackOperation.Download);
 			}
-			else if (sender == bcSchedule)
-			{
-				raise_PrinterPackingEvent(PackOperation.Schedule);
-			}
 			else
 			{
 				raise_PrinterPackingEvent(PackOperation.Clear);
@@ -549,7 +542,6 @@ namespace ButtonPanel
 			this.bcAddToPack = NewButton("bcAddToPack", "Add to Pack", new EventHandler(this.bcAddToPack_Click));
 			this.bcPrint = NewButton("bcPrint", "Print", new EventHandler(this.bcPrint_Click));
 			this.bcDownload = NewButton("bcDownload", "Download", new EventHandler(this.bcPackOperation_Click));
-			this.bcSchedule = NewButton("bcSchedule", "Schedule", new EventHandler(this.bcPackOperation_Click));
 			this.bcClear = NewButton("bcClear", "Clear", new EventHandler(this.bcPackOperation_Click));
 			this.bcCancel = NewButton("bcCancel", "Cancel", new EventHandler(this.bcCancel_Click));
 			this.Controls.Add(this.flpButtons);
