@@ -114,8 +114,10 @@ namespace Tests
 			OnNextDialog(delegate(Form dialog) { });
 			Click("bcExportHistory");
 			string text = File.ReadAllText(Path.Combine(_dir, "printer01.txt"));
+			Assert.StartsWith("Job\tOwner\tStarted\tFinished\tBuild Duration (H:MM)\tEstimated Build Time (H:MM)\tStatus\tModel Tip\tModel Material\t", text);
 			Assert.Contains("bracket", text);
 			Assert.Contains("gear", text);
+			Assert.Contains("\t0:16\t0:30\tAborted\t", text);
 		}
 
 		[Fact]

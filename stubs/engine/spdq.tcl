@@ -380,7 +380,7 @@ proc raldezaXmlElement {name fields} {
             if {[string is integer -strict $value] && $value > 0} {
                 set value [clock format $value -format %Y-%m-%dT%H:%M:%S]
             }
-        } elseif {$key eq "estimatedBuildTime" && [string is integer -strict $value]} {
+        } elseif {$key in {estimatedBuildTime buildDuration} && [string is integer -strict $value]} {
             set value [format %d:%02d [expr {$value / 3600}] [expr {$value % 3600 / 60}]]
         }
         append out " $key=\"[string map {& &amp; < &lt; > &gt; \" &quot;} $value]\""
@@ -388,7 +388,8 @@ proc raldezaXmlElement {name fields} {
     return "$out/>\n"
 }
 
-# The inline schema of a status or job log XML (root element root): every table with its columns (tables: name columns ...), so that a
+# The inline schema of a status or job log XML (root element root): every table with its columns in their order, repeats
+# dropped (tables: name columns ...), so that a
 # table without rows, an empty queue, still reaches the reader's DataSet. Cassette and QueueItem rows sit
 # in a Cassettes and a Queue element.
 proc raldezaXmlSchema {root tables} {
@@ -397,8 +398,12 @@ proc raldezaXmlSchema {root tables} {
         <xs:complexType><xs:choice minOccurs=\"0\" maxOccurs=\"unbounded\">\n"
     foreach {name columns} $tables {
         set element "<xs:element name=\"$name\" minOccurs=\"0\" maxOccurs=\"unbounded\"><xs:complexType>"
-        foreach column [lsort -unique $columns] {
-            append element "<xs:attribute name=\"$column\" type=\"xs:string\"/>"
+        set done {}
+        foreach column $columns {
+            if {$column ni $done} {
+                lappend done $column
+                append element "<xs:attribute name=\"$column\" type=\"xs:string\"/>"
+            }
         }
         append element "</xs:complexType></xs:element>"
         if {[dict exists {Cassette Cassettes QueueItem Queue} $name]} {

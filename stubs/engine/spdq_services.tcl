@@ -7,7 +7,8 @@
 #   $jobBuildDoneCmd {<time>} -id <n> -buildTime <s> -status {completed|aborted|failed} -partMatlAmt .. -supportMatlAmt ..
 #   $jobDoneCmd {<time>} -id <n> ...
 
-# raldeza_saveXmlJobLog <file>: the job log as XML, a Job row a job with the columns of the history grid;
+# raldeza_saveXmlJobLog <file>: the job log as XML, a Job row a job with the columns of the history grid in its order
+# (times and durations in the form of raldezaXmlElement);
 # an empty log gives an empty Job table (inline schema).
 proc raldeza_saveXmlJobLog {file} {
     set dir [raldezaPrinter $::connectedIP]
