@@ -1,5 +1,5 @@
 # Stand-in for the product's native engine insight.dll (model preparation and view): the variables the
-# code reads and the commands it sends. Nothing is drawn: the view commands only keep their state.
+# code reads and the commands it sends. Nothing is drawn and the view commands do nothing.
 # The STL commands live in insight_stl.tcl, the other command sets in insight_*.tcl (sourced at the end).
 
 source [file join $::raldezaEngineDir engine common.tcl]
