@@ -220,10 +220,10 @@ namespace Tests
 			Assert.True(panel.IsSectionLineValid());
 
 			// the left section (the line is in the middle of the 15 x 2 x 1 inch part), then the right one
-			CmbInfo left = new CmbInfo(ProcessStl(), false, -1);
+			string leftCmb = ProcessStl();
+			CmbInfo left = new CmbInfo(leftCmb, false, -1);
 			Click(panel, "btnProcessRight");
-			string right = ProcessStl();
-			Assert.EndsWith("wide_right.cmb", right);
+			string right = Path.Combine(Path.GetDirectoryName(leftCmb), "wide_right.cmb");
 			Assert.Equal(new double[,] { { 0, 0, 0 }, { 7.5, 2, 1 } }, left.boundingBox);
 			Assert.Equal(new double[,] { { 7.5, 0, 0 }, { 15, 2, 1 } }, new CmbInfo(right, false, -1).boundingBox);
 			Assert.Equal(15, left.partVolume, 4);

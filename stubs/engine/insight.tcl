@@ -17,6 +17,7 @@ set ::autoCenterToolpath true
 set ::useDisplayList true
 set ::lastMessage ""
 set ::jobNameRight ""
+set ::lastCmbPath ""
 set ::dynamicBoxMode none
 set ::dynamicBoxFunction zoom2
 set ::selectMode off
@@ -159,11 +160,13 @@ proc sectionDrawMidpointLine {} {
     return ""
 }
 
-# doRightSectionWrap: the right-hand section becomes the next job, named after the STL.
+# doRightSectionWrap: processes the right-hand section into the next job, named after the STL,
+# <stem>_right.cmb beside the CMB processed last.
 proc doRightSectionWrap {} {
-    if {$::stlIsOpen} {
+    if {$::stlIsOpen && $::lastCmbPath ne ""} {
         set ::jobNameRight [file rootname [file tail $::stlPath]]_right
         set ::sectionPart right
+        return [processSTL [file join [file dirname $::lastCmbPath] $::jobNameRight.cmb]]
     }
     return ""
 }

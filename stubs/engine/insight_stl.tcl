@@ -7,7 +7,7 @@
 #                    sets ::layerZs, so that slicesExist answers "true". The block of
 #                    a layer that holds a pause point (::pauseZs) carries the word
 #                    "pause" before its end. While sectioning is on (::sectionV) it
-#                    writes the left section, after doRightSectionWrap the right one;
+#                    writes the left section; doRightSectionWrap processes the right one;
 #                    processing again keeps the slices' pauses and section.
 # deleteSlices       drops the slices, their pauses and section (ButtonPanel
 #                    DeleteLayersWithPrompt, a new STL or orientation).
@@ -255,5 +255,6 @@ proc processSTL {cmbPath} {
     set ::currentLayerZ [lindex $zs end]
     set ::pauseZs $pauseZs
     set ::sectionPart $section
+    set ::lastCmbPath $cmbPath
     return ""
 }
