@@ -102,12 +102,23 @@ namespace Tests
 			Application.DoEvents();
 			try
 			{
+				// a window over the view that has just closed (the save dialog) is not in the picture
+				Control preview = (Control)Field(form, "_printerPreview");
+				Form dialog = new Form();
+				dialog.FormBorderStyle = FormBorderStyle.None;
+				dialog.StartPosition = FormStartPosition.Manual;
+				dialog.Bounds = preview.RectangleToScreen(preview.ClientRectangle);
+				dialog.BackColor = Color.Red;
+				dialog.Show();
+				Application.DoEvents();
+				dialog.Close();
 				string jpg = Path.Combine(_dir, "box.jpg");
 				((PartSummaryControl.ScreenSaveHandler)Field(Field(form, "_partSummary"), "_screenSave"))(jpg);
-				using (Image image = Image.FromFile(jpg))
+				using (Bitmap image = new Bitmap(jpg))
 				{
 					Assert.Equal(ImageFormat.Jpeg, image.RawFormat);
-					Assert.Equal(((Control)Field(form, "_printerPreview")).ClientSize, image.Size);
+					Assert.Equal(preview.ClientSize, image.Size);
+					Assert.True(image.GetPixel(image.Width / 2, image.Height / 2).G > 128, "the closed window is in the picture");
 				}
 			}
 			finally

@@ -629,6 +629,9 @@ namespace raldeza
 		// Part Summary > Save As image: the model view, as the window shows it, as a JPEG
 		private void SaveScreen(string filename)
 		{
+			// the save dialog has just closed: the view paints the area it covered first
+			_printerPreview.Invalidate(true);
+			Application.DoEvents();
 			using (Image image = ScreenImage.GetScreenshot(_printerPreview.Handle, Point.Empty, _printerPreview.ClientSize))
 			{
 				image.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
