@@ -157,6 +157,45 @@ namespace Tests
 			Assert.Equal(DialogResult.OK, result);
 		}
 
+		// Issue 26: at the default window the controls of the 3D Printer, Options and Processing History tabs lie inside
+		// their pages and each button shows its whole caption.
+		[Fact]
+		public void TheTabsControlsFitTheirPagesAtTheDefaultWindow()
+		{
+			File.Delete(Path.Combine(RaldezaUtil.GetUserAppDataPath(false), "CatalystEX.settings"));
+			Form1 form = new Form1("");
+			form.Show();
+			Application.DoEvents();
+			try
+			{
+				TabControl tabs = (TabControl)Field(form, "tabControl1");
+				foreach (TabPage page in new TabPage[] { tabs.TabPages[tabs.TabPages.Count - 1], (TabPage)Field(form, "tpOptions"), (TabPage)Field(form, "tpProcessHistory") })
+				{
+					tabs.SelectedTab = page;
+					Application.DoEvents();
+					AssertInside(page, page);
+				}
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+
+		static void AssertInside(TabPage page, Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (!c.Visible)
+					continue;
+				Rectangle r = page.RectangleToClient(c.RectangleToScreen(c.ClientRectangle));
+				Assert.True(page.ClientRectangle.Contains(r), c.Name + " " + r + " is outside " + page.ClientRectangle);
+				if (c is Button)
+					Assert.True(TextRenderer.MeasureText(c.Text, c.Font).Width < c.Width, c.Name + " cuts its caption " + c.Text);
+				AssertInside(page, c);
+			}
+		}
+
 		[Fact]
 		public void SettingsComeBackAfterARestart()
 		{
