@@ -221,7 +221,7 @@ internal partial class Module1
 			if (flag4)
 			{
 				array = Process.GetProcessesByName("FDMTeam");
-				bool flag5 = array.Length == 1;
+				bool flag5 = array.Length == 1 && array[0].Id != Process.GetCurrentProcess().Id;
 				if (flag5)
 				{
 					IntPtr mainWindowHandle3 = array[0].MainWindowHandle;
