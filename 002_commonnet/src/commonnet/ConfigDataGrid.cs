@@ -184,7 +184,7 @@ namespace commonnet
 
         public void Select(int row)
         {
-            int size = (this.DataSource as DataView).Table.Rows.Count;
+            int size = this.BindingContext[this.DataSource, this.DataMember].Count;
             int i;
             for (i = 0; i < size; i++)
             {
@@ -217,7 +217,7 @@ namespace commonnet
         public void UnSelectAll()
         {
             int k;
-            int row = (this.DataSource as DataView).Table.Rows.Count;
+            int row = this.BindingContext[this.DataSource, this.DataMember].Count;
             for (k = 0; k < row; k++)
             {
                 if (this.IsSelected(k))
