@@ -327,12 +327,12 @@ namespace commonnet
             }
             else if (lastMessage.StartsWith("Generic"))
             {
-                string localizedValue = _staticBar._rmPucApp.GetString(lastMessage.ToString()).ToString();
+                string localizedValue = _staticBar._rmPucApp.GetString(lastMessage.ToString()) ?? lastMessage;
                 SetStatusText(localizedValue, StatusMsgType.Error);
             }
             else
             {
-                string localizedValue = _staticBar._rmPucApp.GetString(lastMessage.ToString()).ToString();
+                string localizedValue = _staticBar._rmPucApp.GetString(lastMessage.ToString()) ?? lastMessage;
                 SetStatusText(localizedValue, StatusMsgType.Info);
             }
         }
