@@ -451,7 +451,7 @@ namespace commonnet {
         //--Property (Stratadir)--
         public static string Stratadir{
             get{
-                DirectoryInfo dirInfo = new DirectoryInfo(Assembly.GetEntryAssembly().Location);
+                DirectoryInfo dirInfo = new DirectoryInfo(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location));
 
                 // Go up 2 - From 'latest' directory up to version-specific directory up to Strata dir
                 return dirInfo.Parent.Parent.FullName;
