@@ -199,6 +199,12 @@ namespace Tests
 				Assert.Equal(0.013, double.Parse(Insight("set sliceHeight"), CultureInfo.InvariantCulture), 6);
 				Assert.Equal("sparseHigh", Insight("set partInteriorStyle"));
 				Assert.Equal("surround", Insight("set supportType"));
+
+				// a height chosen while a part is processing goes back to the restored one
+				ButtonPanelControl._buttons.BlockGui(true);
+				Field<ComboBox>(options, "cbcResolution").SelectedItem = "0.0100";
+				ButtonPanelControl._buttons.BlockGui(false);
+				Assert.Equal("0.0130", Field<ComboBox>(options, "cbcResolution").Text);
 			}
 			finally
 			{

@@ -652,11 +652,12 @@ namespace PrinterOptions
 
 		private void cbcResolution_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			if (!_restoring && !ButtonPanelControl._buttons.guiBlocked())
+			if (!_restoring && (_unitsChange || !ButtonPanelControl._buttons.guiBlocked()))
 			{
 				if (_unitsChange)
 				{
 					_layerResolution.SetLayerResolution(this, cbcResolution.Text);
+					_prevResolution = cbcResolution.SelectedIndex;
 					_unitsChange = false;
 				}
 				else if (ButtonPanelControl._buttons.DeleteLayersWithPrompt(this, _rmStr.GetString("PrinterOptions.ChangeLayerResolutionDelete"), _rmStr.GetString("ConfirmLayerDeletion")) == DialogResult.Yes)
