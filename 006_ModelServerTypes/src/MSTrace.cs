@@ -866,7 +866,7 @@ namespace ModelServerTypes
                         addSerialNumText = true;
                         if (filamentCmdStr.Contains("detect"))
                         {
-                            pattern = pattern + detectText + serialNumText;
+                            pattern = pattern.Replace(@"\s*-name", @"\s*" + detectText + @"-name") + serialNumText;
                         }
                         else
                         {
