@@ -99,6 +99,7 @@ namespace ModelServerTypes
 
         public void Repopulate(string sModelerSetupFilename)
         {
+            _modelerList.Clear();
             pvtDoPopulate(sModelerSetupFilename);
         }
 
