@@ -47,7 +47,7 @@ namespace ModelServerTypes
         // GetTempFileName where kernel32 is missing (Mono): a new empty file <prefix, 3 chars><hex>.tmp in basePath.
         private static String CreateTempFile(String basePath, String prefix)
         {
-            while (true)
+            for (int attempt = 1; ; attempt++)
             {
                 int unique;
                 lock (_random)
@@ -64,7 +64,7 @@ namespace ModelServerTypes
                 }
                 catch (System.IO.IOException)
                 {
-                    if (!System.IO.Directory.Exists(basePath))
+                    if (!System.IO.Directory.Exists(basePath) || !System.IO.File.Exists(name) || attempt >= 0xFFFF)
                     {
                         throw;
                     }
