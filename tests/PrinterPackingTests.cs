@@ -141,6 +141,18 @@ namespace Tests
 			Assert.Equal(2, _pack.getPackCount());
 			_pack.Controls.Find("cmbComment", true)[0].Text = "Cube and bar";
 
+			// the selected part dragged past the grid's left edge stops at the edge
+			Control view = _pack.Controls.Find("goView1", true)[0];
+			System.Drawing.PointF from = new System.Drawing.PointF(5, 5);
+			foreach (Northwoods.Go.GoObject node in ((Northwoods.Go.GoView)view).Selection.Backwards)
+				from = node.Center;
+			MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+			MethodInfo mouseUp = typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
+			mouseDown.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)from.X, (int)from.Y, 0) });
+			mouseUp.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)from.X - 1000, (int)from.Y, 0) });
+			PackMethods.PackMethod parts = (PackMethods.PackMethod)typeof(PrinterPackingControl).GetField("_pm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_pack);
+			Assert.True(parts.BBoxAt(0)[0, 0] >= 0 && parts.BBoxAt(1)[0, 0] >= 0);
+
 			// two downloads in a row: two jobs, each with a file of its own
 			((Button)_buttons.Controls.Find("bcDownload", true)[0]).PerformClick();
 			((Button)_buttons.Controls.Find("bcDownload", true)[0]).PerformClick();

@@ -183,13 +183,18 @@ namespace PackingGrid
 		public void clearTouchPoints()
 		{
 			GoGroup groupObject;
+			ArrayList removals = new ArrayList();
 			foreach (GoObject obj in this.goView1.Document)
 			{
 				groupObject = obj as GoGroup;
-				if (groupObject != null)
+				if (groupObject != null && !(groupObject is GoIconicNode))
 				{
-					this.goView1.Document.Remove( groupObject );
+					removals.Add( groupObject );
 				}
+			}
+			foreach (GoGroup g in removals)
+			{
+				this.goView1.Document.Remove( g );
 			}
 		}
 
@@ -455,6 +460,7 @@ namespace PackingGrid
 					}
 				}
 			}
+			this._selectionSource = 0;
 		}
 
 		private void selectionChanged()
@@ -501,6 +507,8 @@ namespace PackingGrid
 			
 		private void goView1_ObjectGotSelection(object sender, Northwoods.Go.GoSelectionEventArgs e)
 		{
+			_computeTally = 0;
+			computeDisplaceLimits();
 			if (this._selectionSource == 0)
 			{
 				this._selectionSource = 1;
@@ -513,6 +521,8 @@ namespace PackingGrid
 
 		private void goView1_ObjectLostSelection(object sender, Northwoods.Go.GoSelectionEventArgs e)
 		{
+			_computeTally = 0;
+			computeDisplaceLimits();
 			if (this._selectionSource == 0)
 			{
 				this._selectionSource = 1;
@@ -572,6 +582,7 @@ namespace PackingGrid
 			{
 				SelectedPartsMovedEvent(retPt);
 			}
+			computeDisplaceLimits();
 		}
 
 		// determines how far models can be dragged before they disappear due to massive overlap
