@@ -182,6 +182,11 @@ namespace Tests
 				Assert.True(merged.boundingBox[0, 1] <= part[0, 1] + 1e-4 && merged.boundingBox[1, 1] >= part[1, 1] - 1e-4);
 			}
 			Assert.Equal(PackErrorCode.Success, _pm.envelopeCheck(merged).PackStatus);
+
+			// a comment with quotes and brackets is kept as typed
+			string quoted = Path.Combine(_dir, "quoted.cmb.gz");
+			Assert.True(_pm.savePackFile(quoted, "CatalystEX!!!!!6\" gear [rev B]"));
+			Assert.Equal("CatalystEX!!!!!6\" gear [rev B]", new CmbInfo(quoted, true, -1).comment.ToString());
 		}
 	}
 }

@@ -792,8 +792,9 @@ namespace PackMethods
             this.savePackList(this._oldPackList);
             StringBuilder spdqCmd = new StringBuilder();
             StringBuilder spdqCmdBuffer = new StringBuilder(200);
-            spdqCmd.AppendFormat("packCmbs \"{0}\" \"{1}\" \"{2}\"", this._oldPackList.ToString(), jobName, mergeComment.ToString());
+            spdqCmd.AppendFormat("packCmbs \"{0}\" \"{1}\" ", this._oldPackList.ToString(), jobName);
             spdqCmd.Replace('\\', '/');
+            spdqCmd.AppendFormat("\"{0}\"", escapeQuotedArg(mergeComment.ToString()));
             Module1.doSpdqCmd(spdqCmd.ToString(), spdqCmdBuffer, spdqCmdBuffer.Capacity);
             if (spdqCmdBuffer.Length == 0)
             {
@@ -806,6 +807,11 @@ namespace PackMethods
             }
             this._alreadyPacked = jobName;
             return flag;
+        }
+
+        private static string escapeQuotedArg(string value)
+        {
+            return Regex.Replace(value, @"([\\""$\[\]{}])", @"\$1");
         }
 
         public PackCompatInfo isPackMaterialOK()
