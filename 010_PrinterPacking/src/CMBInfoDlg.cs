@@ -53,7 +53,7 @@ namespace PrinterPacking
             try
             {
                 this._buildModeHandler = modeHandler;
-                string volumeUnits = units.CubicVolumeUnits;
+                string volumeUnits = (units != null) ? units.CubicVolumeUnits : "";
                 this.InitializeComponent();
                 this.bcCancel.Visible = false;
                 this.UpdateCmbSize(info, units);
@@ -85,7 +85,7 @@ namespace PrinterPacking
                 this.lblComment.Text = comment.Substring(comment.IndexOf("!!!!!") + 5);
                 this.toolTip1.SetToolTip(this.lblComment, this.lblComment.Text.ToString());
                 this.lblTimeEstimate.Text = string.Format("{0:D1}:{1:D2}", hours, span.Minutes);
-                this.lblSliceHeight.Text = string.Format("{0:F3} {1}", sliceHeight, units.Units);
+                this.lblSliceHeight.Text = string.Format("{0:F3} {1}", sliceHeight, (units != null) ? units.Units : "");
                 this.lblModelTip.Text = info.partTip.ToString();
                 this.lblModelMaterial.Text = info.partMaterial.ToString();
                 this.lblModelMaterialAmount.Text = string.Format("{0:F} {1}", valueInDisplayUnits, volumeUnits);
