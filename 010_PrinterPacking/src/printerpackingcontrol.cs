@@ -946,7 +946,7 @@ namespace PrinterPacking
 			}
 
 			// Add Rest of copies
-			if (copies > 1)
+			if (copies > 1 && getPackCount() > 0)
 			{
 				int num = getPackCount();
 				CmbInfo cmb = _pm._cmbList[num - 1];
