@@ -477,8 +477,8 @@ namespace PrinterSelect
 						{
 							// twiddle with ignore flags to control forced refresh and 
 							// set the current modeler to the previous name
-							this._ignoreCurrModelerChange = (sTempModelerName.Equals(""))? false: true;
-							this.set3DPrinterName(sTempModelerName);
+							this._ignoreCurrModelerChange = (String.IsNullOrEmpty(sTempModelerName))? false: true;
+							this.set3DPrinterName(sTempModelerName ?? "");
 							this._ignoreCurrModelerChange = false;
 						}
 					}
