@@ -128,7 +128,7 @@ namespace StatusFileTypes
 
 				//Make sure all necessary types are present.  This is needed incase the status file not completely written
 				if(_generalObj == null || _cassetteObj == null || _previousJobObj == null || 
-					_currentJobObj == null || _queueObj == null)
+					_currentJobObj == null || _queueObj == null || _machineObj == null)
 				{
 					status = StsFileStatus.ParsingError;
 				}
@@ -167,7 +167,7 @@ namespace StatusFileTypes
 				}
 
 				if(_generalObj != null && _cassetteObj != null && 
-					_previousJobObj != null && _currentJobObj != null && _queueObj != null)
+					_previousJobObj != null && _currentJobObj != null && _queueObj != null && _machineObj != null)
 				{
 					//Test for Allowed Modeler Types
 					//External MSNEW Online apps can specify a CSV list of modeler types to allow
