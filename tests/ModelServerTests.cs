@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// 005_ModelServer as 013 runs it: the service started in-process, its Status subscribed, each printer's
+	// ModelServer as 013 runs it: the service started in-process, its Status subscribed, each printer's
 	// status XML received through ModelerStatus; printers are folders under RALDEZA_PRINTERS (the engine stand-in).
 	public class ModelServerTests : IDisposable
 	{

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    // 006_ModelServerTypes: the printer list modeler.setup (ModelerSetupCollection) and the
+    // ModelServerTypes: the printer list modeler.setup (ModelerSetupCollection) and the
     // remote notification settings.
     public class ModelServerTypesTests : IDisposable
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // 015_StatusFileTypes: a printer status file (set machineStatus(...) {...};) read by
+    // StatusFileTypes: a printer status file (set machineStatus(...) {...};) read by
     // StatusFileReader and saved as the status XML that 012/013/014 load into a DataSet.
     public class StatusFileTypesTests : IDisposable
     {

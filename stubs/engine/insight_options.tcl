@@ -1,5 +1,5 @@
 # insight_options.tcl -- part of the stand-in for the product's native engine
-# (insight.dll, model preparation): the processing options of 004 PrinterOptions.
+# (insight.dll, model preparation): the processing options of PrinterOptions.
 # Sourced by insight.tcl, after common.tcl and insight_stl.tcl.
 #
 # The option variables (modelerType, sliceHeight, partInteriorStyle, supportType, stlUnits,

@@ -1,6 +1,6 @@
 # insight_orient.tcl -- part of the stand-in for the product's native engine
 # (insight.dll, model preparation). Sourced by insight.tcl, after insight_stl.tcl.
-# What 007 OrientPanel needs beyond the procs of insight.tcl: turning the open
+# What OrientPanel needs beyond the procs of insight.tcl: turning the open
 # STL's facets (orientByFacet, orientSTL), the layer that `setGlobal currentLayerZ`
 # lands on, the section line and the section that processSTL slices.
 #

@@ -355,7 +355,7 @@ proc raldezaPlace {place pts} {
     return $out
 }
 
-# ---- raldeza_saveXmlStatus <file>: the connected printer's status as XML (elements as in 015 StatusFileReader.SaveXML,
+# ---- raldeza_saveXmlStatus <file>: the connected printer's status as XML (elements as in StatusFileReader.SaveXML,
 # attributes only: times as yyyy-MM-ddTHH:mm:ss, durations as H:mm) ----
 
 # A flat status block {-key value ...} as a dict without the dashes.

@@ -1,4 +1,4 @@
-// Stand-in for Northwoods GoDiagram (Northwoods.Go): the drawable objects that 008_PackingGrid puts in a GoDocument.
+// Stand-in for Northwoods GoDiagram (Northwoods.Go): the drawable objects that PackingGrid puts in a GoDocument.
 // Coordinates are document units (= view pixels); Location is the top left corner unless a class says otherwise.
 using System;
 using System.Collections;

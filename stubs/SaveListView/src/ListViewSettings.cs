@@ -3,7 +3,7 @@ using System.Collections;
 using System.Windows.Forms;
 
 // Stand-in for the SaveListView snippet (a public ListViewSettings class not served by any registry) that
-// 013's PrinterListForm keeps its column layout in: only the settings object the code serializes.
+// PrinterSelect's PrinterListForm keeps its column layout in: only the settings object the code serializes.
 namespace SaveListView
 {
 	/// <summary>

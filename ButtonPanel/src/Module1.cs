@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
+// The engine calls of ButtonPanel, in the form of raldeza/src/Module1.cs
+internal partial class Module1
+{
+	[DllImport("admindll.dll", EntryPoint = "doAdminCmd", CallingConvention = CallingConvention.Cdecl)]
+	public static extern void doAdminCmd([MarshalAs(UnmanagedType.LPWStr)] string wcCmd, [MarshalAs(UnmanagedType.LPWStr)] StringBuilder wcResult, int length);
+
+	[DllImport("spdqdll.dll", EntryPoint = "doSpdqCmd", CallingConvention = CallingConvention.Cdecl)]
+	public static extern void doSpdqCmd([MarshalAs(UnmanagedType.LPWStr)] string wcCmd, [MarshalAs(UnmanagedType.LPWStr)] StringBuilder wcResult, int length);
+
+	[DllImport("insight.dll", EntryPoint = "doInsightCmd", CallingConvention = CallingConvention.Cdecl)]
+	public static extern void doInsightCmd([MarshalAs(UnmanagedType.LPWStr)] string wcCmd, [MarshalAs(UnmanagedType.LPWStr)] StringBuilder wcResult, int length);
+}
