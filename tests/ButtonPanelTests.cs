@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 5: Process STL writes the CMB and reports it in the status bar; Cancel stops it.
+	// Process STL writes the CMB and reports it in the status bar; Cancel stops it.
 	// The engine stand-in (stubs/engine) does the slicing; this class plays the host's part.
 	public class ButtonPanelTests : IDisposable
 	{
@@ -33,7 +33,7 @@ namespace Tests
 			PrinterOptionsTests.ResetOptions();
 			_dir = Path.Combine(Path.GetTempPath(), "bp016-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(_dir);
-			_stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "016", "box.stl");
+			_stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "ButtonPanel", "box.stl");
 
 			_form = new Form();
 			_form.Controls.Add(new RaldezaStatusBar());

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The shared library (002 commonnet) as the panels call it: display units, CMB names, pack comments,
+	// The shared library (commonnet) as the panels call it: display units, CMB names, pack comments,
 	// modeler status, the status bar, engine option lists and grid settings.
 	public class CommonnetTests
 	{
@@ -104,7 +104,7 @@ namespace Tests
 			ModelerStatusData status = new ModelerStatusData();
 			int statusDataChanges = 0;
 			status.ModelerStatusDataChangeEvent += delegate(object subj, object owner) { statusDataChanges++; };
-			using (FileStream xml = File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "002", "status.xml")))
+			using (FileStream xml = File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "commonnet", "status.xml")))
 			{
 				Assert.True(status.SetDataSetFromXMLStream(this, xml));
 			}

@@ -14,8 +14,8 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 11 (003 LordaRen): the part summary record that Process STL makes and the processing history, on Form1;
-	// issue 20: the part summary saves the model view as an image.
+	// LordaRen: the part summary record that Process STL makes and the processing history, on Form1;
+	// the part summary saves the model view as an image.
 	public class LordaRenTests : IDisposable
 	{
 		private readonly string _dir;
@@ -27,8 +27,8 @@ namespace Tests
 			_dir = Path.Combine(Path.GetTempPath(), "lr003-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(_dir);
 			string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
-			File.Copy(Path.Combine(data, "016", "box.stl"), Path.Combine(_dir, "box.stl"));
-			File.Copy(Path.Combine(data, "001", "tetra_ascii.stl"), Path.Combine(_dir, "tetra_ascii.stl"));
+			File.Copy(Path.Combine(data, "ButtonPanel", "box.stl"), Path.Combine(_dir, "box.stl"));
+			File.Copy(Path.Combine(data, "raldeza", "tetra_ascii.stl"), Path.Combine(_dir, "tetra_ascii.stl"));
 		}
 
 		public void Dispose()

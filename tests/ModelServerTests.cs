@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// ModelServer as 013 runs it: the service started in-process, its Status subscribed, each printer's
+	// ModelServer as PrinterSelect runs it: the service started in-process, its Status subscribed, each printer's
 	// status XML received through ModelerStatus; printers are folders under RALDEZA_PRINTERS (the engine stand-in).
 	public class ModelServerTests : IDisposable
 	{
@@ -52,7 +52,7 @@ namespace Tests
 		{
 			string folder = Path.Combine(_printers, ip);
 			Directory.CreateDirectory(folder);
-			string idle = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "015", "idle.status"));
+			string idle = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "StatusFileTypes", "idle.status"));
 			// written whole and moved in, as the printer would: a poll never reads half a file
 			string next = Path.Combine(folder, "status.new");
 			File.WriteAllText(next, idle.Replace("{Idle}", "{" + state + "}"));
@@ -62,7 +62,7 @@ namespace Tests
 				File.Move(next, Path.Combine(folder, "status"));
 		}
 
-		// As 013's MyOnModelerStatus: the XML file read for the state (an error result = disconnected), then deleted.
+		// As PrinterSelect's MyOnModelerStatus: the XML file read for the state (an error result = disconnected), then deleted.
 		private void OnModelerStatus(string ModelerName, string FileName, string CmdResult, int CmdResultLength, bool DataCached, string Source)
 		{
 			string state = "Disconnected";
@@ -126,7 +126,7 @@ namespace Tests
 			Assert.NotEqual(0, length);
 		}
 
-		// The printer list (013) rewrites modeler.setup while subscribed: the new printer is polled too.
+		// The printer list (PrinterSelect) rewrites modeler.setup while subscribed: the new printer is polled too.
 		[Fact]
 		public void PrinterAddedToModelerSetup_IsPolled()
 		{

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The orient panel (007) on Form1: orientation, layers, go to Z, section.
+	// The orient panel (OrientPanel) on Form1: orientation, layers, go to Z, section.
 	public class OrientPanelTests : IDisposable
 	{
 		private readonly string _dir;
@@ -39,7 +39,7 @@ namespace Tests
 			Directory.Delete(_dir, true);
 		}
 
-		// Starts the program on a copy of tests/data/007/<file> (a box 4 x 2 x 1 inches, or 25 inches wide).
+		// Starts the program on a copy of tests/data/OrientPanel/<file> (a box 4 x 2 x 1 inches, or 25 inches wide).
 		private OrientPanelControl Start(string file)
 		{
 			string stl = Path.Combine(_dir, file);
@@ -53,7 +53,7 @@ namespace Tests
 
 		private static string DataDir
 		{
-			get { return Path.Combine(Path.GetDirectoryName(typeof(OrientPanelTests).Assembly.Location), "data", "007"); }
+			get { return Path.Combine(Path.GetDirectoryName(typeof(OrientPanelTests).Assembly.Location), "data", "OrientPanel"); }
 		}
 
 		private static object Member(object o, string name)

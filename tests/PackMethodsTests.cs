@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 12: 009's CMB reader and pack logic on CMBs made by the engine stand-in's Process STL.
+	// PackMethods' CMB reader and pack logic on CMBs made by the engine stand-in's Process STL.
 	public class PackMethodsTests : IDisposable
 	{
 		[DllImport("insight.dll", EntryPoint = "doInsightCmd", CallingConvention = CallingConvention.Cdecl)]
@@ -22,7 +22,7 @@ namespace Tests
 
 		public PackMethodsTests()
 		{
-			// the entry assembly whose version 009 compares with a CMB's (made by RaldezaTests' class constructor)
+			// the entry assembly whose version PackMethods compares with a CMB's (made by RaldezaTests' class constructor)
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RaldezaTests).TypeHandle);
 			PrinterOptionsTests.ResetOptions();
 			_dir = Path.Combine(Path.GetTempPath(), "pack009-" + Guid.NewGuid().ToString("N"));
@@ -55,7 +55,7 @@ namespace Tests
 		{
 			string saved = Insight("set ::modelerType") + " " + Insight("set ::sliceHeight");
 			string cmb = Path.Combine(_dir, name + ".cmb");
-			string stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "009", "block.stl");
+			string stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "PackMethods", "block.stl");
 			Insight("set ::stlUnits inches");
 			Assert.Equal("", Insight("openSTL {" + stl + "}"));
 			Insight("set ::modelerType " + modelerType);
@@ -65,7 +65,7 @@ namespace Tests
 			return cmb;
 		}
 
-		// two blocks packed, the second turned a quarter (overlaps allowed, as 010 rotates)
+		// two blocks packed, the second turned a quarter (overlaps allowed, as PrinterPacking rotates)
 		private void PackTwoBlocksTurnSecond()
 		{
 			string cmb = ProcessBlock("block", "sst1230", "0.010");

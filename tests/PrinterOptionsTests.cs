@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 9: the processing options reach the CMB that Process STL writes; the scale refuses what is not
+	// The processing options reach the CMB that Process STL writes; the scale refuses what is not
 	// a positive number; units and scale resize the STL; the choices come back after a restart of the main window.
 	// This class plays Form1's part: the subjects, the button panel and the options panel on a form.
 	public class PrinterOptionsTests : IDisposable
@@ -35,7 +35,7 @@ namespace Tests
 		{
 			_dir = Path.Combine(Path.GetTempPath(), "po004-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(_dir);
-			string stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "016", "box.stl");
+			string stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "ButtonPanel", "box.stl");
 
 			_form = new Form();
 			_form.Controls.Add(new RaldezaStatusBar());

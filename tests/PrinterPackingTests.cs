@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 14: the pack tab (010 PrinterPacking) with the button panel, a printer folder and the engine stand-in;
+	// The pack tab (PrinterPacking) with the button panel, a printer folder and the engine stand-in;
 	// this class plays the host's part (Form1) with the subjects the other panels export.
 	public class PrinterPackingTests : IDisposable
 	{
@@ -117,7 +117,7 @@ namespace Tests
 		// A CMB made by Process STL from the test block (2 x 1.5 x 0.5 in)
 		private string MakeCmb(string name)
 		{
-			string stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "010", "block.stl");
+			string stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "PrinterPacking", "block.stl");
 			string cmb = Path.Combine(_dir, name + ".cmb");
 			Assert.Equal("", Engine(doInsightCmd, "openSTL {" + stl + "}"));
 			Assert.Equal("", Engine(doInsightCmd, "processSTL {" + cmb + "}"));

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The model view (011 PrinterPreview) on the main window: STL size panel and measure.
+	// The model view (PrinterPreview) on the main window: STL size panel and measure.
 	public class PrinterPreviewTests
 	{
 		static PrinterPreviewTests()
@@ -34,7 +34,7 @@ namespace Tests
 		// Opens the box STL from Form1's command line in the given display units and runs check on its model view.
 		static void WithBoxOpen(string displayUnits, Action<PrinterPreviewControl, DisplayUnits> check)
 		{
-			string stl = Path.Combine(Path.GetDirectoryName(typeof(PrinterPreviewTests).Assembly.Location), "data", "011", "box_2x1x0.5.stl");
+			string stl = Path.Combine(Path.GetDirectoryName(typeof(PrinterPreviewTests).Assembly.Location), "data", "PrinterPreview", "box_2x1x0.5.stl");
 			Form1 form = new Form1(stl);
 			DisplayUnits units = (DisplayUnits)Field(form, "_displayUnits");
 			try

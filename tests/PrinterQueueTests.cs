@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 16: the queue tab shows the current printer's queue from its status and moves its jobs.
+	// The queue tab shows the current printer's queue from its status and moves its jobs.
 	// The printer is a folder of the printer stand-in; the status reaches the panel as Form1 joins it,
 	// through the ModelerStatusData subject.
 	public class PrinterQueueTests : IDisposable

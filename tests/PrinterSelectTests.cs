@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 15: the printer status panel as Form1 hosts it. Printers are folders under RALDEZA_PRINTERS
+	// The printer status panel as Form1 hosts it. Printers are folders under RALDEZA_PRINTERS
 	// (the engine stand-in); the panel's modeler.setup lies in the data folder RaldezaUtil names.
 	public class PrinterSelectTests : IDisposable
 	{
@@ -57,7 +57,7 @@ namespace Tests
 		private void AddPrinterFolder(string ip)
 		{
 			Directory.CreateDirectory(Path.Combine(_printers, ip));
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "015", "idle.status"), Path.Combine(Path.Combine(_printers, ip), "status"));
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "StatusFileTypes", "idle.status"), Path.Combine(Path.Combine(_printers, ip), "status"));
 		}
 
 		// Runs action while a modal window titled title is up and answers it through answer.
@@ -139,7 +139,7 @@ namespace Tests
 		[Fact]
 		public void PrintQueuesJobOnCurrentPrinter()
 		{
-			string stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "016", "box.stl");
+			string stl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "ButtonPanel", "box.stl");
 			System.Text.StringBuilder result = new System.Text.StringBuilder(512);
 			Module1Insight.doInsightCmd("openSTL {" + stl + "}", result, result.Capacity);
 			_buttons.StlPath = stl;

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 17: the services tab of the current printer, a folder of the printer stand-in, as Form1 joins it.
+	// The services tab of the current printer, a folder of the printer stand-in, as Form1 joins it.
 	public class PrinterServicesTests : IDisposable
 	{
 		private readonly string _dir;

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The program's main window (001 raldeza): STL report, options, settings.
+	// The program's main window (raldeza): STL report, options, settings.
 	public class RaldezaTests
 	{
 		static RaldezaTests()
@@ -41,7 +41,7 @@ namespace Tests
 			SeedPrinters();
 		}
 
-		// The printer list of the tests that start the main window: the one printer that 013 seeds when there is
+		// The printer list of the tests that start the main window: the one printer that PrinterSelect seeds when there is
 		// none, this machine (the data folder is the machine's own and may hold another run's printers).
 		internal static void SeedPrinters()
 		{
@@ -52,7 +52,7 @@ namespace Tests
 
 		static string DataDir
 		{
-			get { return Path.Combine(Path.GetDirectoryName(typeof(RaldezaTests).Assembly.Location), "data", "001"); }
+			get { return Path.Combine(Path.GetDirectoryName(typeof(RaldezaTests).Assembly.Location), "data", "raldeza"); }
 		}
 
 		static object Field(object o, string name)
@@ -157,7 +157,7 @@ namespace Tests
 			Assert.Equal(DialogResult.OK, result);
 		}
 
-		// Issue 26: at the default window the controls of the 3D Printer, Options and Processing History tabs lie inside
+		// At the default window the controls of the 3D Printer, Options and Processing History tabs lie inside
 		// their pages and each button shows its whole caption.
 		[Fact]
 		public void TheTabsControlsFitTheirPagesAtTheDefaultWindow()

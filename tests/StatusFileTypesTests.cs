@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     // StatusFileTypes: a printer status file (set machineStatus(...) {...};) read by
-    // StatusFileReader and saved as the status XML that 012/013/014 load into a DataSet.
+    // StatusFileReader and saved as the status XML that PrinterQueue, PrinterSelect and PrinterServices load into a DataSet.
     public class StatusFileTypesTests : IDisposable
     {
         private readonly string _dir;
@@ -26,7 +26,7 @@ namespace Tests
 
         private static string DataFile(string name)
         {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "015", name);
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "StatusFileTypes", name);
         }
 
         private StsFileStatus SaveXml(string statusFile, string xmlFile)
