@@ -122,8 +122,7 @@ internal partial class Module1
 
 	internal unsafe static long SendMessage(HWND__* hWnd, uint Msg, ulong wParam, long lParam)
 	{
-		long result = Module1.SendMessageW(hWnd, Msg, wParam, lParam);
-		return result;
+		return Module1.SendMessageW(hWnd, Msg, wParam, lParam);
 	}
 
 	[STAThread]
@@ -136,8 +135,8 @@ internal partial class Module1
 	internal unsafe static int wWinMain(HINSTANCE__* hInstance, HINSTANCE__* hPrevInstance, char* lpCmdLine, int nCmdShow)
 	{
 		Form1 form = null;
-		HWND__* ptr = null;
-		Process[] array = null;
+		HWND__* hWnd = null;
+		Process[] processes = null;
 		try
 		{
 			AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Module1.OnUnhandledException);
@@ -162,8 +161,7 @@ internal partial class Module1
 			}
 			Version version = Assembly.GetExecutingAssembly().GetName().Version;
 			RaldezaUtil.AppVersion = string.Format("{0}.{1}", version.Major, version.Minor);
-			bool flag = RaldezaUtil.UseUICultureOverride;
-			if (flag)
+			if (RaldezaUtil.UseUICultureOverride)
 			{
 				Thread.CurrentThread.CurrentUICulture = RaldezaUtil.UICultureOverride;
 			}
@@ -171,11 +169,9 @@ internal partial class Module1
 			Form1.rmStr = RaldezaUtil.GetStringResources();
 			Form1.rmPucApp = RaldezaUtil.GetPucApplicationResources();
 			Form1.ManageRaldezaProcess();
-			bool raldezaRunning = Form1._raldezaRunning;
-			if (raldezaRunning)
+			if (Form1._raldezaRunning)
 			{
-				bool flag2 = commandLine.Length == 0;
-				if (flag2)
+				if (commandLine.Length == 0)
 				{
 					if (RaldezaUtil.IsDesignjet3D())
 					{
@@ -190,43 +186,32 @@ internal partial class Module1
 				}
 				else
 				{
-					array = Process.GetProcessesByName(assemblyName);
+					processes = Process.GetProcessesByName(assemblyName);
 					Process currentProcess = Process.GetCurrentProcess();
-					bool flag3 = array.Length > 1;
-					if (flag3)
+					if (processes.Length > 1)
 					{
-						flag3 = (currentProcess.Id != array[0].Id);
-						if (flag3)
+						if (currentProcess.Id != processes[0].Id)
 						{
-							IntPtr mainWindowHandle = array[0].MainWindowHandle;
-							ptr = (HWND__*)mainWindowHandle.ToPointer();
+							hWnd = (HWND__*)processes[0].MainWindowHandle.ToPointer();
 						}
-						else
+						else if (currentProcess.Id != processes[1].Id)
 						{
-							flag3 = (currentProcess.Id != array[1].Id);
-							if (flag3)
-							{
-								IntPtr mainWindowHandle2 = array[1].MainWindowHandle;
-								ptr = (HWND__*)mainWindowHandle2.ToPointer();
-							}
+							hWnd = (HWND__*)processes[1].MainWindowHandle.ToPointer();
 						}
 					}
-					Module1.SendCommandLine(ptr, lpCmdLine);
+					Module1.SendCommandLine(hWnd, lpCmdLine);
 					Form1._exitingAppl = true;
 					Application.Exit();
 				}
 				return 0;
 			}
-			bool flag4 = commandLine.Length != 0;
-			if (flag4)
+			if (commandLine.Length != 0)
 			{
-				array = Process.GetProcessesByName("FDMTeam");
-				bool flag5 = array.Length == 1 && array[0].Id != Process.GetCurrentProcess().Id;
-				if (flag5)
+				processes = Process.GetProcessesByName("FDMTeam");
+				if (processes.Length == 1 && processes[0].Id != Process.GetCurrentProcess().Id)
 				{
-					IntPtr mainWindowHandle3 = array[0].MainWindowHandle;
-					ptr = (HWND__*)mainWindowHandle3.ToPointer();
-					Module1.SendCommandLine(ptr, lpCmdLine);
+					hWnd = (HWND__*)processes[0].MainWindowHandle.ToPointer();
+					Module1.SendCommandLine(hWnd, lpCmdLine);
 					Form1._exitingAppl = true;
 					Application.Exit();
 					form = new Form1("");
@@ -238,8 +223,7 @@ internal partial class Module1
 			Form1._splash = new RaldezaSplash();
 			Form1._splash.Show();
 			Form1._splash.Update();
-			bool flag6 = commandLine.Length != 0;
-			if (flag6)
+			if (commandLine.Length != 0)
 			{
 				form = new Form1(commandLine);
 			}
@@ -248,22 +232,17 @@ internal partial class Module1
 				form = new Form1("");
 			}
 			RaldezaFormPtr.form1 = form;
-			bool flag7 = RaldezaUtil.GetApplicationID() == ApplicationID.TeamBuilder;
-			if (flag7)
+			if (RaldezaUtil.GetApplicationID() == ApplicationID.TeamBuilder)
 			{
 				form.Text = Form1.rmApp.GetString("ProductNameTeamText");
 			}
+			else if (RaldezaUtil.GetApplicationID() == ApplicationID.Designjet3D)
+			{
+				form.Text = Form1.rmApp.GetString("ProductNameTextDesignjet");
+			}
 			else
 			{
-				bool flag8 = RaldezaUtil.GetApplicationID() == ApplicationID.Designjet3D;
-				if (flag8)
-				{
-					form.Text = Form1.rmApp.GetString("ProductNameTextDesignjet");
-				}
-				else
-				{
-					form.Text = Form1.rmApp.GetString("ProductNameText");
-				}
+				form.Text = Form1.rmApp.GetString("ProductNameText");
 			}
 			Application.Run(form);
 		}
