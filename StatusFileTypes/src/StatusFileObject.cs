@@ -87,7 +87,7 @@ namespace StatusFileTypes
 
         public int IntValueByName(string key)
         {
-            double num;
+            double value;
             string s = _keys.Get(key);
             if (s == null)
             {
@@ -99,32 +99,32 @@ namespace StatusFileTypes
             {
                 input = "0";
             }
-            if (double.TryParse(input, NumberStyles.Any, CultureInfo.InvariantCulture, out num))
+            if (double.TryParse(input, NumberStyles.Any, CultureInfo.InvariantCulture, out value))
             {
-                result = (int)num;
+                result = (int)value;
             }
             return result;
         }
 
         public double DoubleValueByName(string key)
         {
-            double num;
+            double value;
             string str = _keys.Get(key);
             if (str == null)
             {
                 str = "";
             }
-            double num2 = 0.0;
+            double result = 0.0;
             string input = str;
             if ((str == null) || str.Equals(""))
             {
                 input = "0.0";
             }
-            if (double.TryParse(input, NumberStyles.Any, CultureInfo.InvariantCulture, out num))
+            if (double.TryParse(input, NumberStyles.Any, CultureInfo.InvariantCulture, out value))
             {
-                num2 = num;
+                result = value;
             }
-            return num2;
+            return result;
         }
 
         public override string ToString()
@@ -166,10 +166,10 @@ namespace StatusFileTypes
         protected string CleanupValue(string sOrig)
         {
             string s = sOrig;
-            string str2;
+            string previous;
             do
             {
-                str2 = s;
+                previous = s;
                 s = s.Trim();
                 if ((s.IndexOf('"') == 0) && (s.LastIndexOf('"') == (s.Length - 1)))
                 {
@@ -180,47 +180,44 @@ namespace StatusFileTypes
                     s = s.Substring(1, s.Length - 2);
                 }
             }
-            while (!string.Equals(s, str2));
+            while (!string.Equals(s, previous));
             return s;
         }
 
         protected void FormatDateTime(string[] dateTimeKeywords)
         {
-            int num;
-            int num3;
-            string str;
+            int index;
+            int seconds;
+            string text;
             string key;
-            string[] strArray;
-            DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            DateTime time2 = time;
-            DateTime time3 = default(DateTime);
-            DateTime time4 = time;
+            DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            DateTime localTime = epoch;
+            DateTime epochLocal = default(DateTime);
             if ((dateTimeKeywords != null) && (dateTimeKeywords.Length > 0))
             {
-                strArray = dateTimeKeywords;
-                num = 0;
-                while (num < strArray.Length)
+                index = 0;
+                while (index < dateTimeKeywords.Length)
                 {
-                    key = strArray[num];
-                    str = _keys.Get(key);
-                    if (!(str == null))
+                    key = dateTimeKeywords[index];
+                    text = _keys.Get(key);
+                    if (!(text == null))
                     {
-                        if (str.Equals(""))
+                        if (text.Equals(""))
                         {
-                            time3 = time4.ToLocalTime();
-                            _keys[key] = time3.ToString("s", CultureInfo.InvariantCulture);
+                            epochLocal = epoch.ToLocalTime();
+                            _keys[key] = epochLocal.ToString("s", CultureInfo.InvariantCulture);
                         }
                         else
                         {
                             try
                             {
-                                double num2;
-                                if (double.TryParse(str, NumberStyles.Any, CultureInfo.InvariantCulture, out num2))
+                                double value;
+                                if (double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out value))
                                 {
-                                    num3 = (int)num2;
-                                    time2 = time4.AddSeconds((double)num3);
-                                    time2 = time2.ToLocalTime();
-                                    _keys[key] = time2.ToString("s", CultureInfo.InvariantCulture);
+                                    seconds = (int)value;
+                                    localTime = epoch.AddSeconds(seconds);
+                                    localTime = localTime.ToLocalTime();
+                                    _keys[key] = localTime.ToString("s", CultureInfo.InvariantCulture);
                                 }
                             }
                             catch (Exception exception)
@@ -229,25 +226,23 @@ namespace StatusFileTypes
                             }
                         }
                     }
-                    num++;
+                    index++;
                 }
             }
         }
 
         protected void FormatDate(string[] dateKeywords)
         {
-            int num;
+            int index;
             string key;
-            string[] strArray;
-            DateTime time = DateTime.Now;
-            DateTime time2 = default(DateTime);
+            DateTime now = DateTime.Now;
+            DateTime date = default(DateTime);
             if ((dateKeywords != null) && (dateKeywords.Length > 0))
             {
-                strArray = dateKeywords;
-                num = 0;
-                while (num < strArray.Length)
+                index = 0;
+                while (index < dateKeywords.Length)
                 {
-                    key = strArray[num];
+                    key = dateKeywords[index];
                     try
                     {
                         string s = _keys.Get(key);
@@ -255,24 +250,24 @@ namespace StatusFileTypes
                         {
                             if (!s.Equals("") && !s.Equals("0"))
                             {
-                                if (!DateTime.TryParseExact(s, "MMddyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out time2))
+                                if (!DateTime.TryParseExact(s, "MMddyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                                 {
-                                    if (!DateTime.TryParseExact(s, "ddd MMM d HH:mm:ss yyyy", CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out time2))
-                                        time2 = time;
+                                    if (!DateTime.TryParseExact(s, "ddd MMM d HH:mm:ss yyyy", CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out date))
+                                        date = now;
                                 }
                             }
                             else
                             {
-                                time2 = time;
+                                date = now;
                             }
-                            _keys[key] = time2.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                            _keys[key] = date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                         }
                     }
                     catch (Exception exception)
                     {
                         System.Diagnostics.Debug.WriteLine(string.Format("MSNEW: Exc in StatusFileObject.FormatDate: [{0}]", exception.ToString()));
                     }
-                    num++;
+                    index++;
                 }
             }
         }
@@ -282,36 +277,36 @@ namespace StatusFileTypes
             if (timeKeywords != null)
             {
                 string key;
-                int num;
-                double num2;
-                string str3;
-                int num4;
+                int index;
+                double seconds;
+                string text;
+                int hours;
                 int length = timeKeywords.Length;
                 if (length > 0)
                 {
-                    num = 0;
-                    while (num < length)
+                    index = 0;
+                    while (index < length)
                     {
-                        key = timeKeywords[num];
-                        str3 = _keys.Get(key);
-                        if (!(str3 == null))
+                        key = timeKeywords[index];
+                        text = _keys.Get(key);
+                        if (!(text == null))
                         {
-                            if (str3.Equals("0"))
+                            if (text.Equals("0"))
                             {
                                 _keys[key] = "";
                             }
-                            else if (double.TryParse(str3, NumberStyles.Any, CultureInfo.InvariantCulture, out num2) && (num2 > 0.0))
+                            else if (double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out seconds) && (seconds > 0.0))
                             {
-                                num4 = (int)(num2 / 3600.0);
-                                int num5 = (((int)num2) - (num4 * 3600)) / 60;
-                                _keys[key] = string.Format("{0}:{1:d2}", num4, num5);
+                                hours = (int)(seconds / 3600.0);
+                                int minutes = (((int)seconds) - (hours * 3600)) / 60;
+                                _keys[key] = string.Format("{0}:{1:d2}", hours, minutes);
                             }
                             else
                             {
                                 _keys[key] = "";
                             }
                         }
-                        num++;
+                        index++;
                     }
                 }
             }
@@ -322,16 +317,16 @@ namespace StatusFileTypes
             if (floatKeywords != null)
             {
                 string key;
-                double num;
+                double value;
                 string s;
-                int num3;
+                int index;
                 int length = floatKeywords.Length;
                 if (length > 0)
                 {
-                    num3 = 0;
-                    while (num3 < length)
+                    index = 0;
+                    while (index < length)
                     {
-                        key = floatKeywords[num3];
+                        key = floatKeywords[index];
                         s = _keys.Get(key);
                         if (!(s == null))
                         {
@@ -339,25 +334,25 @@ namespace StatusFileTypes
                             {
                                 s = "0.0";
                             }
-                            if (!s.Equals("0") && double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out num))
+                            if (!s.Equals("0") && double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out value))
                             {
-                                if (num > 2147483647.0)
+                                if (value > int.MaxValue)
                                 {
-                                    num = 2147483647.0;
+                                    value = int.MaxValue;
                                 }
-                                else if (num < -2147483648.0)
+                                else if (value < int.MinValue)
                                 {
-                                    num = -2147483648.0;
+                                    value = int.MinValue;
                                 }
-                                string str2 = num.ToString(formatString, CultureInfo.InvariantCulture).TrimEnd(new[] { '0' });
-                                if (str2.EndsWith("."))
+                                string text = value.ToString(formatString, CultureInfo.InvariantCulture).TrimEnd(new[] { '0' });
+                                if (text.EndsWith("."))
                                 {
-                                    str2 = str2 + "0";
+                                    text = text + "0";
                                 }
-                                _keys[key] = str2;
+                                _keys[key] = text;
                             }
                         }
-                        num3++;
+                        index++;
                     }
                 }
             }
@@ -387,68 +382,68 @@ namespace StatusFileTypes
         {
             if ((allKeys != null) && (allKeys.Count != 0))
             {
-                int num;
-                int num2;
-                int num3;
-                int num4;
+                int dateTimeIndex;
+                int dateIndex;
+                int floatIndex;
+                int binaryIndex;
                 int index = 0;
                 while (index < allKeys.Count)
                 {
                     string key = allKeys.GetKey(index);
-                    string str2 = "xs:string";
+                    string xsType = "xs:string";
                     if (dateTimeKeys != null)
                     {
-                        num = 0;
-                        while (num < dateTimeKeys.Length)
+                        dateTimeIndex = 0;
+                        while (dateTimeIndex < dateTimeKeys.Length)
                         {
-                            if (key.Equals(dateTimeKeys[num]))
+                            if (key.Equals(dateTimeKeys[dateTimeIndex]))
                             {
-                                str2 = "xs:dateTime";
+                                xsType = "xs:dateTime";
                                 break;
                             }
-                            num++;
+                            dateTimeIndex++;
                         }
                     }
-                    if ((dateKeys != null) && str2.Equals("xs:string"))
+                    if ((dateKeys != null) && xsType.Equals("xs:string"))
                     {
-                        num2 = 0;
-                        while (num2 < dateKeys.Length)
+                        dateIndex = 0;
+                        while (dateIndex < dateKeys.Length)
                         {
-                            if (key.Equals(dateKeys[num2]))
+                            if (key.Equals(dateKeys[dateIndex]))
                             {
-                                str2 = "xs:date";
+                                xsType = "xs:date";
                                 break;
                             }
-                            num2++;
+                            dateIndex++;
                         }
                     }
-                    if ((floatKeys != null) && str2.Equals("xs:string"))
+                    if ((floatKeys != null) && xsType.Equals("xs:string"))
                     {
-                        num3 = 0;
-                        while (num3 < floatKeys.Length)
+                        floatIndex = 0;
+                        while (floatIndex < floatKeys.Length)
                         {
-                            if (key.Equals(floatKeys[num3]))
+                            if (key.Equals(floatKeys[floatIndex]))
                             {
-                                str2 = "xs:float";
+                                xsType = "xs:float";
                                 break;
                             }
-                            num3++;
+                            floatIndex++;
                         }
                     }
-                    if ((binaryKeys != null) && str2.Equals("xs:string"))
+                    if ((binaryKeys != null) && xsType.Equals("xs:string"))
                     {
-                        num4 = 0;
-                        while (num4 < binaryKeys.Length)
+                        binaryIndex = 0;
+                        while (binaryIndex < binaryKeys.Length)
                         {
-                            if (key.Equals(binaryKeys[num4]))
+                            if (key.Equals(binaryKeys[binaryIndex]))
                             {
-                                str2 = "xs:base64Binary";
+                                xsType = "xs:base64Binary";
                                 break;
                             }
-                            num4++;
+                            binaryIndex++;
                         }
                     }
-                    iostream.WriteLine(string.Format("<xs:attribute name=\"{0}\" type=\"{1}\" />", key, str2));
+                    iostream.WriteLine(string.Format("<xs:attribute name=\"{0}\" type=\"{1}\" />", key, xsType));
                     index++;
                 }
             }
