@@ -90,10 +90,10 @@ namespace LordaRen
 		public delegate void ResizeProcessHistoryEventHandler(bool expand, string title, System.Windows.Forms.Control control);
         public event ResizeProcessHistoryEventHandler ResizeProcessHistoryEvent;
 
-        protected void raise_ResizeProcessHistoryEvent(System.Boolean value0, System.String value1, System.Windows.Forms.Control value2)
+        protected void raise_ResizeProcessHistoryEvent(System.Boolean expand, System.String title, System.Windows.Forms.Control control)
         {
             ResizeProcessHistoryEventHandler evt = this.ResizeProcessHistoryEvent;
-            if (evt != null) evt(value0, value1, value2);
+            if (evt != null) evt(expand, title, control);
         }
 		#endregion
 
@@ -139,10 +139,10 @@ namespace LordaRen
 
         public delegate void SettingsChangedEventHandler(object sender);
         public event SettingsChangedEventHandler SettingsChangedEvent;
-        protected void raise_SettingsChangedEvent(object value0)
+        protected void raise_SettingsChangedEvent(object sender)
         {
             SettingsChangedEventHandler evt = this.SettingsChangedEvent;
-            if (evt != null) evt(value0);
+            if (evt != null) evt(sender);
         }
 
 		#endregion

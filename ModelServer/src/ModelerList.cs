@@ -16,18 +16,18 @@ public partial class ModelerList : MarshalByRefObject, IModelerList
 
     public virtual event DeviceAddRemoveHandler DeviceAdded;
 
-    protected void raise_DeviceAdded(string i1)
+    protected void raise_DeviceAdded(string sDevice)
     {
 	    DeviceAddRemoveHandler tmp = DeviceAdded;
-	    if (tmp != null) tmp(i1);	
+	    if (tmp != null) tmp(sDevice);	
     }
 
     public virtual event DeviceAddRemoveHandler DeviceRemoved;
 
-    protected void raise_DeviceRemoved(string i1)
+    protected void raise_DeviceRemoved(string sDevice)
     {
 	    DeviceAddRemoveHandler tmp = DeviceRemoved;
-	    if (tmp != null) tmp(i1);	
+	    if (tmp != null) tmp(sDevice);	
     }
 
 

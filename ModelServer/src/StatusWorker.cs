@@ -16,10 +16,10 @@ public partial class StatusWorker : IDisposable
 {
     public event ModelerStatusHandler ModelerStatus;
 
-    protected void raise_ModelerStatus(string i1, string i2, string i3, int i4, bool i5, string i6)
+    protected void raise_ModelerStatus(string ModelerName, string FileName, string CmdResult, int CmdResultLength, bool DataCached, string Source)
     {
         ModelerStatusHandler tmp = ModelerStatus;
-        if (tmp != null) tmp(i1, i2, i3, i4, i5, i6);
+        if (tmp != null) tmp(ModelerName, FileName, CmdResult, CmdResultLength, DataCached, Source);
     }
 
 

@@ -957,12 +957,12 @@ namespace PackMethods
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        protected bool raise_DisallowCmbPriorVersionEvent(string value0)
+        protected bool raise_DisallowCmbPriorVersionEvent(string cmbSWVersion)
         {
             DisallowCmbPriorVersionHandler handler = this.DisallowCmbPriorVersionEvent;
             if (handler != null)
             {
-                return handler(value0);
+                return handler(cmbSWVersion);
             }
             return false;
         }

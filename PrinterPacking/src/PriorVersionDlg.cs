@@ -6,7 +6,7 @@ namespace PrinterPacking
 	using PackMethods;
     using commonnet;
 
-    public delegate string BuildModeStringHandler(string p0);
+    public delegate string BuildModeStringHandler(string buildMode);
 
     internal enum OverlapAction
     {

@@ -181,10 +181,10 @@ namespace PrinterPacking
 		}
 
 		public event AddToScheduleHandler AddToScheduleEvent;
-		protected void raise_AddToScheduleEvent(String value0)
+		protected void raise_AddToScheduleEvent(String cmbPath)
 		{
 			if(AddToScheduleEvent != null)
-				AddToScheduleEvent(value0);
+				AddToScheduleEvent(cmbPath);
 		}
    
     private void deleteCmbFromTmpList()
@@ -3171,7 +3171,7 @@ namespace PrinterPacking
 
 		#region Delegates
 		public delegate void PrintScreenEventHandler();
-		public delegate void AddToScheduleHandler(string p0);
+		public delegate void AddToScheduleHandler(string cmbPath);
     #endregion
 	}
 }

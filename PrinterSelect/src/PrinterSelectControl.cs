@@ -389,27 +389,27 @@ namespace PrinterSelect
 			bf.Serialize(fs, _printerListFormSize);
 		}
 		public event SettingsChangedEventHandler SettingsChangedEvent;
-		protected void raise_SettingsChangedEvent(object value0)
+		protected void raise_SettingsChangedEvent(object sender)
 		{
 			SettingsChangedEventHandler tmp0 = SettingsChangedEvent;
 			if (tmp0 != null)
-				tmp0(value0);
+				tmp0(sender);
 		}
 
 		public event PrinterListChangedEventHandler PrinterListChangedEvent;
-		protected void raise_PrinterListChangedEvent(object value0)
+		protected void raise_PrinterListChangedEvent(object sender)
 		{
 			PrinterListChangedEventHandler tmp0 = this.PrinterListChangedEvent;
 			if (tmp0 != null)
-				tmp0(value0);
+				tmp0(sender);
 		}
 
 		public event StatusStartedEventHandler StatusStartedEvent;
-		protected void raise_StatusStartedEvent(object value0)
+		protected void raise_StatusStartedEvent(object sender)
 		{
 			StatusStartedEventHandler tmp0 = this.StatusStartedEvent;
 			if (tmp0 != null)
-				tmp0(value0);
+				tmp0(sender);
 		}
 
 		#endregion

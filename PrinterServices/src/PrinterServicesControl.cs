@@ -198,23 +198,23 @@ namespace PrinterServices
             this.dgJobLog.ApplySettings(settings);
         }
 
-        protected void raise_SettingsChangedEvent(object value0)
+        protected void raise_SettingsChangedEvent(object sender)
         {
             // Copy to a temporary variable to be thread-safe.
             SettingsChangedEventHandler _SettingsChangedEvent = SettingsChangedEvent;
             if (_SettingsChangedEvent != null)
             {
-                _SettingsChangedEvent(value0);
+                _SettingsChangedEvent(sender);
             }
         }
 
-        protected void raise_ResizePrinterHistoryEvent(bool value0, string value1, Control value2)
+        protected void raise_ResizePrinterHistoryEvent(bool expand, string title, Control control)
         {
             // Copy to a temporary variable to be thread-safe.
             ResizePrinterHistoryEventHandler _ResizePrinterHistoryEvent = this.ResizePrinterHistoryEvent;
             if (_ResizePrinterHistoryEvent != null)
             {
-                _ResizePrinterHistoryEvent(value0, value1, value2);
+                _ResizePrinterHistoryEvent(expand, title, control);
             }
         }
 

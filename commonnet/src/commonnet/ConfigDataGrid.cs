@@ -173,12 +173,12 @@ namespace commonnet
             }
         }
 
-        protected void raise_SettingsChangedEvent(object value0)
+        protected void raise_SettingsChangedEvent(object sender)
         {
             SettingsChangedEventHandler handler = SettingsChangedEvent;
             if (handler != null)
             {
-                handler(value0);
+                handler(sender);
             }
         }
 

@@ -58,9 +58,9 @@ namespace commonnet
         }
   		}
 
-    protected void raise_UnitChangeEvent(object value0, object value1)
+    protected void raise_UnitChangeEvent(object subj, object owner)
       {
-      if (null != UnitChangeEvent) UnitChangeEvent(value0, value1);
+      if (null != UnitChangeEvent) UnitChangeEvent(subj, owner);
       }
 
     /// <summary>

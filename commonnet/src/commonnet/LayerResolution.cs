@@ -46,9 +46,9 @@ namespace commonnet
         }
       }
 
-    protected void raise_SliceHeightChangeEvent(object value0, object value1)
+    protected void raise_SliceHeightChangeEvent(object subj, object owner)
       {
-      if (null != SliceHeightChangeEvent) SliceHeightChangeEvent(value0, value1);
+      if (null != SliceHeightChangeEvent) SliceHeightChangeEvent(subj, owner);
       }
 
     /// <summary>

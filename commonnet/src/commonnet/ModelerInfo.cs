@@ -447,44 +447,44 @@ namespace commonnet
 
     // Raise event methods
 
-    protected void raise_ModelerTypeChangeEvent(object value0, object value1)
+    protected void raise_ModelerTypeChangeEvent(object subj, object owner)
       {
-      if (null != ModelerTypeChangeEvent) ModelerTypeChangeEvent(value0, value1);
+      if (null != ModelerTypeChangeEvent) ModelerTypeChangeEvent(subj, owner);
       }
 
-    protected void raise_ModelerNameChangeEvent(object value0, object value1)
+    protected void raise_ModelerNameChangeEvent(object subj, object owner)
       {
-      if (null != ModelerNameChangeEvent) ModelerNameChangeEvent(value0, value1);
+      if (null != ModelerNameChangeEvent) ModelerNameChangeEvent(subj, owner);
       }
 
-    protected void raise_ModelerIPChangeEvent(object value0, object value1)
+    protected void raise_ModelerIPChangeEvent(object subj, object owner)
       {
-      if (null != ModelerIPChangeEvent) ModelerIPChangeEvent(value0, value1);
+      if (null != ModelerIPChangeEvent) ModelerIPChangeEvent(subj, owner);
       }
 
-    protected void raise_ModelerSerialNumberChangeEvent(object value0, object value1)
+    protected void raise_ModelerSerialNumberChangeEvent(object subj, object owner)
       {
-      if (null != ModelerSerialNumberChangeEvent) ModelerSerialNumberChangeEvent(value0, value1);
+      if (null != ModelerSerialNumberChangeEvent) ModelerSerialNumberChangeEvent(subj, owner);
       }
 
-    protected void raise_ModelerMaterialsChangeEvent(object value0, object value1)
+    protected void raise_ModelerMaterialsChangeEvent(object subj, object owner)
       {
-      if (null != ModelerMaterialsChangeEvent) ModelerMaterialsChangeEvent(value0, value1);
+      if (null != ModelerMaterialsChangeEvent) ModelerMaterialsChangeEvent(subj, owner);
       }
 
-    protected void raise_ModelerStatusChangeEvent(object value0, object value1)
+    protected void raise_ModelerStatusChangeEvent(object subj, object owner)
       {
-      if (null != ModelerStatusChangeEvent) ModelerStatusChangeEvent(value0, value1);
+      if (null != ModelerStatusChangeEvent) ModelerStatusChangeEvent(subj, owner);
       }
 
-    protected void raise_StatusNotifySettingsChangeEvent(object value0, object value1)
+    protected void raise_StatusNotifySettingsChangeEvent(object subj, object owner)
       {
-      if (null != StatusNotifySettingsChangeEvent) StatusNotifySettingsChangeEvent(value0, value1);
+      if (null != StatusNotifySettingsChangeEvent) StatusNotifySettingsChangeEvent(subj, owner);
       }
 
-    protected void raise_MaterialChangeChangeEvent(object value0, object value1)
+    protected void raise_MaterialChangeChangeEvent(object subj, object owner)
       {
-      if (null != MaterialChangeChangeEvent) MaterialChangeChangeEvent(value0, value1);
+      if (null != MaterialChangeChangeEvent) MaterialChangeChangeEvent(subj, owner);
       }
 
     /// <summary>

@@ -84,9 +84,9 @@ namespace commonnet
 		  if (null != ModelerStatusDataChangeEvent) ModelerStatusDataChangeEvent(this, owner);
 		  }
 
-    protected void raise_ModelerStatusDataChangeEvent(object value0, object value1)
+    protected void raise_ModelerStatusDataChangeEvent(object subj, object owner)
       {
-      if (null != ModelerStatusDataChangeEvent) ModelerStatusDataChangeEvent(value0, value1);
+      if (null != ModelerStatusDataChangeEvent) ModelerStatusDataChangeEvent(subj, owner);
       }
 
     /// <summary>

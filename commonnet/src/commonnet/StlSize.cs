@@ -74,9 +74,9 @@ namespace commonnet
         }
       }
 
-    protected void raise_StlSizeChangeEvent(object value0, object value1)
+    protected void raise_StlSizeChangeEvent(object subj, object owner)
       {
-      if (null != StlSizeChangeEvent) StlSizeChangeEvent(value0, value1);
+      if (null != StlSizeChangeEvent) StlSizeChangeEvent(subj, owner);
       }
 
     /// <summary>
@@ -113,9 +113,9 @@ namespace commonnet
         }
       }
 
-    protected void raise_StlScaleChangeEvent(object value0, object value1)
+    protected void raise_StlScaleChangeEvent(object subj, object owner)
       {
-      if (null != StlScaleChangeEvent) StlScaleChangeEvent(value0, value1);
+      if (null != StlScaleChangeEvent) StlScaleChangeEvent(subj, owner);
       }
 
     /// <summary>
