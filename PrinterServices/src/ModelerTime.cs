@@ -30,17 +30,17 @@ namespace PrinterServices
                     lblCurrentLabel.Text = RaldezaUtil.GetApplicationResources().GetString("ModelerTime.lblCurrentLabel.Text");
                 }
                 Size groupSize = this.groupBox1.Size;
-                Point point3 = this.groupBox1.Location;
+                Point groupLocation = this.groupBox1.Location;
                 Size size = this.bcCancel.Size;
                 Point point = this.bcCancel.Location;
-                int x = point3.X - size.Width;
+                int x = groupLocation.X - size.Width;
                 point.X = groupSize.Width + x;
                 this.bcCancel.Location = point;
                 size = this.bcOK.Size;
                 point = this.bcOK.Location;
-                Point location = this.bcCancel.Location;
-                int num2 = location.X - size.Width;
-                point.X = num2 - point3.X;
+                Point cancelLocation = this.bcCancel.Location;
+                int okX = cancelLocation.X - size.Width;
+                point.X = okX - groupLocation.X;
                 this.bcOK.Location = point;
                 flag = true;
             }
