@@ -792,14 +792,14 @@ namespace PackMethods
             this.savePackList(this._oldPackList);
             StringBuilder spdqCmd = new StringBuilder();
             StringBuilder spdqCmdBuffer = new StringBuilder(200);
-            spdqCmd.AppendFormat("packCmbs \"{0}\" \"{1}\" ", this._oldPackList.ToString(), jobName);
+            spdqCmd.AppendFormat("packCmbs \"{0}\" \"{1}\" ", this._oldPackList, jobName);
             spdqCmd.Replace('\\', '/');
-            spdqCmd.AppendFormat("\"{0}\"", escapeQuotedArg(mergeComment.ToString()));
+            spdqCmd.AppendFormat("\"{0}\"", escapeQuotedArg(mergeComment));
             Module1.doSpdqCmd(spdqCmd.ToString(), spdqCmdBuffer, spdqCmdBuffer.Capacity);
             if (spdqCmdBuffer.Length == 0)
             {
                 flag = true;
-                this._lastCmbComment = mergeComment.ToString();
+                this._lastCmbComment = mergeComment;
                 CmbInfo info = new CmbInfo(jobName, false, -1);
                 this._cumulativeBuildTime = info.timeEstimate;
                 this._cumulativePartVolume = info.partVolume;

@@ -327,12 +327,12 @@ namespace commonnet
             }
             else if (lastMessage.StartsWith("Generic"))
             {
-                string localizedValue = _staticBar._rmPucApp.GetString(lastMessage.ToString()) ?? lastMessage;
+                string localizedValue = _staticBar._rmPucApp.GetString(lastMessage) ?? lastMessage;
                 SetStatusText(localizedValue, StatusMsgType.Error);
             }
             else
             {
-                string localizedValue = _staticBar._rmPucApp.GetString(lastMessage.ToString()) ?? lastMessage;
+                string localizedValue = _staticBar._rmPucApp.GetString(lastMessage) ?? lastMessage;
                 SetStatusText(localizedValue, StatusMsgType.Info);
             }
         }
