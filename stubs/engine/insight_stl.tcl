@@ -3,7 +3,7 @@
 #
 # openSTL {path}     reads an ASCII or binary STL for its size and facets; a file
 #                    that is no STL leaves the open one.
-# processSTL {cmb}   writes a CMB for the open STL (layout: GAPS.md "CMB") and
+# processSTL {cmb}   writes a CMB for the open STL (the layout CmbInfo.cs reads) and
 #                    sets ::layerZs, so that slicesExist answers "true". The block of
 #                    a layer that holds a pause point (::pauseZs) carries the word
 #                    "pause" before its end. While sectioning is on (::sectionV) it

@@ -49,7 +49,7 @@ proc getStatus {ip file} {
     return ""
 }
 
-# The header of a CMB (or gzipped CMB) file as a dict (layout in GAPS.md "CMB"); errors when unreadable.
+# The header of a CMB (or gzipped CMB) file as a dict (the layout CmbInfo.cs reads); errors when unreadable.
 proc raldezaCmbHeader {path} {
     set f [open $path rb]
     set data [read $f]
