@@ -1241,9 +1241,9 @@ namespace PrinterPacking
 				int targetHeightH = pageArea.Height - targetMarginH;
 
 				scaleWidth = targetMarginV;
-				newWidth = (float)scaleWidth / (float)((float)imageSize.Width);
+				newWidth = (float)scaleWidth / (float)imageSize.Width;
 				newHeight = (float)(targetHeightH);
-				scaleHeight = (float)newHeight / (float)((float)imageSize.Height);
+				scaleHeight = (float)newHeight / (float)imageSize.Height;
 
 				scaleFactor = (float)Math.Min(newWidth, scaleHeight);
 
@@ -1279,7 +1279,7 @@ namespace PrinterPacking
 					double scaleHeaderWidth = (double)(float)(imageSize.Height) * (double)scaleFactor;
 					double scaleHeaderHeight = scaleHeaderWidth - ((double)headerSize.Height - headerMax);
 					scaleFactor = (float)(scaleHeaderHeight / (float)(imageSize.Height));
-					headerMargin = (int)((double)headerSize.Height);
+					headerMargin = (int)headerSize.Height;
 				}
 
         var rect = new Rectangle(
@@ -2729,8 +2729,8 @@ namespace PrinterPacking
 				gridEntries.Add(lvi.SubItems[0].Text);
 			}
       
-      float sendDisplaceX = (float)((float)displace.X / _sizingFactor);
-      float sendDisplaceY = (float)((float)(-displace.Y) / _sizingFactor);
+      float sendDisplaceX = displace.X / _sizingFactor;
+      float sendDisplaceY = -displace.Y / _sizingFactor;
 
       this.Cursor = Cursors.WaitCursor;
 
