@@ -77,14 +77,13 @@ namespace PrinterPacking
                     return;
                 }
                 TimeSpan estimate = new TimeSpan(0, 0, (int) info.timeEstimate);
-                TimeSpan span = estimate;
                 int hours = ((int) info.timeEstimate) / 0xe10;
                 string comment = info.comment.ToString();
                 this.lblFileName.Text = info.originalPath;
                 this.toolTip1.SetToolTip(this.lblFileName, info.originalPath);
                 this.lblComment.Text = comment.Substring(comment.IndexOf("!!!!!") + 5);
                 this.toolTip1.SetToolTip(this.lblComment, this.lblComment.Text.ToString());
-                this.lblTimeEstimate.Text = string.Format("{0:D1}:{1:D2}", hours, span.Minutes);
+                this.lblTimeEstimate.Text = string.Format("{0:D1}:{1:D2}", hours, estimate.Minutes);
                 this.lblSliceHeight.Text = string.Format("{0:F3} {1}", sliceHeight, (units != null) ? units.Units : "");
                 this.lblModelTip.Text = info.partTip.ToString();
                 this.lblModelMaterial.Text = info.partMaterial.ToString();
