@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Resources;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Windows.Forms;
@@ -476,6 +477,7 @@ namespace raldeza
 				try
 				{
 					BinaryFormatter bf = new BinaryFormatter();
+					bf.Binder = new SettingsBinder();
 					using (FileStream fs = new FileStream(SettingsPath, FileMode.Open, FileAccess.Read))
 					{
 						_settings = (Form1Settings)bf.Deserialize(fs);
@@ -531,6 +533,26 @@ namespace raldeza
 				_printerQueue.SaveSettings(bf, fs);
 				_printerServices.SaveSettings(bf, fs);
 				_printerPacking.SaveSettings(bf, fs);
+			}
+		}
+
+		// Reads back only the types that SaveSettings writes: the settings classes and the framework types they hold
+		private class SettingsBinder : SerializationBinder
+		{
+			private static readonly string[] _settingsTypes = {
+				"raldeza.Form1Settings", "PrinterSelect.PrinterSelectSettings", "commonnet.StatusNotifySettings",
+				"SaveListView.ListViewSettings", "SaveListView.ListViewColumn", "PrinterOptions.PrinterOptionSettings",
+				"LordaRen.PartSummaryInfo", "commonnet.ConfigDataGridSettings", "PrinterPacking.PrinterPackingSettings",
+				"System.Collections.ArrayList", "System.Collections.Specialized.NameValueCollection",
+				"System.Collections.Specialized.StringCollection", "System.Collections.CaseInsensitiveComparer",
+				"System.Collections.CaseInsensitiveHashCodeProvider", "System.Globalization.CompareInfo",
+				"System.Drawing.Point", "System.Drawing.Size", "System.Windows.Forms.FormWindowState" };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				if (Array.IndexOf(_settingsTypes, typeName) < 0)
+					throw new SerializationException(string.Format("{0} is not a settings type", typeName));
+				return null;	// the formatter's own lookup
 			}
 		}
 
